@@ -1,0 +1,4 @@
+namespace UserSecurity
+{
+    public delegate void dwlKeyEventHandler(object sender, dwlKeyEventArgs e);
+}

@@ -1,0 +1,4 @@
+namespace UserSecurity
+{
+    public delegate void dwlMouseEventHandler(object sender, dwlMouseEventArgs e);
+}
