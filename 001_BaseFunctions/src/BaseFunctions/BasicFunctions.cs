@@ -83,7 +83,27 @@ namespace BaseFunctions
         /// <summary>
         /// Greek
         /// </summary>
-        Greek = 2048
+        Greek = 2048,
+
+        /// <summary>
+        /// English
+        /// </summary>
+        English = Englisch,
+
+        /// <summary>
+        /// Swedish
+        /// </summary>
+        Swedish = 4096,
+
+        /// <summary>
+        /// Afghans
+        /// </summary>
+        Afghans = 8192,
+
+        /// <summary>
+        /// Croatian
+        /// </summary>
+        Croatian = 16384
     }
 
     /// <summary>
