@@ -28,7 +28,7 @@ public static class CLWinPrintSpoolerHelper
 					}
 					else
 					{
-						registryKey2.Close();
+						registryKey2?.Close();
 					}
 				}
 				registryKey.Close();
@@ -68,7 +68,7 @@ public static class CLWinPrintSpoolerHelper
 					}
 					else
 					{
-						registryKey2.Close();
+						registryKey2?.Close();
 					}
 				}
 				registryKey.Close();

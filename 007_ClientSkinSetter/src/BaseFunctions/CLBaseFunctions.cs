@@ -32,7 +32,7 @@ namespace BaseFunctions
         public static String GetAppPath()
         {
             //Poulate the result by decoding the file:/// URL
-            string AppPath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase).Substring(6);
+            string AppPath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase).Substring(Path.DirectorySeparatorChar == '/' ? 5 : 6);
             //Remove any trailing backslash
             if (AppPath.EndsWith("\\"))
                 return AppPath.Substring(0, AppPath.Length - 1);

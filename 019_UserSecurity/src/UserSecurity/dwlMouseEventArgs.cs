@@ -1,0 +1,8 @@
+using System;
+
+namespace UserSecurity
+{
+    public class dwlMouseEventArgs : EventArgs
+    {
+    }
+}

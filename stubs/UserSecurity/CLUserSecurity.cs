@@ -1,0 +1,24 @@
+// Stand-in for the Windows desktop lock of UserSecurity (the "dwl" keyboard and mouse hook DLL that Winlogon
+// loads once the GINA replacement is gone). There is no Winlogon or hook here: InstallDwl only marks the lock
+// as installed for this process.
+namespace UserSecurity
+{
+    public class CLUserSecurity
+    {
+        private static CLUserSecurity instance;
+
+        public static CLUserSecurity getInstance()
+        {
+            if (instance == null)
+                instance = new CLUserSecurity();
+            return instance;
+        }
+
+        public bool DwlInstalled { get; private set; }
+
+        public void InstallDwl()
+        {
+            DwlInstalled = true;
+        }
+    }
+}
