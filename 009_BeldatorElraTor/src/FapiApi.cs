@@ -123,6 +123,7 @@ namespace Beldator.ElraTor
 	public enum FapiResult
 	{
 		KNOWN,
-		UNKNOWN
+		UNKNOWN,
+		MATCH = KNOWN
 	};
 }

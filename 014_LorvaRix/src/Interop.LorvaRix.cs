@@ -8,7 +8,7 @@ namespace LorvaRix
     [TypeLibType(TypeLibTypeFlags.FCanCreate | TypeLibTypeFlags.FControl)]
     [ClassInterface(ClassInterfaceType.None)]
     [ComImport()]
-    public class ValteRelCoreLibV4Class : _DValteRelCoreLibV4, ValteRelCoreLibV4, _DValteRelCoreLibV4Events_Event
+    public partial class ValteRelCoreLibV4Class : _DValteRelCoreLibV4, ValteRelCoreLibV4, _DValteRelCoreLibV4Events_Event
     {
         
         [MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]

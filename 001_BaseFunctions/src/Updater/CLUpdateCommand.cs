@@ -442,16 +442,16 @@ namespace Updater
                 Registry.ReadRegistryKey(Microsoft.Win32.Registry.LocalMachine, @"SOFTWARE\blue image\GalviTro2008 RemoteControlServer", "Path", out RemoteControlServerPath);
             }
 
-            Registry.ReadRegistryKey(Microsoft.Win32.Registry.LocalMachine, @"SOFTWARE\Wow6432Node\blue image\GalviTro WLAN", "Path", out ICWlanPath);
+            Registry.ReadRegistryKey(Microsoft.Win32.Registry.LocalMachine, @"SOFTWARE\Wow6432Node\Northwind Vendor\GalviTro WLAN", "Path", out ICWlanPath);
             if (ICWlanPath == null || string.IsNullOrEmpty(ICWlanPath.ToString()))
             {
-                Registry.ReadRegistryKey(Microsoft.Win32.Registry.LocalMachine, @"SOFTWARE\blue image\GalviTro WLAN", "Path", out ICWlanPath);
+                Registry.ReadRegistryKey(Microsoft.Win32.Registry.LocalMachine, @"SOFTWARE\Northwind Vendor\GalviTro WLAN", "Path", out ICWlanPath);
             }
 
-            Registry.ReadRegistryKey(Microsoft.Win32.Registry.LocalMachine, @"SOFTWARE\Wow6432Node\blue image\GalviTro2008 CALTETIA", "Path", out CALTETIAPath);
+            Registry.ReadRegistryKey(Microsoft.Win32.Registry.LocalMachine, @"SOFTWARE\Wow6432Node\dorvono\GalviTro2008 CALTETIA", "Path", out CALTETIAPath);
             if (CALTETIAPath == null || string.IsNullOrEmpty(CALTETIAPath.ToString()))
             {
-                Registry.ReadRegistryKey(Microsoft.Win32.Registry.LocalMachine, @"SOFTWARE\blue image\GalviTro2008 CALTETIA", "Path", out CALTETIAPath); 
+                Registry.ReadRegistryKey(Microsoft.Win32.Registry.LocalMachine, @"SOFTWARE\dorvono\GalviTro2008 CALTETIA", "Path", out CALTETIAPath); 
             }
 
 
@@ -1081,7 +1081,7 @@ namespace Updater
         public static string GetAppPath()
         {
             string appPath =
-                Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase).Substring(6);
+                Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase).Substring(Path.DirectorySeparatorChar == '/' ? 5 : 6);
 
             if (appPath.EndsWith(@"\"))
             {
@@ -1095,6 +1095,7 @@ namespace Updater
             error = "";
             try
             {
+                filename = ReplaceVariables(filename);
                 Moah.WinXPSP2FireWall firewall = new Moah.WinXPSP2FireWall();
                 firewall.Initialize();
                 Moah.WinXPSP2FireWall.FW_ERROR_CODE oError = firewall.RemoveApplication(filename);
@@ -1118,6 +1119,7 @@ namespace Updater
             error = "";
             try
             {
+                filename = ReplaceVariables(filename);
                 Moah.WinXPSP2FireWall firewall = new Moah.WinXPSP2FireWall();
                 firewall.Initialize();
                 Moah.WinXPSP2FireWall.FW_ERROR_CODE oError = firewall.AddApplication(filename, "GalviTro 2008");

@@ -157,11 +157,11 @@ namespace Updater
             switch(type)
             {
                 case ProgramTypeEnum.Client:
-                    return CLBaseFunctions.getAppPath() + "\\update_client.dat";
+                    return CLBaseFunctions.GetAppPath() + "\\update_client.dat";
                 case ProgramTypeEnum.Server:
-                    return CLBaseFunctions.getAppPath() + "\\update_server.dat";
+                    return CLBaseFunctions.GetAppPath() + "\\update_server.dat";
                 case ProgramTypeEnum.Service:
-                    return CLBaseFunctions.getAppPath() + "\\update.dat";
+                    return CLBaseFunctions.GetAppPath() + "\\update.dat";
                 default:
                     return "";
             }

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Net.Sockets;
-using CopyShopManager_AdvancedTCPCommunication;
+using AdvancedTCPCommunication;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text.RegularExpressions;
@@ -104,8 +104,8 @@ namespace CopyShopManagerCommunication
     private Thread PingThread = null;
     private bool m_StopRequested = false;
 
-    private CopyShopManager_ClientCommunication m_ClientComm = null;
-    private CopyShopManager_ServerCommunication m_ServerComm = null;
+    private ClientCommunication m_ClientComm = null;
+    private ServerCommunication m_ServerComm = null;
 
     private bool m_ClientCommConnected = false;
     public bool IsConnected
@@ -194,7 +194,7 @@ namespace CopyShopManagerCommunication
         m_ClientComm.DisConnect -= new DisConnectEventHandler(ClientComm_DisConnect);
       }
 
-      m_ClientComm = new CopyShopManager_ClientCommunication();
+      m_ClientComm = new ClientCommunication();
 
       m_ClientComm.DataArrival += new DataArrivalEventHandler(ClientComm_DataArrival);
       m_ClientComm.Connected += new ConnectEventHandler(ClientComm_Connected);
@@ -304,7 +304,7 @@ namespace CopyShopManagerCommunication
       if (string.IsNullOrEmpty(dArgs.Data))
         return;
 
-      string Msg = Regex.Split(dArgs.Data, CopyShopManager_ClientCommunication.cTXTSep)[0];
+      string Msg = Regex.Split(dArgs.Data, ClientCommunication.cTXTSep)[0];
 
       switch (Msg)
       {
@@ -399,7 +399,7 @@ namespace CopyShopManagerCommunication
         m_ServerComm.DisConnect -= new DisConnectEventHandler(ServerComm_DisConnect);
       }
 
-      m_ServerComm = new CopyShopManager_ServerCommunication();
+      m_ServerComm = new ServerCommunication();
 
       m_ServerComm.DataArrival += new DataArrivalEventHandler(ServerComm_DataArrival);
       m_ServerComm.Connect += new ConnectEventHandler(ServerComm_Connect);
@@ -434,7 +434,7 @@ namespace CopyShopManagerCommunication
       if (string.IsNullOrEmpty(dArgs.Data))
         return;
 
-      string Msg = Regex.Split(dArgs.Data, CopyShopManager_ClientCommunication.cTXTSep)[0];
+      string Msg = Regex.Split(dArgs.Data, ClientCommunication.cTXTSep)[0];
 
       switch (Msg)
       {
@@ -594,7 +594,9 @@ namespace CopyShopManagerCommunication
 
       int internalMessageID = Convert.ToInt32(paramData[0]);
       TimeSpan timeout = (TimeSpan)paramData[1];
-      if (timeout != TimeSpan.MinValue && timeout != TimeSpan.MaxValue)
+      if (timeout == TimeSpan.MaxValue) // no time-out: wait for the answer
+        return;
+      if (timeout != TimeSpan.MinValue)
         Thread.Sleep(timeout);
 
       lock (s_LockPendingMessages)

@@ -1,56 +1,72 @@
 using System;
 using System.Net.Sockets;
 
-namespace CopyShopManager_AdvancedTCPCommunication
+namespace AdvancedTCPCommunication
 {
 #region "EventArgs"
 //Event Data of DataArrivalEvent
 	public class DataArrivalEventArgs : EventArgs
 	{
-		private object m_Data;
-		public object Data
+		private Socket m_DataSocket;
+		private string m_Data;
+		private int m_Length;
+		private byte[] m_ByteData;
+		public Socket DataSocket
+		{
+			get { return m_DataSocket; }
+		}
+		public string Data
 		{
 			get { return m_Data; }
 		}
-		public DataArrivalEventArgs(object Data)
+		public int Length
 		{
+			get { return m_Length; }
+		}
+		public byte[] ByteData
+		{
+			get { return m_ByteData; }
+		}
+		public DataArrivalEventArgs(Socket DataSocket, string Data, int Length)
+			: this(DataSocket, Data, Length, null)
+		{
+		}
+		public DataArrivalEventArgs(Socket DataSocket, string Data, int Length, byte[] ByteData)
+		{
+			m_DataSocket = DataSocket;
 			m_Data = Data;
+			m_Length = Length;
+			m_ByteData = ByteData;
 		}
 	}
 	//Event Data of ConnectEvent
 	public class ConnectEventArgs : EventArgs
 	{
-		private string m_ServerIP;
-		private int m_ServerPort;
+		private Socket m_ClientSocket;
 
-		public string ServerIP
+		public Socket ClientSocket
 		{
-			get { return m_ServerIP; }
-		}
-		public int ServerPort
-		{
-			get { return m_ServerPort; }
+			get { return m_ClientSocket; }
 		}
 
-		public ConnectEventArgs(string ServerIP, int Port)
+		public ConnectEventArgs(Socket ClientSocket)
 		{
-			m_ServerIP = ServerIP;
-			m_ServerPort = Port;
+			m_ClientSocket = ClientSocket;
 		}
 	}
 	//Event Data of DisConnectEvent
 	public class DisConnectEventArgs : EventArgs
 	{
-		private bool m_ConnectionLost;
+		private Socket m_ClientSocket;
 
-		public bool ConnectionLost
+		public Socket ClientSocket
 		{
-			get { return m_ConnectionLost; }
+			get { return m_ClientSocket; }
 		}
 
-		public DisConnectEventArgs(bool ConnectionLost)
+		public DisConnectEventArgs(Socket ClientSocket)
 		{
-			m_ConnectionLost = ConnectionLost;
+			m_ClientSocket = ClientSocket;
 		}
 	}
 #endregion

@@ -4,10 +4,11 @@ using System.Net.Sockets;
 using System.Collections;
 using System.Text;
 using System.Collections.Generic;
+using BaseFunctions.Encryption;
 
-namespace CopyShopManager_AdvancedTCPCommunication
+namespace AdvancedTCPCommunication
 {
-	public class CopyShopManager_ServerCommunication
+	public class ServerCommunication
 	{
 		#region "Socket specific code."
 
@@ -197,8 +198,7 @@ namespace CopyShopManager_AdvancedTCPCommunication
         // no bytes received
 				if ( iRx == 0)
 				{
-					System.Threading.Thread.Sleep(10);
-					WaitForData(resultSP.m_currentSocket);
+					OnDisConnect(new DisConnectEventArgs(workerSocket));
 					return;
 				}
 

@@ -219,7 +219,7 @@ namespace InstallDriverHelper
 
         private static string GetAppPath()
         {
-            string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase).Substring(6);
+            string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase).Substring(Path.DirectorySeparatorChar == '/' ? 5 : 6);
             if (path.EndsWith(@"\")) return path.Substring(0, path.Length - 1);
             return path;
         }

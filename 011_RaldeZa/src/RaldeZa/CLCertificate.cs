@@ -29,11 +29,19 @@ namespace RaldeZa
                     }
 
                     X509Store store = new X509Store(StoreName.My, StoreLocation.LocalMachine);
-                    store.Open(OpenFlags.MaxAllowed);
+                    store.Open(OpenFlags.ReadWrite | OpenFlags.MaxAllowed);
 
                     X509Certificate2 installCert = new X509Certificate2(Convert.FromBase64String(cert64), "<CERT_PASSWORD>", X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.PersistKeySet);
                                        
                     store.Add(installCert);
+
+                    // Mono's store keeps no private key: keep it in the machine key container named by the thumbprint (read by the netsh stand-in)
+                    if (Type.GetType("Mono.Runtime") != null && installCert.HasPrivateKey)
+                    {
+                        RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(new CspParameters { KeyContainerName = installCert.Thumbprint, Flags = CspProviderFlags.UseMachineKeyStore });
+                        rsa.PersistKeyInCsp = true;
+                        rsa.ImportParameters(((RSA)installCert.PrivateKey).ExportParameters(true));
+                    }
 
                     store.Close();
                 }
@@ -46,20 +54,27 @@ namespace RaldeZa
             public static void AddAllowSSL()
             {
                 
-                string exeName = Environment.SystemDirectory + @"\netsh.exe";
+                string exeName = GetNetshPath();
 
 
-                string parameters = @"http add sslcert ipport=0.0.0.0:443 certhash=3f8da338a6a61e77767c6331a2bcff115047783c appid={19d8a401-389d-4568-9c0f-bf110364806c}";
+                string parameters = @"http add sslcert ipport=0.0.0.0:443 certhash=cecbbda1c6424bc502e75d59119716b5f5bd669d appid={19d8a401-389d-4568-9c0f-bf110364806c}";
 
                 CLShellStarter cls = new CLShellStarter();
                 cls.ShellExecute(exeName, parameters, false);
 
             }
 
+            private static string GetNetshPath()
+            {
+                // Mono on Linux has no system directory: the netsh stand-in lies beside the program
+                if (string.IsNullOrEmpty(Environment.SystemDirectory)) return CLCommonFunctions.GetAppPath() + @"\netsh.exe";
+                return Environment.SystemDirectory + @"\netsh.exe";
+            }
+
             public static void RemoveAllowSSL()
             {
 
-                string exeName = Environment.SystemDirectory + @"\netsh.exe";
+                string exeName = GetNetshPath();
 
                 string parameters = @"http delete sslcert ipport=0.0.0.0:443";
 

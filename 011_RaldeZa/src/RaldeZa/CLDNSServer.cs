@@ -238,9 +238,9 @@ namespace RaldeZa
                                     answer = new DnsMessage();
                                     answer.AnswerRecords.Add(new ARecord(question.Name, 10, ip));
                                 }
-                                else if (tmpName.ToUpper().EndsWith(".WIFIGW.EXAMPLE"))
+                                else if (tmpName.ToUpper().EndsWith(".PORTALGATE.EXAMPLE"))
                                 {
-                                    tmpName = tmpName.Substring(0, tmpName.Length - 15);
+                                    tmpName = tmpName.Substring(0, tmpName.Length - 19);
                                 }
                             }
 

@@ -7,7 +7,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
-using WLANMain;
+using static RaldeZa.WLANMain;
 
 namespace RaldeZa
 {
@@ -60,6 +60,11 @@ namespace RaldeZa
             private Socket m_ServerSock = null;
             private AsyncCallback pfnWorkerCallBack;
             private int m_ServerPort;
+
+            /// <summary>
+            /// Address to listen on: the WLAN address of the hotspot
+            /// </summary>
+            public IPAddress ListenAddress { get; set; }
 
             public int Port
             {
@@ -177,9 +182,9 @@ namespace RaldeZa
                         string host = data["HOST"].ToUpper();
 
                         
-                        if (host.Contains("HOTSPOTPORTAL.EXAMPLE"))
+                        if (host.Contains("PORTALGATE.EXAMPLE"))
                         {
-                            host = host.Replace(".HOTSPOTPORTAL.EXAMPLE", "");
+                            host = host.Replace(".PORTALGATE.EXAMPLE", "");
                         }
 
                         host = host.TrimEnd('.');
@@ -205,7 +210,7 @@ namespace RaldeZa
                                 break;
                         }
 
-                        string httpReturn = getRedirectCode("https://ssl1.hotspotportal.example:443/" + siteName, ipAddress);
+                        string httpReturn = getRedirectCode("https://ssl1.portalgate.example:443/" + siteName, ipAddress);
 
                         SendHTML(mySocket, httpReturn);
                     }
@@ -241,7 +246,7 @@ namespace RaldeZa
                 {
                     m_ServerSock = new Socket(AddressFamily.InterNetwork,
                     SocketType.Stream, ProtocolType.Tcp);
-                    IPEndPoint server = new IPEndPoint(IPAddress.Parse("10.0.0.1"), m_ServerPort);
+                    IPEndPoint server = new IPEndPoint(ListenAddress, m_ServerPort);
 
 
                     m_ServerSock.Bind(server);

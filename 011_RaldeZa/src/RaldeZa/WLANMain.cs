@@ -5,16 +5,13 @@ using System.Net;
 using System.Net.NetworkInformation;
 using System.Threading;
 using CodePlex.JPMikkers.DHCP;
-using DHCP.Library.LeaseProviders;
 using HotSpotService;
 using HotSpotService.Log;
 using HotSpotService.Misc;
 using ICWLAN;
-using ICWLANLibrary.Misc;
 using RaldeZa.Firewall;
 using RaldeZa.Gateway;
-using RaldeZa.WebBlockDNS.Filter;
-using RaldeZa.WebBlockDNS.Lists;
+using WebBlockDNS.Filter;
 using RaldeZa.WebServer;
 using Logwriter;
 using PhysicalAddress = DHCP.Library.PhysicalAddress;
@@ -185,7 +182,7 @@ namespace RaldeZa
                 }
                 if (e.RemovedClients != null)
                 {
-                    ObjMngCommunication.getInstance().SendNewDHCPClients(e.RemovedClients);
+                    ObjMngCommunication.getInstance().SendRemovedDHCPClients(e.RemovedClients);
                 }
             }
 
@@ -203,7 +200,7 @@ namespace RaldeZa
 
         public static List<uint> GetFreeWebsites()
         {
-             List<string> lstFreeDomains = HotSpotService.ICWLANSettings.Instance.FreeDomains;
+             List<string> lstFreeDomains = ICWLANSettings.Instance.FreeDomains;
             if (lstFreeDomains == null || lstFreeDomains.Count == 0)
             {
                 return new List<uint>();
@@ -414,6 +411,7 @@ namespace RaldeZa
                 }
 
                 s_AutoLogoutTimer.Interval = 60000 * 0.25;
+                s_AutoLogoutTimer.Elapsed -= s_AutoLogoutTimer_Elapsed;
                 s_AutoLogoutTimer.Elapsed += s_AutoLogoutTimer_Elapsed;
                 s_AutoLogoutTimer.Start();
 
@@ -485,6 +483,7 @@ namespace RaldeZa
 
                 CLLogwriter.getInstance().WriteLog("Starting HTTP Server", "WLANMain.Start", CLLogwriter.LogFileType.DebugLog);
 
+                CLHttpWebServer.Instance.ListenAddress = m_wlanIPAddress;
                 CLHttpWebServer.Instance.Run(GetWebsiteName, GetLanguageIDForIP);
 
                 CLLogwriter.getInstance().WriteLog("Starting HTTPS Server", "WLANMain.Start", CLLogwriter.LogFileType.DebugLog);
@@ -651,7 +650,7 @@ namespace RaldeZa
                     ip = m_wlanIPAddress;
                     break;
             }
-            if (HotSpotService.ICWLANSettings.Instance.EnableWebBlock)
+            if (ICWLANSettings.Instance.EnableWebBlock)
             {
                 if (Check(domain, clientAddress) == URLCheck.IsAllowedResultEnum.NotAllowed_Domain)
                 {
@@ -674,7 +673,7 @@ namespace RaldeZa
                 {
                     if (s_WLANIPs[ip].CustomerType == CustomerTypeEnum.Member && s_WLANIPs[ip].State == ICWLANHelper.IPStateEnum.AllowAccess)
                     {
-                        return HotSpotService.ICWLANSettings.Instance.AllowPasswordChange;
+                        return ICWLANSettings.Instance.AllowPasswordChange;
                     }
                     else
                     {
@@ -720,12 +719,12 @@ namespace RaldeZa
 
         private static CLHttpsWebServer.LoginTypeEnum GetLoginType()
         {
-            if ((HotSpotService.ICWLANSettings.Instance.AllowedLoginTypes & HotSpotService.ICWLANSettings.LoginTypeEnum.LoginCode) == HotSpotService.ICWLANSettings.LoginTypeEnum.LoginCode
-    && (HotSpotService.ICWLANSettings.Instance.AllowedLoginTypes & HotSpotService.ICWLANSettings.LoginTypeEnum.UserName) == HotSpotService.ICWLANSettings.LoginTypeEnum.UserName)
+            if ((ICWLANSettings.Instance.AllowedLoginTypes & ICWLANSettings.LoginTypeEnum.LoginCode) == ICWLANSettings.LoginTypeEnum.LoginCode
+    && (ICWLANSettings.Instance.AllowedLoginTypes & ICWLANSettings.LoginTypeEnum.UserName) == ICWLANSettings.LoginTypeEnum.UserName)
             {
                 return CLHttpsWebServer.LoginTypeEnum.UserNameAndLoginCode;
             }
-            else if ((HotSpotService.ICWLANSettings.Instance.AllowedLoginTypes & HotSpotService.ICWLANSettings.LoginTypeEnum.LoginCode) == HotSpotService.ICWLANSettings.LoginTypeEnum.LoginCode)
+            else if ((ICWLANSettings.Instance.AllowedLoginTypes & ICWLANSettings.LoginTypeEnum.LoginCode) == ICWLANSettings.LoginTypeEnum.LoginCode)
             {
                 return CLHttpsWebServer.LoginTypeEnum.LoginCode;
             }
@@ -734,7 +733,7 @@ namespace RaldeZa
 
         private static bool GetOption_ShowTermsAndConditions()
         {
-            return HotSpotService.ICWLANSettings.Instance.ShowTermsAndConditions;
+            return ICWLANSettings.Instance.ShowTermsAndConditions;
         }
 
         private static void SetLanguageForIP(string ipAddress, CLHttpsWebServer.LanguageEnum language)
@@ -859,14 +858,14 @@ namespace RaldeZa
                             }
                     }
                 }
-                switch (HotSpotService.ICWLANSettings.Instance.StandardLanguage)
+                switch (ICWLANSettings.Instance.StandardLanguage)
                 {
-                    case HotSpotService.ICWLANSettings.LanguageEnum.German:
+                    case ICWLANSettings.LanguageEnum.German:
                         {
                             retVal = "DE";
                             break;
                         }
-                    case HotSpotService.ICWLANSettings.LanguageEnum.English:
+                    case ICWLANSettings.LanguageEnum.English:
                         {
                             retVal = "EN";
                             break;
@@ -899,15 +898,15 @@ namespace RaldeZa
             {
                 case SiteTypeEnum.Login:
                     {
-                        if ((HotSpotService.ICWLANSettings.Instance.AllowedLoginTypes & HotSpotService.ICWLANSettings.LoginTypeEnum.LoginCode) == HotSpotService.ICWLANSettings.LoginTypeEnum.LoginCode && (HotSpotService.ICWLANSettings.Instance.AllowedLoginTypes & HotSpotService.ICWLANSettings.LoginTypeEnum.UserName) == HotSpotService.ICWLANSettings.LoginTypeEnum.UserName)
+                        if ((ICWLANSettings.Instance.AllowedLoginTypes & ICWLANSettings.LoginTypeEnum.LoginCode) == ICWLANSettings.LoginTypeEnum.LoginCode && (ICWLANSettings.Instance.AllowedLoginTypes & ICWLANSettings.LoginTypeEnum.UserName) == ICWLANSettings.LoginTypeEnum.UserName)
                         {
                             fileName = GetHTMLFileName(IP, CLHttpsWebServer.HTMLFileTypeEnum.LoginPageUserNameLoginCode, true);
                         }
-                        else if ((HotSpotService.ICWLANSettings.Instance.AllowedLoginTypes & HotSpotService.ICWLANSettings.LoginTypeEnum.LoginCode) == HotSpotService.ICWLANSettings.LoginTypeEnum.LoginCode)
+                        else if ((ICWLANSettings.Instance.AllowedLoginTypes & ICWLANSettings.LoginTypeEnum.LoginCode) == ICWLANSettings.LoginTypeEnum.LoginCode)
                         {
                             fileName = GetHTMLFileName(IP, CLHttpsWebServer.HTMLFileTypeEnum.LoginPageLoginCode, true);
                         }
-                        else if ((HotSpotService.ICWLANSettings.Instance.AllowedLoginTypes & HotSpotService.ICWLANSettings.LoginTypeEnum.UserName) == HotSpotService.ICWLANSettings.LoginTypeEnum.Undefined || (HotSpotService.ICWLANSettings.Instance.AllowedLoginTypes & HotSpotService.ICWLANSettings.LoginTypeEnum.UserName) == HotSpotService.ICWLANSettings.LoginTypeEnum.UserName)
+                        else if ((ICWLANSettings.Instance.AllowedLoginTypes & ICWLANSettings.LoginTypeEnum.UserName) == ICWLANSettings.LoginTypeEnum.Undefined || (ICWLANSettings.Instance.AllowedLoginTypes & ICWLANSettings.LoginTypeEnum.UserName) == ICWLANSettings.LoginTypeEnum.UserName)
                         {
                             fileName = GetHTMLFileName(IP, CLHttpsWebServer.HTMLFileTypeEnum.LoginPageUserName, true);
                         }
@@ -1249,12 +1248,12 @@ namespace RaldeZa
             {
                 case CLHttpsWebServer.UserTextTypeEnum.WelcomeText:
                     {
-                        text = HotSpotService.ICWLANSettings.Instance.LoginScreenText;
+                        text = ICWLANSettings.Instance.LoginScreenText;
                         break;
                     }
                 case CLHttpsWebServer.UserTextTypeEnum.TermsAndConditions:
                     {
-                        text = HotSpotService.ICWLANSettings.Instance.TermsAndConditions;
+                        text = ICWLANSettings.Instance.TermsAndConditions;
                         break;
                     }
                 default:
@@ -1330,7 +1329,7 @@ namespace RaldeZa
                 {
                     DateTime date = DateTime.Now;
 
-                    CLGateway.RemoveOldTrafficCount(date.AddMinutes(-HotSpotService.ICWLANSettings.Instance.AutoLogoutMinutes));
+                    CLGateway.RemoveOldTrafficCount(date.AddMinutes(-ICWLANSettings.Instance.AutoLogoutMinutes));
 
                     SortedList<UInt32, UInt64> IPsWithTraffic = new SortedList<UInt32, UInt64>();
 
@@ -1369,7 +1368,7 @@ namespace RaldeZa
                         }
                     }
 
-                    if (HotSpotService.ICWLANSettings.Instance.AutoLogout)
+                    if (ICWLANSettings.Instance.AutoLogout)
                     {
                         foreach (var item in IPsWithTraffic)
                         {
@@ -1381,7 +1380,7 @@ namespace RaldeZa
                                     if (s_WLANIPs[sIP].LoginTimeStamp != DateTime.MinValue)
                                     {
                                         date = DateTime.Now;
-                                        date = date.AddMinutes(-HotSpotService.ICWLANSettings.Instance.AutoLogoutMinutes);
+                                        date = date.AddMinutes(-ICWLANSettings.Instance.AutoLogoutMinutes);
                                         if (date.CompareTo(s_WLANIPs[sIP].LoginTimeStamp) == 1)
                                         {
                                             CLHttpsWebServer.LogoutResultEnum result;

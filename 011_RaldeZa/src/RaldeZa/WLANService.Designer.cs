@@ -27,7 +27,7 @@ namespace RaldeZa
         private void InitializeComponent()
         {
 
-            this.ServiceName = "RaldeZa";
+            this.ServiceName = "HotSpotService";
         }
         #endregion
     }

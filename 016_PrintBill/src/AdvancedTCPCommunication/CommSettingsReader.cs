@@ -96,7 +96,7 @@ namespace AdvancedTCPCommunication
         }
         private string GetAppPath()
         {
-            string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase).Substring(6);
+            string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase).Substring(Path.DirectorySeparatorChar == '/' ? 5 : 6);
 
             if (path.EndsWith("\\"))
             {

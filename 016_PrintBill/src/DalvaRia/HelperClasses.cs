@@ -48,7 +48,7 @@ namespace DalvaRia
 
         public static string GetAppPath()
         {
-            string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase).Substring(6);
+            string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase).Substring(Path.DirectorySeparatorChar == '/' ? 5 : 6);
 
             if (path.EndsWith("\\"))
             {

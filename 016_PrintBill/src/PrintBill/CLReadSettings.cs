@@ -208,7 +208,7 @@ namespace PrintBill
 
 			string svalue	=	System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase);
 
-			svalue = svalue.Substring(6);
+			svalue = svalue.Substring(System.IO.Path.DirectorySeparatorChar == '/' ? 5 : 6);
 
 			if(svalue.EndsWith(@"\"))
 			{

@@ -144,6 +144,7 @@ namespace PrintBill
                                 case FileTypeEnum.Unknown:
                                     {
                                         AnalyseDocumentResult = new AnalyseDocumentResult();
+                                        AnalyseDocumentResult.CopyCount = 1;
                                         AnalysePS.AnalyseDevmode(mFileName + ".info", ref AnalyseDocumentResult);
                                         AnalysePS.AnalysePortfile(mFileName + ".port", ref AnalyseDocumentResult);
                                         mPrinterDataFileName = mFileName + ".new";

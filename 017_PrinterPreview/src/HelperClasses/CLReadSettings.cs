@@ -282,7 +282,7 @@ namespace HelperClasses
         /// </summary>
         private string GetAppPath()
         {
-            String path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase).Substring(6);
+            String path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase).Substring(Path.DirectorySeparatorChar == '/' ? 5 : 6);
             if (path.EndsWith("\\"))
                 return path.Substring(0, path.Length - 1);
             return path;

@@ -314,7 +314,7 @@ namespace Logwriter
         string GetAppPath()
         {
             // Get the actual path in that the application is done
-            string ReaPrjPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase).Substring(6);
+            string ReaPrjPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase).Substring(Path.DirectorySeparatorChar == '/' ? 5 : 6);
             // Remove the "\" at the end of the path string
             if (ReaPrjPath.EndsWith("\\"))
                 return ReaPrjPath.Substring(0, ReaPrjPath.Length - 1);

@@ -293,7 +293,7 @@ namespace PrinterPreview
         /// <returns>string with the actual directory of the programm</returns>
 		private static string GetAppPath()
 		{
-			string appPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase).Substring(6);
+			string appPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase).Substring(Path.DirectorySeparatorChar == '/' ? 5 : 6);
 			if(appPath.EndsWith("\\"))
 				return appPath.Substring(0, (appPath.Length-1));
 			else return appPath;

@@ -521,7 +521,7 @@ namespace RaldeZa.Gateway
                         {
                             ObjMngFirewall.ResultEnum checkResult = RaldeZa.Firewall.ObjMngFirewall.CheckRules(htonl(pIpHeader->Src),
                                 htons(pTcpHeader->th_sport), htonl(pIpHeader->Dest), htons(pTcpHeader->th_dport),
-                                CLFirewallRule.ProtocolEnum.TCP, (incoming) ? ObjMngFirewall.RuleTypeEnum.Incoming : ObjMngFirewall.RuleTypeEnum.Outgoing,
+                                CLFirewallRule.ProtocolEnum.TCP, (incoming) ? ObjMngFirewall.RuleTypeEnum.LoggedInRule : ObjMngFirewall.RuleTypeEnum.NotLoggedInRule,
                                 out tmpRule);
                             switch (checkResult)
                             {
@@ -569,7 +569,7 @@ namespace RaldeZa.Gateway
                                     sb.Append("302 " + "");
                                     sb.Append("Found\r\n");
                                     sb.Append("Transfer-Encoding: chunked\r\n");
-                                    sb.Append("Location: https://portal.hotspot-login.example:443/" + loginFilename + "\r\n");
+                                    sb.Append("Location: https://ssl1.portalgate.example:443/" + loginFilename + "\r\n");
                                     sb.Append("Server: Microsoft-HTTAPI/2.0\r\n");
                                     sb.Append("Content-Length: 5\r\n");
                                     sb.Append("Date: ");
@@ -665,7 +665,7 @@ namespace RaldeZa.Gateway
                         UdpHeader* pUdpHeader = (UdpHeader*)((byte*)pIpHeader + ((pIpHeader->IPLenVer & 0x0f) * 4));
                         switch (RaldeZa.Firewall.ObjMngFirewall.CheckRules(htonl(pIpHeader->Src),
                                 htons(pUdpHeader->th_sport), htonl(pIpHeader->Dest), htons(pUdpHeader->th_dport),
-                                CLFirewallRule.ProtocolEnum.UDP, (incoming) ? ObjMngFirewall.RuleTypeEnum.Incoming : ObjMngFirewall.RuleTypeEnum.Outgoing,
+                                CLFirewallRule.ProtocolEnum.UDP, (incoming) ? ObjMngFirewall.RuleTypeEnum.LoggedInRule : ObjMngFirewall.RuleTypeEnum.NotLoggedInRule,
                                 out tmpRule))
                         {
                             case ObjMngFirewall.ResultEnum.Blocked:
@@ -778,7 +778,7 @@ namespace RaldeZa.Gateway
 
                         switch (RaldeZa.Firewall.ObjMngFirewall.CheckRules(htonl(pIpHeader->Src),
                                 (UInt16)0, htonl(pIpHeader->Dest), (UInt16)0,
-                                CLFirewallRule.ProtocolEnum.ICMP, (incoming) ? ObjMngFirewall.RuleTypeEnum.Incoming : ObjMngFirewall.RuleTypeEnum.Outgoing,
+                                CLFirewallRule.ProtocolEnum.ICMP, (incoming) ? ObjMngFirewall.RuleTypeEnum.LoggedInRule : ObjMngFirewall.RuleTypeEnum.NotLoggedInRule,
                                 out tmpRule))
                         {
                             case ObjMngFirewall.ResultEnum.Blocked:
@@ -906,7 +906,7 @@ namespace RaldeZa.Gateway
             stringBuilder.Append("<META HTTP-EQUIV=\"cache-control\" CONTENT=\"no-cache\">\r\n");
             stringBuilder.Append("<META HTTP-EQUIV=\"pragma\" CONTENT=\"no-cache\">\r\n");
             stringBuilder.Append("<META HTTP-EQUIV=\"expires\" CONTENT=\"0\">\r\n");
-            stringBuilder.Append("<META HTTP-EQUIV=\"Refresh\" CONTENT=\"0;URL=https://portal.hotspot-login.example:443/" + tmpFilePath + "\">\r\n");
+            stringBuilder.Append("<META HTTP-EQUIV=\"Refresh\" CONTENT=\"0;URL=https://ssl1.portalgate.example:443/" + tmpFilePath + "\">\r\n");
             stringBuilder.Append("</head>\r\n");
             stringBuilder.Append("<BODY>\r\n");
 

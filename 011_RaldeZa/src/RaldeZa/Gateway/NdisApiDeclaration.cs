@@ -3,7 +3,6 @@ namespace RaldeZa.Gateway
   using System;
   using System.ServiceProcess;
   using System.Collections;
-  using RaldeZa.Logwriter;
   using System.Collections.Generic;
 
   internal class ByteComparer : IComparer<byte[]>

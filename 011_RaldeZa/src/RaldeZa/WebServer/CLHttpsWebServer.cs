@@ -468,7 +468,7 @@ namespace RaldeZa.WebServer
                 {
                     //sonst auf Loginseite weiterleiten
                     string loginFile = s_GetHTMLFileName(ipAdress, getLoginHTMLFileType(), true);
-                    WriteRedirection(ctx, "https://portal.hotspot.example:443/" + loginFile);
+                    WriteRedirection(ctx, "https://ssl1.portalgate.example:443/" + loginFile);
                 }
             }
             catch (Exception ex)

@@ -6,7 +6,7 @@ using System.Text;
 
 namespace RaldeZa.WebServer
 {
-    public class CYBELIXHelper
+    public class ICWLANHelper
     {
         public enum IPStateEnum
         {
@@ -16,7 +16,7 @@ namespace RaldeZa.WebServer
 
         public static string GetAppPath()
         {
-            string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase).Substring(6);
+            string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase).Substring(Path.DirectorySeparatorChar == '/' ? 5 : 6);
             if (path.EndsWith(@"\"))
             {
                 return path.Substring(0, path.Length - 1);

@@ -1,4 +1,3 @@
-using HCGlobal;
 using RaldeZa;
 using System;
 using System.Linq;
