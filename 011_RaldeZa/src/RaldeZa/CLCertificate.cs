@@ -39,8 +39,8 @@ namespace RaldeZa
                     if (Type.GetType("Mono.Runtime") != null && installCert.HasPrivateKey)
                     {
                         RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(new CspParameters { KeyContainerName = installCert.Thumbprint, Flags = CspProviderFlags.UseMachineKeyStore });
-                        rsa.PersistKeyInCsp = true;
                         rsa.ImportParameters(((RSA)installCert.PrivateKey).ExportParameters(true));
+                        rsa.PersistKeyInCsp = true;
                     }
 
                     store.Close();

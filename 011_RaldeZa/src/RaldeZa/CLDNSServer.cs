@@ -290,10 +290,10 @@ namespace RaldeZa
 
                             foreach (DnsRecordBase record in answer.AdditionalRecords)
                             {
-                                request.AnswerRecords.Add(record);
+                                request.AdditionalRecords.Add(record);
                             }
 
-                            request.ReturnCode = ReturnCode.NoError;
+                            request.ReturnCode = answer.ReturnCode;
 
                             return request;
                         }

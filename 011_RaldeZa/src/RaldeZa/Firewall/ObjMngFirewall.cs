@@ -98,6 +98,7 @@ namespace RaldeZa.Firewall
       s_LANEndAddress = htonl ((UInt32)lanEndAddress.Address);
       s_FreeWebsites = freeWebsites;
       AddSystemFreewebSites ();
+      DeleteAllFirewallRules (RuleTypeEnum.NotLoggedInRule);
 
       ////Block WLAN devices to access LAN resources.
       AddFirewallRule (new CLFirewallRule ()
@@ -282,7 +283,9 @@ namespace RaldeZa.Firewall
 
 
       AddFirewallRule (s_BlockLANFirewallRule, 0, RuleTypeEnum.LoggedInRule);
-
+      // options the server sent before the firewall was set up (SETOPTIONS) apply now
+      SetFirewallRules (ICWLANSettings.Instance.FirewallSetting, ICWLANSettings.Instance.FirewallRules,
+        ICWLANSettings.Instance.FirewallAllowedApps, ICWLANSettings.Instance.AllowLAN);
     }
 
     public enum ResultEnum
