@@ -432,7 +432,7 @@ namespace AdvancedTCPCommunication
 			}
 			finally
 			{
-				foreach(NetworkClient worknc in SocketArray)
+				foreach(NetworkClient worknc in SocketArray.ToArray())
 				{
 					if( worknc.ClientSocket.Connected )
 					{

@@ -106,17 +106,17 @@ namespace AdvancedTCPCommunication
         }
         private object GetValueFromLine(string line, IniEntries entry)
         {
-            line = line.ToUpperInvariant().Trim();
+            line = line.Trim();
             switch (entry)
             {
                 case IniEntries.iniLogFolder:
-                    if (line.StartsWith("LogFolder".ToUpperInvariant()))
+                    if (line.StartsWith("LogFolder", StringComparison.OrdinalIgnoreCase))
                     {
                         return line.Substring(line.IndexOf("=") + 1).Trim();
                     }
                     break;
                 case IniEntries.iniWriteCommunicationDebugLog:
-                    if (line.StartsWith("WriteCommunicationDebugLog".ToUpperInvariant()))
+                    if (line.StartsWith("WriteCommunicationDebugLog", StringComparison.OrdinalIgnoreCase))
                     {
                         return line.Substring(line.IndexOf("=") + 1).Trim();
                     }

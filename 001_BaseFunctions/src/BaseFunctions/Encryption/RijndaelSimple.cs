@@ -15,17 +15,48 @@ namespace BaseFunctions.Encryption
                                            string initVector,
                                            int    keySize)
         {
-            // Convert strings into byte arrays.
-            // Let us assume that strings only contain ASCII codes.
-            // If strings include Unicode characters, use Unicode, UTF7, or UTF8 
-            // encoding.
+            // Let us assume that salt and init vector only contain ASCII codes.
             try
             {
-                UTF8Encoding encoding = new UTF8Encoding();
-                byte[] initVectorBytes = System.Text.Encoding.ASCII.GetBytes(initVector);
-                byte[] saltValueBytes = System.Text.Encoding.ASCII.GetBytes(saltValue);
-                byte[] plainTextBytes = encoding.GetBytes(plainText);
+                return Encrypt(plainText, passPhrase, System.Text.Encoding.ASCII.GetBytes(saltValue), hashAlgorithm,
+                               passwordIterations, System.Text.Encoding.ASCII.GetBytes(initVector), keySize);
+            }
+            catch
+            {
+                return null;
+            }
+        }
 
+        public static string Encrypt(string plainText,
+                                           string passPhrase,
+                                           byte[] saltValueBytes,
+                                           string hashAlgorithm,
+                                           int passwordIterations,
+                                           byte[] initVectorBytes,
+                                           int    keySize)
+        {
+            try
+            {
+                // Convert encrypted data into a base64-encoded string.
+                return Convert.ToBase64String(EncryptByteData(new UTF8Encoding().GetBytes(plainText), passPhrase, saltValueBytes,
+                                                              hashAlgorithm, passwordIterations, initVectorBytes, keySize));
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        public static byte[] EncryptByteData(byte[] plainTextBytes,
+                                           string passPhrase,
+                                           byte[] saltValueBytes,
+                                           string hashAlgorithm,
+                                           int passwordIterations,
+                                           byte[] initVectorBytes,
+                                           int    keySize)
+        {
+            try
+            {
                 // First, we must create a password, from which the key will be derived.
                 // This password will be generated from the specified passphrase and 
                 // salt value. The password will be created using the specified hash 
@@ -71,9 +102,7 @@ namespace BaseFunctions.Encryption
                 memoryStream.Close();
                 cryptoStream.Close();
 
-                // Convert encrypted data into a base64-encoded string.
-                string cipherText = Convert.ToBase64String(cipherTextBytes);
-                return cipherText;
+                return cipherTextBytes;
             }
             catch
             {
@@ -90,18 +119,48 @@ namespace BaseFunctions.Encryption
                                            string initVector,
                                            int keySize)
         {
-            // Convert strings defining encryption key characteristics into byte
-            // arrays. Let us assume that strings only contain ASCII codes.
-            // If strings include Unicode characters, use Unicode, UTF7, or UTF8
-            // encoding.
+            // Let us assume that salt and init vector only contain ASCII codes.
             try
-            {                
-                byte[] initVectorBytes = System.Text.Encoding.ASCII.GetBytes(initVector);
-                byte[] saltValueBytes = System.Text.Encoding.ASCII.GetBytes(saltValue);
+            {
+                return Decrypt(cipherText, passPhrase, System.Text.Encoding.ASCII.GetBytes(saltValue), hashAlgorithm,
+                               passwordIterations, System.Text.Encoding.ASCII.GetBytes(initVector), keySize);
+            }
+            catch
+            {
+                return null;
+            }
+        }
 
-                // Convert our ciphertext into a byte array.
-                byte[] cipherTextBytes = Convert.FromBase64String(cipherText);
+        public static string Decrypt(string cipherText,
+                                           string passPhrase,
+                                           byte[] saltValueBytes,
+                                           string hashAlgorithm,
+                                           int passwordIterations,
+                                           byte[] initVectorBytes,
+                                           int keySize)
+        {
+            try
+            {
+                // Convert our ciphertext into a byte array and the decrypted data into a string.
+                return Encoding.UTF8.GetString(DecryptByteData(Convert.FromBase64String(cipherText), passPhrase, saltValueBytes,
+                                                               hashAlgorithm, passwordIterations, initVectorBytes, keySize));
+            }
+            catch
+            {
+                return null;
+            }
+        }
 
+        public static byte[] DecryptByteData(byte[] cipherTextBytes,
+                                           string passPhrase,
+                                           byte[] saltValueBytes,
+                                           string hashAlgorithm,
+                                           int passwordIterations,
+                                           byte[] initVectorBytes,
+                                           int keySize)
+        {
+            try
+            {
                 // First, we must create a password, from which the key will be 
                 // derived. This password will be generated from the specified 
                 // passphrase and salt value. The password will be created using
@@ -154,10 +213,9 @@ namespace BaseFunctions.Encryption
                 memoryStream.Close();
                 cryptoStream.Close();
 
-                // Convert decrypted data into a string.
-                string plainText = Encoding.UTF8.GetString(plainTextBytes, 0, decryptedByteCount);
+                Array.Resize(ref plainTextBytes, decryptedByteCount);
 
-                return plainText;
+                return plainTextBytes;
             }
             catch
             {
