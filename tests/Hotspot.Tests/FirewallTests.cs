@@ -95,16 +95,22 @@ namespace Hotspot.Tests
         }
 
         [Fact]
-        public void Restart_WithOtherPool_KeepsOnlyTheNewCaptiveRules()
+        public void Restart_KeepsOnlyTheNewCaptiveRules_AndAppliesOptionsReceivedBefore()
         {
             try
             {
+                // options that came while the firewall was not set up (SETOPTIONS before ObjMngFirewall.Initialize)
+                ApplyOptions();
+                ICWLANSettings.Instance.SetData(string.Join(";", "0", "", "1", "30", "1", "3", "1", "", "3", "0", "0",
+                    B64(B64(Rule("no ssh", 2, 1, 3, 3, 3, 1, "", "", 0, 0, "", "", 22, 0, 2, "", 0, 1, false)))));
                 GatewayFixture.InitFirewall(50);
                 Assert.Equal(R.NotFound, Check("10.0.0.30", 40000, "198.51.100.7", 25, CLFirewallRule.ProtocolEnum.TCP, ObjMngFirewall.RuleTypeEnum.NotLoggedInRule));
                 Assert.Equal(R.Blocked, Check("10.0.0.60", 40000, "198.51.100.7", 25, CLFirewallRule.ProtocolEnum.TCP, ObjMngFirewall.RuleTypeEnum.NotLoggedInRule));
+                Assert.Equal(R.Blocked, Check("10.0.0.60", 40000, "198.51.100.7", 22, CLFirewallRule.ProtocolEnum.TCP, ObjMngFirewall.RuleTypeEnum.LoggedInRule));
             }
             finally
             {
+                ApplyOptions();
                 GatewayFixture.InitFirewall(20);
             }
         }

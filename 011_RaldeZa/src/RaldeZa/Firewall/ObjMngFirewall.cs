@@ -286,6 +286,7 @@ namespace RaldeZa.Firewall
       // options the server sent before the firewall was set up (SETOPTIONS) apply now
       SetFirewallRules (ICWLANSettings.Instance.FirewallSetting, ICWLANSettings.Instance.FirewallRules,
         ICWLANSettings.Instance.FirewallAllowedApps, ICWLANSettings.Instance.AllowLAN);
+
     }
 
     public enum ResultEnum
