@@ -13,6 +13,9 @@ using RaldeZa.Firewall;
 using RaldeZa.Gateway;
 using Xunit;
 
+// The service, portal and DNS tests share fixed ports and machine-wide settings: one test at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Hotspot.Tests
 {
     [CollectionDefinition("Hotspot")]
