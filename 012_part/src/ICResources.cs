@@ -210,11 +210,11 @@ public class ICResources
             }
 
             string NewMD5 = ICResources.GetMD5Hash(sbText.ToString(), true);
-            System.IO.StreamReader debugmd5reader = new System.IO.StreamReader(ICResources.GetResourceStream("ServerResources.Debug.txt"), System.Text.Encoding.UTF8);
+            System.IO.StreamReader debugmd5reader = new System.IO.StreamReader(ICResources.GetResourceStream("PrintServerResources.Debug.txt"), System.Text.Encoding.UTF8);
             // 读取流
             string debugmd5 = debugmd5reader.ReadLine();
             debugmd5reader.Close();
-            System.IO.StreamReader releasemd5reader = new System.IO.StreamReader(ICResources.GetResourceStream("ServerResources.Release.txt"), System.Text.Encoding.UTF8);
+            System.IO.StreamReader releasemd5reader = new System.IO.StreamReader(ICResources.GetResourceStream("PrintServerResources.Release.txt"), System.Text.Encoding.UTF8);
             // 读取流
             string releasemd5 = releasemd5reader.ReadLine();
             releasemd5reader.Close();

@@ -85,7 +85,7 @@ namespace KioskBrowser.BrowserUserControl
             if (deleteChilds == true)
             {
                 // Go recursive
-                DeleteFavoriteAndChilds(favorite);
+                bool deleted = DeleteFavoriteAndChilds(favorite);
 
                 // delete it from parents childlist
                 CLFavoritesNode parent = GetFavorite(favorite.ParentFavNodeName);
@@ -93,6 +93,7 @@ namespace KioskBrowser.BrowserUserControl
                 {
                     parent.ChildList.Remove(favorite.GetKey());
                 }
+                return deleted;
             }
             else
             {

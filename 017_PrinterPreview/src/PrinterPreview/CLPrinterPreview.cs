@@ -371,7 +371,7 @@ namespace PrinterPreview
                 catch
                 { }
 
-                if (PrinterPreviewData.isXPSFile) Application.Run(new CLXPSPreview(TotalPages));
+                if (PrinterPreviewData.isXPSFile) RunXPSPreview();
                 else
                 {
                     Application.Run(new PreviewFRM(TotalPages));
@@ -388,6 +388,16 @@ namespace PrinterPreview
                 CLLogwriter.getInstance().WriteLog(ex.Message, "ShowPrinterPreview", CLLogwriter.LogFileType.PrintPreviewLog);
             }
 		}
+
+        /// <summary>
+        /// Kept apart from ShowPrinterPreview: the XPS dialog needs WPF (WindowsFormsIntegration), and a runtime
+        /// without it must still be able to compile ShowPrinterPreview for the EMF dialog.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void RunXPSPreview()
+        {
+            Application.Run(new CLXPSPreview(TotalPages));
+        }
 
         public static void CheckCredit(decimal credit)
         {
@@ -412,7 +422,7 @@ namespace PrinterPreview
         public static void SendPayment(string LoginCode, decimal Price, string ClientID)
         {
             CommToService.SendData("SENDPAYMENT" + ClientCommunication.cTXTSep + LoginCode +
-                ClientCommunication.cTXTSep + ConvertFunctions.CLConvertFunctions.ConvertDecimalToString(Price) + ClientCommunication.cTXTSep + ClientID);
+                ClientCommunication.cTXTSep + CLConvertFunctions.ConvertDecimalToString(Price) + ClientCommunication.cTXTSep + ClientID);
         }
 
         public static void CloseWaitForPrintViewDialog()
@@ -484,7 +494,7 @@ namespace PrinterPreview
                     }
                     else if (strDataArr[1] == "PAYMENTREQUIRED")
                     {
-                        ThreadedShowPaymentDialog(ConvertFunctions.CLConvertFunctions.ConvertStringToDecimal(strDataArr[2]));
+                        ThreadedShowPaymentDialog(CLConvertFunctions.ConvertStringToDecimal(strDataArr[2]));
                         break;
                     }
                     else
@@ -507,6 +517,9 @@ namespace PrinterPreview
                 case "SENDPRINTERLIST":
                     FillPrinterInList(strDataArr[1], strDataArr[3]);
                     ClientID = strDataArr[2];
+                    if (ProtocolVersion == ProtocolVersionEnum.V2010 && !PrinterPreviewData.isXPSFile && myPreviewFrm != null &&
+                        InitializeConnectionToPrintServer(myPreviewFrm.GetPrintServerNameForSelectedPrinter()))
+                        RequestPreviewDataFromPrintServer(PrintJobID);
                     if (mCloseWaitDialogrequested)
                         CommToService.SendData("REQUESTCLOSEWAITFORPRINTVIEWDIALOG" + ClientCommunication.cTXTSep + ClientID); 
                     break;
@@ -1134,7 +1147,9 @@ namespace PrinterPreview
                         CommToPrintServer.Close();
                         break;
                 }
-                
+                // a new connection makes the print server greet again, which starts the transfer of this job
+                // (ClientCommunication.Close raises no DisConnect, whose handler would reconnect)
+                TryConnectToPrintServer(printServerName);
             }
             
 			return true;

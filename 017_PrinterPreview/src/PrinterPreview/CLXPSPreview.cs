@@ -12,11 +12,12 @@ using LocalDB.SQLExtensions;
 using Logwriter;
 using MLRuntime;
 using MultiLang;
-using ICResources = ClientResources.GlobalFunctions;
 using System.Globalization;
 
 namespace PrinterPreview
 {
+    // inside the namespace: the skin's global ICResources would conflict with the alias at file level (CS0576)
+    using ICResources = ClientResources.GlobalFunctions;
     /// <summary>
     /// Summary description for CLXPSPreview
     /// </summary>

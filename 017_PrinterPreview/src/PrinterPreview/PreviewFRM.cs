@@ -68,7 +68,7 @@ namespace PrinterPreview
             rdPrintBlackWhite.Checked = true;
             this.TopMost = true;
             this.TopLevel = true;
-            timerSetFocus = new System.Windows.Forms.Timer(this.components);
+            timerSetFocus = new System.Windows.Forms.Timer();
             timerSetFocus.Tick += new EventHandler(timerSetFocus_Tick);
             timerSetFocus.Interval = 500;
             timerSetFocus.Start();
