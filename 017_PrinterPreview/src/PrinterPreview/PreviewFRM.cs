@@ -526,6 +526,10 @@ namespace PrinterPreview
                             DirectoryInfo myDir = new DirectoryInfo(CLPrinterPreview.PrinterPreviewData.EMFfolderUrl);
                             FileInfo[] myEMFs1 = myDir.GetFiles("*.emf");
                             FileInfo[] myEMFs3 = myDir.GetFiles("*.jpg");
+                            // the pages in name order, as Windows lists them
+                            Comparison<FileInfo> byName = (a, b) => string.Compare(a.Name, b.Name, StringComparison.OrdinalIgnoreCase);
+                            Array.Sort(myEMFs1, byName);
+                            Array.Sort(myEMFs3, byName);
                             FileInfo[] myEMFs4 = new FileInfo[myEMFs1.Length + myEMFs3.Length];
                             int curArrayPos = 0;
                             foreach (FileInfo myEMF in myEMFs1)
