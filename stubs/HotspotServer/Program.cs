@@ -3,6 +3,8 @@
 // with encryption. It greets (HELLO), sends SETOPTIONS built from options.txt, answers DOLOGIN, DOLOGOUT,
 // STATUS and CHANGEPASSWORD against accounts.txt, logs NEWDHCPCLIENT/REMOVEDDHCPCLIENT, and pushes
 // LOGIN, LOGOUT, LOGGEDINCLIENTS, CUSTOMERMOVED and SETOPTIONS on commands read from standard input.
+// As licence authority it always refuses: after each SETOPTIONS it sends SETREGISTATION False (not
+// registered), which switches the licensed web-block off in the service.
 // Usage: mono HotspotServer.exe [data folder holding options.txt and accounts.txt] [port]
 using System;
 using System.Collections.Generic;
@@ -95,6 +97,7 @@ namespace HotspotServer
                     break;
                 case "options":
                     Push("SETOPTIONS" + Sep + BuildOptions());
+                    Push("SETREGISTATION" + Sep + "False");
                     break;
                 default:
                     Log("unknown command: " + line);
@@ -128,6 +131,7 @@ namespace HotspotServer
                 case "HELLO. PLEASURE TO MEET YOU, TOO! I´M WINNIE THE WLAN GATEWAY.":
                     Log("gateway " + (d.Length > 2 ? d[2] : "") + " version " + (d.Length > 1 ? d[1] : "") + " leases: " + (d.Length > 3 ? Leases(d[3]) : ""));
                     s_Server.SendData(socket, "SETOPTIONS" + Sep + BuildOptions());
+                    s_Server.SendData(socket, "SETREGISTATION" + Sep + "False");
                     s_Server.SendData(socket, LoggedInClients());
                     return;
                 case "NEWDHCPCLIENT":
