@@ -1,10 +1,12 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using AdvancedTCPCommunication;
@@ -13,7 +15,8 @@ using ICService.DataTransferClasses;
 using PrinterPreview;
 using Xunit;
 
-// The preview works on static state of CLPrinterPreview, so the tests run one after another.
+// The preview works on static state of CLPrinterPreview, and the jobs use the fixed ports 8961 / 8963 of the code:
+// every test of this assembly is in this collection, so they run one after another.
 [CollectionDefinition("PrinterPreview", DisableParallelization = true)]
 public class PrinterPreviewCollection { }
 
@@ -26,7 +29,9 @@ public class PrinterPreviewTests : IDisposable
         + "1<TYPESEP>10<TYPESEP>0.10<TYPESEP>-1<TYPESEP><TYPESEPARR>11<TYPESEP>100<TYPESEP>0.05<TYPESEP>-1<TYPESEP><TYPESEPARR>"
         + "<TYPESEP2>true<TYPESEP2>2<TYPESEP2>PS1<TYPESEP2>false<TYPESEP2>false";
 
+    static readonly string Sep = ServerCommunication.cTXTSep;
     readonly string dir = Path.Combine(Path.GetTempPath(), "pptest_" + Guid.NewGuid().ToString("N"));
+    readonly List<Peer> peers = new List<Peer>();
 
     public PrinterPreviewTests()
     {
@@ -44,6 +49,16 @@ public class PrinterPreviewTests : IDisposable
 
     public void Dispose()
     {
+        // the program's links first (Close raises no DisConnect), then the peers
+        CLPrinterPreview.CloseServerSocket();
+        CLPrinterPreview.ClosePrintServerSocket();
+        typeof(CLPrinterPreview).GetField("CommToService", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        CLPrinterPreview.CommToPrintServer = null;
+        CLPrinterPreview.isCloseServerSocket = false;
+        CLPrinterPreview.PayingLoginCode = CLPrinterPreview.ClientID = null;
+        if (CLPrinterPreview.PaymentDialog != null) CLPrinterPreview.PaymentDialog.Dispose();
+        CLPrinterPreview.PaymentDialog = null;
+        peers.ForEach(p => p.Dispose());
         CLPrinterPreview.IsClientLocked = false;
         CLPrinterPreview.myPreviewFrm = null;
         try { Directory.Delete(dir, true); } catch { }
@@ -167,5 +182,151 @@ public class PrinterPreviewTests : IDisposable
         Assert.True(CLPrinterPreview.PreviewDataReceived);
         Assert.Equal(2, CLPrinterPreview.PreviewImages.Length);
         Assert.Equal(60, CLPrinterPreview.PreviewImages[1].Width);
+    }
+
+    /// <summary>A peer on the project's TCP server (018) in place of the service or the print server: it greets as they
+    /// do, keeps what arrives and answers by the test's rule.</summary>
+    sealed class Peer : IDisposable
+    {
+        readonly ServerCommunication server = new ServerCommunication { UseEncryption = true };
+        readonly List<DataArrivalEventArgs> received = new List<DataArrivalEventArgs>();
+
+        public Peer(int port, Func<string[], string> answer)
+        {
+            server.Connect += (s, e) => server.SendData(e.ClientSocket, "HELLO. PLEASURE TO MEET YOU!");
+            server.DataArrival += (s, e) =>
+            {
+                lock (received) received.Add(e);
+                string a = answer(Fields(e));
+                if (a != null) server.SendData(e.DataSocket, a);
+            };
+            server.ListenOnPort(port);
+        }
+
+        public int Count { get { lock (received) return received.Count; } }
+
+        public DataArrivalEventArgs WaitFor(string command)
+        {
+            for (int i = 0; i < 200; i++, Thread.Sleep(100))
+                lock (received)
+                    foreach (DataArrivalEventArgs e in received)
+                        if (Fields(e)[0] == command) return e;
+            throw new TimeoutException(command);
+        }
+
+        public void Dispose() { server.CloseSockets(); }
+    }
+
+    static string[] Fields(DataArrivalEventArgs e) { return Regex.Split(e.Data, Regex.Escape(Sep)); }
+
+    Peer Listen(int port, Func<string[], string> answer)
+    {
+        Peer p = new Peer(port, answer);
+        peers.Add(p);
+        return p;
+    }
+
+    /// <summary>The print server: asks for the job as V2 and takes the file.</summary>
+    Peer ListenAsPrintServer()
+    {
+        return Listen(8963, d => d[0] == "HELLO. PLEASURE TO MEET YOU, TOO!" ? "TRANSFERINFORMATION" + Sep + "READY" + Sep + "7" + Sep + "V2"
+            : d[0] == "FILETRANSFER" ? "PRINTING" : null);
+    }
+
+    /// <summary>The V2008 preview with Laser A chosen and OK pressed (3 pages, 0.30); the pages carry a dpi, as spooled JPGs do.</summary>
+    PreviewFRM PressOk()
+    {
+        foreach (string jpg in Directory.GetFiles(dir, "*.jpg"))
+        {
+            byte[] b = File.ReadAllBytes(jpg);
+            b[13] = 1; b[14] = 0; b[15] = 96; b[16] = 0; b[17] = 96;     // JFIF density: 96 dpi
+            File.WriteAllBytes(jpg, b);
+        }
+        CLPrinterPreview.PrinterPreviewData.ServiceIP = "127.0.0.1";
+        CLPrinterPreview.ClientID = "PC1";
+        PreviewFRM frm = OpenPreview();
+        SelectPrinter(frm, "Laser A");
+        typeof(PreviewFRM).GetMethod("btnOK_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(frm, new object[] { null, EventArgs.Empty });
+        return frm;
+    }
+
+    static int JpgEntries(byte[] zip)
+    {
+        int entries = 0;
+        using (ZipInputStream zin = new ZipInputStream(new MemoryStream(zip)))
+            for (ZipEntry e; (e = zin.GetNextEntry()) != null; entries++)
+                Assert.EndsWith(".jpg", e.Name);
+        return entries;
+    }
+
+    [Fact]
+    public void OkWithCredit_SendsTheZippedPagesToThePrintServer()
+    {
+        Peer service = Listen(8961, d => d[0] == "REQUESTPRINTERPREVIEWCHECKCREDIT" ? "RESPONSEPRINTERPREVIEWCHECKCREDIT" + Sep + "OK" : null);
+        Peer printServer = ListenAsPrintServer();
+        using (PressOk())
+        {
+            string[] credit = Fields(service.WaitFor("REQUESTPRINTERPREVIEWCHECKCREDIT"));
+            Assert.Equal(new[] { "0.30", "PC1" }, new[] { credit[1], credit[2] });
+
+            // V2008: page sizes | printer | copies | colour | client | login code
+            string[] hello = Fields(printServer.WaitFor("HELLO. PLEASURE TO MEET YOU, TOO!"));
+            Assert.Equal(new[] { "Laser A", "1", "False", "PC1" }, new[] { hello[3], hello[4], hello[5], hello[6] });
+            DataArrivalEventArgs file = printServer.WaitFor("FILETRANSFER");
+            Assert.Equal("ZIPPED", Fields(file)[1]);
+            Assert.Equal("7", Fields(file)[4]);
+            Assert.Equal(3, JpgEntries(file.ByteData));
+        }
+    }
+
+    /// <summary>Waits for the message box the program shows (Mono's MessageBoxForm), closes it and returns its text.</summary>
+    static string CloseMessageBox()
+    {
+        for (int i = 0; i < 200; i++, Thread.Sleep(100))
+            try
+            {
+                foreach (Form f in new ArrayList(Application.OpenForms))
+                    if (f.GetType().Name == "MessageBoxForm" && f.IsHandleCreated)
+                    {
+                        f.BeginInvoke(new MethodInvoker(f.Close));
+                        return (string)f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
+                    }
+            }
+            catch (InvalidOperationException) { }     // the list changed meanwhile
+        return null;
+    }
+
+    /// <summary>What the payment dialog's OK does (CLPrinterPreview.ShowPaymentDialog): its code pays the price asked for.</summary>
+    static void Pay(string code, decimal price)
+    {
+        Field<TextBox>(CLPrinterPreview.PaymentDialog, "txtLoginCode").Text = code;
+        CLPrinterPreview.PayingLoginCode = CLPrinterPreview.PaymentDialog.LoginCode;
+        CLPrinterPreview.SendPayment(CLPrinterPreview.PaymentDialog.LoginCode, price, CLPrinterPreview.ClientID);
+    }
+
+    [Fact]
+    public void PaymentRequired_AWrongCodeShowsTheServiceError_ARightCodePaysAndTheJobGoesOn()
+    {
+        Peer service = Listen(8961, d => d[0] == "REQUESTPRINTERPREVIEWCHECKCREDIT"
+                ? "RESPONSEPRINTERPREVIEWCHECKCREDIT" + Sep + "PAYMENTREQUIRED" + Sep + d[1]
+            : d[0] == "SENDPAYMENT" ? "RESPONSESENDPAYMENTRESULT" + Sep + (d[1] == "4711" ? "OK" : "ERROR" + Sep + "Login-Code " + d[1] + " unbekannt.")
+            : null);
+        Peer printServer = ListenAsPrintServer();
+        using (PressOk())
+        {
+            service.WaitFor("REQUESTPRINTERPREVIEWCHECKCREDIT");
+            CLPrinterPreview.PaymentDialog = new CLPaymentDialog();
+            Pay("1234", 0.30m);
+            Assert.Equal("Login-Code 1234 unbekannt.", CloseMessageBox());
+            string[] payment = Fields(service.WaitFor("SENDPAYMENT"));
+            Assert.Equal(new[] { "1234", "0.30", "PC1" }, new[] { payment[1], payment[2], payment[3] });
+            Assert.Null(CLPrinterPreview.PayingLoginCode);
+            Assert.Equal(0, printServer.Count);
+
+            Pay("4711", 0.30m);
+            string[] hello = Fields(printServer.WaitFor("HELLO. PLEASURE TO MEET YOU, TOO!"));
+            Assert.Equal("4711", hello[7]);                                   // the paying login code goes with the job
+            Assert.Equal(3, JpgEntries(printServer.WaitFor("FILETRANSFER").ByteData));
+        }
     }
 }
