@@ -7,6 +7,7 @@ using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using AdvancedTCPCommunication;
 using CodePlex.JPMikkers.DHCP;
@@ -16,7 +17,7 @@ using Xunit;
 
 namespace Hotspot.Tests
 {
-    // HS-1, HS-2, HS-5, HS-6: the service's start, its controller link (:8655) and its server link (ServiceIP:8654,
+    // HS-1, HS-2, HS-5, HS-6, HS-14: the service's start, its controller link (:8655) and its server link (ServiceIP:8654,
     // 127.0.0.1 when no LocalSettings.ini names another). The test plays the controller and the server. The service
     // runs in its own process (its Stop would stop the gateway the other tests run in this one); controller links stay
     // open: a controller that disconnects makes the service close and reopen all controller links.
@@ -26,6 +27,14 @@ namespace Hotspot.Tests
         static readonly string Sep = ServerCommunication.cTXTSep;
         const string GatewayHello = "HELLO. PLEASURE TO MEET YOU, TOO!";
         static readonly Link Server = Link.Serve(8654);
+        // the server link of this process (ObjMngCommunication), started once
+        static readonly Lazy<bool> ServerLink = new Lazy<bool>(() =>
+        {
+            Server.Drain();
+            ObjMngCommunication.getInstance().Start();
+            Server.WaitFor(GatewayHello);
+            return true;
+        });
 
         class Link
         {
@@ -38,6 +47,7 @@ namespace Hotspot.Tests
                 var link = new Link { ServerComm = new ServerCommunication { UseEncryption = true } };
                 link.ServerComm.Connect += (s, e) => link.ServerComm.SendData(e.ClientSocket, "HELLO. PLEASURE TO MEET YOU!");
                 link.ServerComm.DataArrival += (s, e) => link.m_Received.Add(e.Data);
+                link.ServerComm.DataArrival += (s, e) => { if (e.Data == "PING") link.ServerComm.SendData(e.DataSocket, "PONG"); };
                 link.ServerComm.ListenOnPort(port);
                 return link;
             }
@@ -80,7 +90,7 @@ namespace Hotspot.Tests
             Assert.True(condition());
         }
 
-        static readonly string Exe = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "..",
+        internal static readonly string Exe = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "..",
             "011_RaldeZa", "bin", new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent.Name, "net48", "hotspotservice.exe"));
 
         // The service as its users start it (README): its own process, working directory '/'; ended at the latest by the test.
@@ -149,10 +159,7 @@ namespace Hotspot.Tests
         [Fact]
         public void HS6_ServerLinkAppliesOptionsLoginsAndGetsDhcpClients()
         {
-            Server.Drain();
-            ObjMngCommunication.getInstance().Start();
-            Server.WaitFor(GatewayHello);
-
+            Assert.True(ServerLink.Value);
             string b64 = Convert.ToBase64String(Encoding.UTF8.GetBytes("free.example"));
             Server.ServerComm.SendData("SETOPTIONS" + Sep + "1;;1;45;1;2;2;;1;0;0;;;" + Convert.ToBase64String(Encoding.UTF8.GetBytes(b64)) + ";0;0");
             WaitUntil(() => ICWLANSettings.Instance.AutoLogoutMinutes == 45);
@@ -181,6 +188,44 @@ namespace Hotspot.Tests
             });
             Assert.Equal("NEWDHCPCLIENT" + Sep + "10.0.0.20" + Sep + Convert.ToBase64String(Encoding.UTF8.GetBytes("02:00:00:00:00:20")), Server.WaitFor("NEWDHCPCLIENT"));
             Assert.StartsWith("REMOVEDDHCPCLIENT" + Sep + "10.0.0.21" + Sep, Server.WaitFor("REMOVEDDHCPCLIENT"));
+        }
+
+        [Fact]
+        public void HS14_AutoLogoutLogsOutClientsWithTooLittleTraffic_DologoutToServer()
+        {
+            Assert.True(ServerLink.Value);
+            const string ip = "10.0.0.80";
+            var asked = new ConcurrentQueue<string>();
+            DataArrivalEventHandler answer = (s, e) =>
+            {
+                string[] m = Regex.Split(e.Data, Sep);
+                if (m[0] == "AWAIT" && m[2] == "DOLOGOUT")
+                {
+                    asked.Enqueue(m[3]);
+                    Server.ServerComm.SendData(e.DataSocket, m[1] + Sep + "OK" + Sep + "0");
+                }
+            };
+            Server.ServerComm.DataArrival += answer;
+            try
+            {
+                Server.ServerComm.SendData("LOGIN" + Sep + ip + Sep + "02:00:00:00:00:80" + Sep + "MEMBER");
+                WaitUntil(() => Call<CLHttpsWebServer.IPLoginState>("GetIPLoginState", ip) == CLHttpsWebServer.IPLoginState.LoggedIn);
+                // SETOPTIONS: AutoLogout on, AutoLogoutMinutes; then a tick of the service's 15 s auto-logout timer. The client has had
+                // no traffic; logged in less than 30 minutes ago it stays, with 0 minutes (the code takes it: no minute's wait) it goes.
+                foreach (int minutes in new[] { 30, 0 })
+                {
+                    Server.ServerComm.SendData("SETOPTIONS" + Sep + "1;;1;" + minutes + ";1;2;2;;1;0;0;;;;0;0");
+                    WaitUntil(() => ICWLANSettings.Instance.AutoLogout && ICWLANSettings.Instance.AutoLogoutMinutes == minutes);
+                    Call<object>("s_AutoLogoutTimer_Elapsed", null, null);
+                    Assert.Equal(minutes == 0, asked.Contains(ip));
+                    Assert.Equal(minutes == 0 ? CLHttpsWebServer.IPLoginState.NotLoggedIn : CLHttpsWebServer.IPLoginState.LoggedIn,
+                        Call<CLHttpsWebServer.IPLoginState>("GetIPLoginState", ip));
+                }
+            }
+            finally
+            {
+                Server.ServerComm.DataArrival -= answer;
+            }
         }
     }
 }
