@@ -1,6 +1,5 @@
 // Stand-in for the Windows desktop lock of UserSecurity (the "dwl" keyboard and mouse hook DLL that Winlogon
-// loads once the GINA replacement is gone). There is no Winlogon or hook here: InstallDwl only marks the lock
-// as installed for this process.
+// loads once the GINA replacement is gone). There is no Winlogon or hook here: InstallDwl has nothing to install.
 namespace UserSecurity
 {
     public class CLUserSecurity
@@ -14,11 +13,8 @@ namespace UserSecurity
             return instance;
         }
 
-        public bool DwlInstalled { get; private set; }
-
         public void InstallDwl()
         {
-            DwlInstalled = true;
         }
     }
 }

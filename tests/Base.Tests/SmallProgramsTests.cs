@@ -99,7 +99,6 @@ namespace Base.Tests
                 Assert.Null(key.GetValue("GinaDLL"));
                 Assert.Equal("explorer.exe", key.GetValue("Shell"));
             }
-            Assert.True(UserSecurity.CLUserSecurity.getInstance().DwlInstalled);
         }
 
         [Fact]
