@@ -1,14 +1,10 @@
 /* Stand-in for the Windows host call kernel32.dll MoveFileEx (Mono maps the DllImport here by a dllmap in the
- * program's .config). Without MOVEFILE_DELAY_UNTIL_REBOOT the file is moved at once; with it, the move is
- * recorded as Windows records it for the next start, one "source|target" line in the file named by
+ * program's .config). Its callers move files at the next start (MOVEFILE_DELAY_UNTIL_REBOOT): the move is
+ * recorded as Windows records it for that start, one "source|target" line in the file named by
  * PENDING_FILE_RENAME_OPERATIONS (default /tmp/PendingFileRenameOperations). Paths are taken as the program
  * gives them, '\' read as '/'. */
 #include <stdio.h>
 #include <stdlib.h>
-#include <string.h>
-
-#define MOVEFILE_REPLACE_EXISTING 0x1
-#define MOVEFILE_DELAY_UNTIL_REBOOT 0x4
 
 static void unix_path(char *dst, const char *src, size_t n)
 {
@@ -21,25 +17,16 @@ static void unix_path(char *dst, const char *src, size_t n)
 int MoveFileEx(const char *existing, const char *target, int flags)
 {
     char from[4096], to[4096];
+    const char *log = getenv("PENDING_FILE_RENAME_OPERATIONS");
+    FILE *f;
     if (!existing)
         return 0;
     unix_path(from, existing, sizeof from);
     unix_path(to, target ? target : "", sizeof to);
-    if (flags & MOVEFILE_DELAY_UNTIL_REBOOT) {
-        const char *log = getenv("PENDING_FILE_RENAME_OPERATIONS");
-        FILE *f = fopen(log ? log : "/tmp/PendingFileRenameOperations", "a");
-        if (!f)
-            return 0;
-        fprintf(f, "%s|%s\n", from, to);
-        fclose(f);
-        return 1;
-    }
-    if (!(flags & MOVEFILE_REPLACE_EXISTING)) {
-        FILE *f = fopen(to, "r");
-        if (f) {
-            fclose(f);
-            return 0;
-        }
-    }
-    return rename(from, to) == 0;
+    f = fopen(log ? log : "/tmp/PendingFileRenameOperations", "a");
+    if (!f)
+        return 0;
+    fprintf(f, "%s|%s\n", from, to);
+    fclose(f);
+    return 1;
 }
