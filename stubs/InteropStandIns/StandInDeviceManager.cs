@@ -1,7 +1,7 @@
 // Stand-in for the camera/audio device manager ActiveX control (CLSID 98CE43AF-...), which needs Windows COM and
 // real devices. It serves the project's interface DeviceManagerLibV4 in managed code: the device lists are the
-// ones given to the constructor, volumes and default devices are kept in memory, video preview and the loopback
-// test only record their state, and getLocalIP lists this machine's IPv4 addresses.
+// ones given to the constructor, volumes are kept in memory, default devices, video preview, the loopback test and
+// the licence key are taken and not used, and getLocalIP lists this machine's IPv4 addresses.
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.NetworkInformation;
@@ -14,9 +14,6 @@ namespace InteropStandIns
     {
         private readonly string[] video, audioIn, audioOut;
         private readonly int[] inVolume, outVolume;
-        public bool Initialized, Previewing, LoopbackRunning;
-        public int DefaultInput = -1, DefaultOutput = -1, PreviewDevice = -1;
-        public string LicenseKey;
 
         public StandInDeviceManager(string[] videoDevices, string[] audioInputs, string[] audioOutputs)
         {
@@ -36,33 +33,27 @@ namespace InteropStandIns
 
         private static bool Valid(string[] list, int id) { return id >= 0 && id < list.Length; }
 
-        public int initialize() { Initialized = true; return 0; }
-        public void unInitialize() { stopVideoPreview(); stopAudioPlayLoopbackTest(); Initialized = false; }
+        public int initialize() { return 0; }
+        public void unInitialize() { }
         public int getVideoDeviceNums() { return video.Length; }
         public int getVideoDeviceName(int deviceId, ref string deviceName) { return Name(video, deviceId, ref deviceName); }
         public void showCameraPropertyWindow(int parentWindow, int deviceId) { }
-        public int startVideoPreview(int hwnd, int deviceId, int x, int y, int width, int height)
-        {
-            if (!Valid(video, deviceId)) return -1;
-            Previewing = true;
-            PreviewDevice = deviceId;
-            return 0;
-        }
-        public void stopVideoPreview() { Previewing = false; PreviewDevice = -1; }
+        public int startVideoPreview(int hwnd, int deviceId, int x, int y, int width, int height) { return Valid(video, deviceId) ? 0 : -1; }
+        public void stopVideoPreview() { }
         public int getAudioInputDeviceNums() { return audioIn.Length; }
         public int getAudioOutputDeviceNums() { return audioOut.Length; }
         public int getAudioInputDeviceName(int deviceId, ref string deviceName) { return Name(audioIn, deviceId, ref deviceName); }
         public int getAudioOutputDeviceName(int deviceId, ref string deviceName) { return Name(audioOut, deviceId, ref deviceName); }
-        public void setDefaultAudioInputDevice(int deviceId) { if (Valid(audioIn, deviceId)) DefaultInput = deviceId; }
-        public void setDefaultAudioOutputDevice(int deviceId) { if (Valid(audioOut, deviceId)) DefaultOutput = deviceId; }
+        public void setDefaultAudioInputDevice(int deviceId) { }
+        public void setDefaultAudioOutputDevice(int deviceId) { }
         public int getAudioInputVolume(int deviceId) { return Valid(audioIn, deviceId) ? inVolume[deviceId] : -1; }
         public int getAudioOutputVolume(int deviceId) { return Valid(audioOut, deviceId) ? outVolume[deviceId] : -1; }
         public void setAudioInputVolume(int deviceId, int volume) { if (Valid(audioIn, deviceId)) inVolume[deviceId] = volume; }
         public void setAudioOutputVolume(int deviceId, int volume) { if (Valid(audioOut, deviceId)) outVolume[deviceId] = volume; }
-        public void startAudioPlayLoopbackTest(int inputDeviceId, int outputDeviceId) { LoopbackRunning = Valid(audioIn, inputDeviceId) && Valid(audioOut, outputDeviceId); }
-        public void stopAudioPlayLoopbackTest() { LoopbackRunning = false; }
+        public void startAudioPlayLoopbackTest(int inputDeviceId, int outputDeviceId) { }
+        public void stopAudioPlayLoopbackTest() { }
         public int getLocalIP(int index, ref string ip) { return LocalIP(index, ref ip); }
-        public void setLicenseKey(ref string licenseKey) { LicenseKey = licenseKey; }
+        public void setLicenseKey(ref string licenseKey) { }
 
         internal static int LocalIP(int index, ref string ip)
         {

@@ -2,7 +2,8 @@
 // sound devices. It serves the project's interface ValteRelCoreLibV4 in managed code. Instead of a SIP server,
 // the stand-ins registered in this process reach each other by "user@domain": call, answer, reject, hang up,
 // hold and pager messages raise the control's events on both sides. No media flows; codecs, video, DTMF,
-// recording and audio settings are taken and not used; refer and conferences are not served (they return -1).
+// recording, audio settings and the licence key are taken and not used; refer and conferences are not served
+// (they return -1).
 // Events go out through a connection point as the control's do: sinks that Advise here (the project's
 // AxValteRelCoreLibV4EventMulticaster, or its _DValteRelCoreLibV4Events_SinkHelper through the event provider
 // that the _DValteRelCoreLibV4Events_Event interface names) get the _DValteRelCoreLibV4Events calls.
@@ -26,10 +27,9 @@ namespace InteropStandIns
         private readonly Dictionary<int, Tuple<StandInSoftphone, int>> sessions = new Dictionary<int, Tuple<StandInSoftphone, int>>();
         private _DValteRelCoreLibV4Events_Event events;
         private string user, domain;
-        public string LicenseKey;
 
         /// <summary>This side's address, user@domain.</summary>
-        public string Address { get { return user + "@" + domain; } }
+        private string Address { get { return user + "@" + domain; } }
 
         // What the runtime does for a COM object on Windows: the events of the coclass interface go to the
         // event provider that its _Event interface names, created once over this connection point container.
@@ -179,7 +179,7 @@ namespace InteropStandIns
         }
 
         public int getLocalIP(int index, ref string IP) { return StandInDeviceManager.LocalIP(index, ref IP); }
-        public void setLicenseKey(ref string licenseKey) { LicenseKey = licenseKey; }
+        public void setLicenseKey(ref string licenseKey) { }
         public int refer(int sessionId, ref string referTo) { return -1; }
         public int startConference(int sessionId1, int sessionId2, int sessionId3, int sessionId4, int sessionId5, int sessionId6, int sessionId7, int sessionId8) { return -1; }
         public int stopConference(int sessionId1, int sessionId2, int sessionId3, int sessionId4, int sessionId5, int sessionId6, int sessionId7, int sessionId8) { return -1; }

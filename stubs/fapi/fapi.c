@@ -4,7 +4,7 @@
  * A capture reports to the caller's callback once, then the template is a 64-bit FNV-1a hash of that text, so
  * the same finger matches itself and nothing else. Archives are text files, one "ID template" line per user,
  * written at each change; passwords, matcher engines and security levels are taken and not used.
- * Only the calls that the enrol/identify jobs make are exported. */
+ * Only the device, archive, user list, enrol, verify, identify and error-text calls are exported. */
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>

@@ -177,8 +177,6 @@ namespace Updater.Tests
             {
                 Registry.LocalMachine.CreateSubKey(key).SetValue("Release", 378675);
                 Assert.True(Run("19|f|4.5 Full||||False|", out error));
-                Assert.True(Solvovex.Software.FrameworkVersionDetection.IsInstalled(Solvovex.Software.FrameworkVersion.Fx451));
-                Assert.False(Solvovex.Software.FrameworkVersionDetection.IsInstalled(Solvovex.Software.FrameworkVersion.Fx452));
                 Assert.False(Run("19|f|9.9||||False|", out error));
                 Assert.Contains("Not found", error);
             }

@@ -15,7 +15,10 @@ namespace BaseFunctions.Encryption
                                            string initVector,
                                            int    keySize)
         {
-            // Let us assume that salt and init vector only contain ASCII codes.
+            // Convert strings into byte arrays.
+            // Let us assume that strings only contain ASCII codes.
+            // If strings include Unicode characters, use Unicode, UTF7, or UTF8 
+            // encoding.
             try
             {
                 return Encrypt(plainText, passPhrase, System.Text.Encoding.ASCII.GetBytes(saltValue), hashAlgorithm,
@@ -119,9 +122,12 @@ namespace BaseFunctions.Encryption
                                            string initVector,
                                            int keySize)
         {
-            // Let us assume that salt and init vector only contain ASCII codes.
+            // Convert strings defining encryption key characteristics into byte
+            // arrays. Let us assume that strings only contain ASCII codes.
+            // If strings include Unicode characters, use Unicode, UTF7, or UTF8
+            // encoding.
             try
-            {
+            {                
                 return Decrypt(cipherText, passPhrase, System.Text.Encoding.ASCII.GetBytes(saltValue), hashAlgorithm,
                                passwordIterations, System.Text.Encoding.ASCII.GetBytes(initVector), keySize);
             }

@@ -26,12 +26,6 @@ namespace Solvovex.Software
                     return ReadInt(NdpKey + "v3.5", "Install") == 1;
                 case FrameworkVersion.Fx45:
                     return ReadInt(NdpKey + @"v4\Full", "Release") >= 378389;
-                case FrameworkVersion.Fx451:
-                    return ReadInt(NdpKey + @"v4\Full", "Release") >= 378675;
-                case FrameworkVersion.Fx452:
-                    return ReadInt(NdpKey + @"v4\Full", "Release") >= 379893;
-                case FrameworkVersion.Fx46:
-                    return ReadInt(NdpKey + @"v4\Full", "Release") >= 393295;
             }
             return false;
         }
