@@ -8,7 +8,7 @@ namespace DHCP.Library
     {
         private readonly byte[] m_Address;
 
-        public PhysicalAddress(byte[] address)
+        private PhysicalAddress(byte[] address)
         {
             m_Address = (byte[])address.Clone();
         }
@@ -26,11 +26,6 @@ namespace DHCP.Library
         public byte[] ToArray()
         {
             return (byte[])m_Address.Clone();
-        }
-
-        public override string ToString()
-        {
-            return BitConverter.ToString(m_Address).Replace("-", ":");
         }
     }
 }

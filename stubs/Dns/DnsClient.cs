@@ -40,7 +40,7 @@ namespace ARSoft.Tools.Net.Dns
             }
         }
 
-        public DnsMessage Resolve(string name, RecordType recordType = RecordType.A, RecordClass recordClass = RecordClass.INet)
+        public DnsMessage Resolve(string name, RecordType recordType, RecordClass recordClass)
         {
             DnsMessage query = new DnsMessage();
             lock (s_Random) query.TransactionID = s_Random.Next(1, 65535);

@@ -8,11 +8,12 @@ using DNS.Protocol.ResourceRecords;
 
 namespace ARSoft.Tools.Net.Dns
 {
-    public enum RecordType { A = 1, Ns = 2, CName = 5, Soa = 6, Ptr = 12, Mx = 15, Txt = 16, Aaaa = 28, Srv = 33, Opt = 41, Any = 255 }
+    // Wire values; other types, classes and codes pass through unnamed.
+    public enum RecordType { A = 1, CName = 5 }
 
-    public enum RecordClass { INet = 1, Chaos = 3, Hesiod = 4, None = 254, Any = 255 }
+    public enum RecordClass { INet = 1 }
 
-    public enum ReturnCode { NoError = 0, FormatError = 1, ServerFailure = 2, NxDomain = 3, NotImplemented = 4, Refused = 5 }
+    public enum ReturnCode { NoError = 0, ServerFailure = 2, NxDomain = 3 }
 
     public abstract class DnsMessageBase
     {
@@ -25,7 +26,6 @@ namespace ARSoft.Tools.Net.Dns
     {
         public List<DnsQuestion> Questions { get; private set; }
         public List<DnsRecordBase> AnswerRecords { get; private set; }
-        public List<DnsRecordBase> AuthorityRecords { get; private set; }
         public List<DnsRecordBase> AdditionalRecords { get; private set; }
         public bool IsRecursionDesired { get; set; }
 
@@ -33,7 +33,6 @@ namespace ARSoft.Tools.Net.Dns
         {
             Questions = new List<DnsQuestion>();
             AnswerRecords = new List<DnsRecordBase>();
-            AuthorityRecords = new List<DnsRecordBase>();
             AdditionalRecords = new List<DnsRecordBase>();
         }
 
@@ -57,7 +56,6 @@ namespace ARSoft.Tools.Net.Dns
             foreach (Question q in response.Questions)
                 m.Questions.Add(new DnsQuestion(q.Name.ToString(), (RecordType)(int)q.Type, (RecordClass)(int)q.Class));
             foreach (IResourceRecord r in response.AnswerRecords) m.AnswerRecords.Add(DnsRecordBase.FromWire(r));
-            foreach (IResourceRecord r in response.AuthorityRecords) m.AuthorityRecords.Add(DnsRecordBase.FromWire(r));
             foreach (IResourceRecord r in response.AdditionalRecords) m.AdditionalRecords.Add(DnsRecordBase.FromWire(r));
             return m;
         }
@@ -79,7 +77,6 @@ namespace ARSoft.Tools.Net.Dns
             r.RecursionAvailable = true;
             foreach (DnsQuestion q in Questions) r.Questions.Add(q.ToWire());
             foreach (DnsRecordBase a in AnswerRecords) r.AnswerRecords.Add(a.ToWire());
-            foreach (DnsRecordBase a in AuthorityRecords) r.AuthorityRecords.Add(a.ToWire());
             foreach (DnsRecordBase a in AdditionalRecords) r.AdditionalRecords.Add(a.ToWire());
             return r;
         }
@@ -108,7 +105,6 @@ namespace ARSoft.Tools.Net.Dns
     {
         public string Name { get; protected set; }
         public RecordType RecordType { get; protected set; }
-        public RecordClass RecordClass { get; protected set; }
         public int TimeToLive { get; protected set; }
 
         internal abstract IResourceRecord ToWire();
@@ -131,7 +127,6 @@ namespace ARSoft.Tools.Net.Dns
         {
             Name = name;
             RecordType = RecordType.A;
-            RecordClass = RecordClass.INet;
             TimeToLive = timeToLive;
             Address = address;
         }
@@ -150,7 +145,6 @@ namespace ARSoft.Tools.Net.Dns
         {
             Name = name;
             RecordType = RecordType.CName;
-            RecordClass = RecordClass.INet;
             TimeToLive = timeToLive;
             CanonicalName = canonicalName;
         }
@@ -171,7 +165,6 @@ namespace ARSoft.Tools.Net.Dns
             m_Record = record;
             Name = record.Name.ToString();
             RecordType = (RecordType)(int)record.Type;
-            RecordClass = (RecordClass)(int)record.Class;
             TimeToLive = (int)record.TimeToLive.TotalSeconds;
         }
 

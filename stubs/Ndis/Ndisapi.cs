@@ -17,7 +17,6 @@ namespace NdisApiWrapper
         public const uint PACKET_FLAG_ON_SEND = 1;
         public const uint PACKET_FLAG_ON_RECEIVE = 2;
         public const uint FILTER_PACKET_PASS = 1;
-        public const uint FILTER_PACKET_DROP = 2;
         public const uint FILTER_PACKET_REDIRECT = 3;
         public const uint IPV4 = 1;
         public const uint IP_V4_FILTER_SRC_ADDRESS = 1;
@@ -339,8 +338,6 @@ namespace NdisApiWrapper
             bool tunneled = (deviceFlags == NDISAPI.PACKET_FLAG_ON_SEND && (state.Mode & MSTCP_FLAG_SENT_TUNNEL) != 0)
                 || (deviceFlags == NDISAPI.PACKET_FLAG_ON_RECEIVE && (state.Mode & MSTCP_FLAG_RECV_TUNNEL) != 0);
             uint action = tunneled ? FilterAction(frame, deviceFlags) : NDISAPI.FILTER_PACKET_PASS;
-            if (action == NDISAPI.FILTER_PACKET_DROP)
-                return;
             if (action == NDISAPI.FILTER_PACKET_PASS)
             {
                 OnFrameSent(state.Adapter.Name, deviceFlags == NDISAPI.PACKET_FLAG_ON_SEND, frame);

@@ -33,7 +33,7 @@ dhcp)
     ip netns exec $CLNS udhcpc -f -q -n -t 5 -i cl0 -s "$(readlink -f "$0")"
     ;;
 bound|renew)
-    # udhcpc event (inside hs-client): take the lease
+    # udhcpc event (inside $NS-client): take the lease
     ip addr flush dev "$interface"
     ip addr add "$ip/$mask" dev "$interface"
     [ -n "$router" ] && ip route replace default via "${router%% *}" dev "$interface"

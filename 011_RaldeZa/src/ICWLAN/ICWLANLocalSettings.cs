@@ -83,7 +83,7 @@ namespace ICWLAN
             int startIP;
             DHCPStartIP = int.TryParse(GetValue(values, "DHCPStartIP"), out startIP) ? startIP : 20;
             string useUserDefined = (GetValue(values, "UseUserDefinedWebsites") ?? "").ToUpperInvariant();
-            UseUserDefinedWebsites = useUserDefined == "1" || useUserDefined == "TRUE" || useUserDefined == "YES" || useUserDefined == "JA";
+            UseUserDefinedWebsites = useUserDefined == "1" || useUserDefined == "TRUE";
             UserDefinedWebsitesFolder = GetValue(values, "UserDefinedWebsitesFolder");
         }
 
