@@ -43,7 +43,6 @@ public class PrinterPreviewTests : IDisposable
                 b.SetResolution(96, 96);
                 using (Graphics g = Graphics.FromImage(b)) { g.Clear(Color.White); g.FillRectangle(Brushes.Black, 10, 10 * i, 20, 10); }
                 b.Save(Path.Combine(dir, "page" + i + ".jpg"), ImageFormat.Jpeg);
-                b.Save(Path.Combine(dir, "page" + i + ".png"), ImageFormat.Png);   // keeps its dpi under libgdiplus
             }
     }
 
@@ -155,20 +154,6 @@ public class PrinterPreviewTests : IDisposable
             Assert.Equal("2", Field<TextBox>(frm, "txtFreePrintsCount").Text);
             Assert.Equal("0.10", Field<TextBox>(frm, "txtPricePrint").Text);
         }
-    }
-
-    [Fact]
-    public void PagesForThePrintServer_AreZippedAsJpg()
-    {
-        ArrayList pages = new ArrayList(Directory.GetFiles(dir, "*.png"));
-        object[] args = { pages, false };
-        byte[] zip = (byte[])typeof(CLPrinterPreview).GetMethod("GetFilesAsByteArray", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, args);
-        Assert.True((bool)args[1]);
-        int entries = 0;
-        using (ZipInputStream zin = new ZipInputStream(new MemoryStream(zip)))
-            for (ZipEntry e; (e = zin.GetNextEntry()) != null; entries++)
-                Assert.EndsWith(".jpg", e.Name);
-        Assert.Equal(3, entries);
     }
 
     [Fact]

@@ -6,16 +6,13 @@ namespace PrintBill
 {
     /// <summary>
     /// PrintBill's log: each entry is one Base64 line of "date: source:message" (as the project's other log
-    /// writers write them) in %ProgramData%\dorvono\PrintPreview\Logs. Errors are always written, debug
-    /// entries when Settings.ini has WriteDebugLog.
+    /// writers write them) in %ProgramData%\dorvono\PrintPreview\Logs, written when Settings.ini has WriteDebugLog.
     /// </summary>
     public class Logwriter
     {
         [Flags]
         public enum LogFileType : long
         {
-            None = 0,
-            ErrorLog = 1,
             DebugLog = 2,
         }
 
@@ -42,16 +39,14 @@ namespace PrintBill
             {
                 try
                 {
-                    if (type == LogFileType.DebugLog && !CLReadSettings.Instance.GetINIValueBool(CLReadSettings.iniEntries.iniWriteDebugLog))
+                    if (!CLReadSettings.Instance.GetINIValueBool(CLReadSettings.iniEntries.iniWriteDebugLog))
                         return false;
-                    string strType = type == LogFileType.DebugLog ? "PrintBillDebug.log" : type == LogFileType.ErrorLog ? "PrintBillError.log" : null;
-                    if (strType == null) return false;
 
                     if (!Directory.Exists(AppDataPath))
                     {
                         Directory.CreateDirectory(AppDataPath);
                     }
-                    using (StreamWriter w = new StreamWriter(AppDataPath + @"\" + strType, true))
+                    using (StreamWriter w = new StreamWriter(AppDataPath + @"\PrintBillDebug.log", true))
                     {
                         w.WriteLine(Convert.ToBase64String(Encoding.UTF8.GetBytes(DateTime.Now.ToString() + ": " + Source + ":" + ErrorMessage)));
                     }

@@ -76,7 +76,7 @@ namespace PrintBill
                     }
                     Thread.Sleep(1000);
                 }
-                Logwriter.getInstance().WriteLog("No connection to the service", "Connect", Logwriter.LogFileType.ErrorLog);
+                Logwriter.getInstance().WriteLog("No connection to the service", "Connect", Logwriter.LogFileType.DebugLog);
                 return false;
             }
         }
@@ -93,7 +93,7 @@ namespace PrintBill
             }
             catch (Exception ex)
             {
-                Logwriter.getInstance().WriteLog(ex.Message, "ReadServiceIP", Logwriter.LogFileType.ErrorLog);
+                Logwriter.getInstance().WriteLog(ex.Message, "ReadServiceIP", Logwriter.LogFileType.DebugLog);
                 return null;
             }
         }

@@ -13,13 +13,10 @@ namespace Cryptography
     {
         public enum ServiceProviderEnum { TripleDES }
 
-        private readonly ServiceProviderEnum provider;
-
         public string Salt = "";
 
         public SymCryptography(ServiceProviderEnum provider)
         {
-            this.provider = provider;
         }
 
         private SymmetricAlgorithm CreateAlgorithm()
