@@ -1,10 +1,10 @@
 // Stand-in for the hotspot server program (login, credit and licence authority; not in the repo) that
 // hotspotservice.exe (011 ObjMngCommunication) connects to on ServiceIP:8654 over AdvancedTCPCommunication
-// with encryption. It greets (HELLO), sends SETOPTIONS built from options.txt, answers DOLOGIN, DOLOGOUT,
-// STATUS and CHANGEPASSWORD against accounts.txt, logs NEWDHCPCLIENT/REMOVEDDHCPCLIENT, and pushes
-// LOGIN, LOGOUT, LOGGEDINCLIENTS, CUSTOMERMOVED and SETOPTIONS on commands read from standard input.
-// As licence authority it always refuses: after each SETOPTIONS it sends SETREGISTATION False (not
-// registered), which switches the licensed web-block off in the service.
+// with encryption. It greets (HELLO), sends SETOPTIONS built from options.txt, answers DOLOGOUT, STATUS
+// and CHANGEPASSWORD (against accounts.txt), logs NEWDHCPCLIENT/REMOVEDDHCPCLIENT, and pushes LOGIN,
+// LOGOUT, LOGGEDINCLIENTS, CUSTOMERMOVED and SETOPTIONS on commands read from standard input.
+// As licence authority it always refuses: every DOLOGIN is answered REGORDEMOINVALID, SETOPTIONS always
+// has web-block off, and after each SETOPTIONS it sends SETREGISTATION False (not registered).
 // Usage: mono HotspotServer.exe [data folder holding options.txt and accounts.txt] [port]
 using System;
 using System.Collections.Generic;
@@ -161,7 +161,7 @@ namespace HotspotServer
             switch (r[0])
             {
                 case "DOLOGIN":
-                    return r.Length < 5 ? "FAILED" : DoLogin(UnB64(r[1]), UnB64(r[2]), r[3], r.Length > 4 ? r[4] : "");
+                    return "REGORDEMOINVALID";
                 case "DOLOGOUT":
                     lock (s_Lock)
                     {
@@ -187,21 +187,6 @@ namespace HotspotServer
                 default:
                     return "ERROR";
             }
-        }
-
-        private static string DoLogin(string user, string password, string ip, string mac)
-        {
-            Account a = LoadAccounts().FirstOrDefault(x => string.Equals(x.Name, user, StringComparison.OrdinalIgnoreCase));
-            if (a == null) return "NOTFOUND";
-            if (a.Disabled) return "ACCOUNTDISABLED";
-            if (a.Type == "MEMBER" && a.Password != password) return "PASSWORDWRONG";
-            if (a.Type == "MEMBER" && a.Amount <= 0) return "NOTENOUGHCREDIT";
-            lock (s_Lock)
-            {
-                if (s_Sessions.Values.Any(s => s.Account.Name == a.Name && s.Mac != mac)) return "INUSE";
-                s_Sessions[ip] = new Session() { Account = a, Mac = mac, LoginTime = DateTime.Now };
-            }
-            return "ALLOWED" + Sep + mac + Sep + a.Type;
         }
 
         private static string ChangePassword(string ip, string oldPassword, string newPassword)
@@ -237,7 +222,7 @@ namespace HotspotServer
             return result;
         }
 
-        /// <summary>The 16 ';' fields of SETOPTIONS (read by ICWLANSettings.SetData) from options.txt.</summary>
+        /// <summary>The 16 ';' fields of SETOPTIONS (read by ICWLANSettings.SetData) from options.txt; web-block (field 15) always off.</summary>
         private static string BuildOptions()
         {
             Dictionary<string, string> o = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
@@ -262,7 +247,7 @@ namespace HotspotServer
             Func<string, string> list = k => B64(string.Join(";", v(k).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(x => B64(x.Trim()))));
             return string.Join(";", v("ShowTerms"), B64(v("Terms")), v("AutoLogout"), v("AutoLogoutMinutes"), v("AllowPasswordChange"),
                 v("AllowedLoginTypes"), v("StandardLanguage"), B64(v("LoginScreenText")), v("FirewallSetting"), v("AllowedApps"),
-                v("AllowLAN"), B64(string.Join(";", rules)), list("FreeMACs"), list("FreeDomains"), v("EnableWebBlock"), v("WebBlockCategories"));
+                v("AllowLAN"), B64(string.Join(";", rules)), list("FreeMACs"), list("FreeDomains"), "0", v("WebBlockCategories"));
         }
     }
 }

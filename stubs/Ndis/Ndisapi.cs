@@ -1,10 +1,15 @@
 // Stand-in for the NDIS filter driver "BLNDISRD" and its C# wrapper NdisApiWrapper (a Windows kernel
-// driver that hands the frames of the network cards to a user-mode program and takes back what it passes on).
-// This one runs in-process: the adapters are this machine's network interfaces (or those set in Adapters),
-// frames come in through IndicateFrame and every frame the program passes on is handed to FrameSent.
-// Only the members the hotspot gateway (011 CLGateway) calls are here.
+// driver that sits between each network card's wire and the host's protocol stack, hands the frames to a
+// user-mode program and takes back what it passes on).
+// The adapters are this machine's network interfaces (or those set in Adapters). On Linux a card split in
+// two (stubs/netns/hotspot-netns.sh) is attached for real: the TAP device <name> is the card for the host
+// stack, the address-less interface <name>w its wire end. Frames arriving on the wire end (AF_PACKET socket)
+// come in as received, frames the host stack writes into the TAP as sent; SendPacketToAdapter writes to the
+// wire end, SendPacketToMstcp into the TAP. Tests hand frames in with IndicateFrame; every frame passed on is
+// also handed to FrameSent. Only the members the hotspot gateway (011 CLGateway) calls are here.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net.NetworkInformation;
 using System.Runtime.InteropServices;
 using System.Threading;
@@ -196,12 +201,14 @@ namespace NdisApiWrapper
             public uint Mode;
             public EventWaitHandle PacketEvent;
             public Queue<KeyValuePair<uint, byte[]>> Queue = new Queue<KeyValuePair<uint, byte[]>>();
+            public int Wire = -1, Tap = -1;
         }
 
         private static readonly object s_Lock = new object();
         private static readonly List<AdapterState> s_Adapters = new List<AdapterState>();
         private static STATIC_FILTER[] s_Filters = new STATIC_FILTER[0];
-        private static bool s_Open;
+        private static volatile bool s_Open;
+        private static int s_Readers;
 
         /// <summary>Adapters offered; null: this machine's network interfaces.</summary>
         public static List<StandInAdapter> Adapters { get; set; }
@@ -211,6 +218,8 @@ namespace NdisApiWrapper
 
         public static IntPtr OpenFilterDriver(string driverName)
         {
+            while (s_Readers > 0) // the readers of a closed driver let go of the devices (within 200 ms)
+                Thread.Sleep(10);
             lock (s_Lock)
             {
                 s_Adapters.Clear();
@@ -219,6 +228,16 @@ namespace NdisApiWrapper
                     s_Adapters.Add(new AdapterState() { Adapter = adapter });
                 }
                 s_Open = true;
+                try
+                {
+                    if (Adapters == null)
+                        s_Adapters.ForEach(Attach);
+                }
+                catch
+                {
+                    s_Open = false; // the cards attached so far are let go
+                    throw;
+                }
                 return new IntPtr(1);
             }
         }
@@ -408,6 +427,14 @@ namespace NdisApiWrapper
 
         private static void OnFrameSent(string adapterName, bool toAdapter, byte[] frame)
         {
+            AdapterState state;
+            lock (s_Lock)
+            {
+                state = s_Adapters.Find(a => a.Adapter.Name == adapterName);
+            }
+            int fd = state == null ? -1 : toAdapter ? state.Wire : state.Tap;
+            if (fd >= 0)
+                Libc.write(fd, frame, (UIntPtr)frame.Length);
             EventHandler<FrameSentEventArgs> handler = FrameSent;
             if (handler != null)
                 handler(null, new FrameSentEventArgs() { AdapterName = adapterName, ToAdapter = toAdapter, Frame = frame });
@@ -420,6 +447,87 @@ namespace NdisApiWrapper
                 int i = handle.ToInt32() - 1;
                 return (i >= 0 && i < s_Adapters.Count) ? s_Adapters[i] : null;
             }
+        }
+
+        /// <summary>Opens the TAP and the wire end of a card split by hotspot-netns.sh and starts reading both.</summary>
+        private static void Attach(AdapterState state)
+        {
+            string name = state.Adapter.Name;
+            if (!File.Exists("/sys/class/net/" + name + "/tun_flags") || !Directory.Exists("/sys/class/net/" + name + "w"))
+                return;
+            byte[] ifreq = new byte[40]; // ifr_name[16], ifr_flags at 16
+            System.Text.Encoding.ASCII.GetBytes(name).CopyTo(ifreq, 0);
+            BitConverter.GetBytes(Libc.IFF_TAP | Libc.IFF_NO_PI).CopyTo(ifreq, 16);
+            int tap = Libc.open("/dev/net/tun", Libc.O_RDWR);
+            if (tap < 0 || Libc.ioctl(tap, (UIntPtr)Libc.TUNSETIFF, ifreq) < 0)
+                throw new IOException("TAP " + name + ": errno " + Marshal.GetLastWin32Error());
+            byte[] sll = new byte[20]; // sockaddr_ll: family, protocol (network order), ifindex
+            BitConverter.GetBytes((ushort)Libc.AF_PACKET).CopyTo(sll, 0);
+            sll[3] = Libc.ETH_P_ALL;
+            BitConverter.GetBytes(Libc.if_nametoindex(name + "w")).CopyTo(sll, 4);
+            int wire = Libc.socket(Libc.AF_PACKET, Libc.SOCK_RAW, Libc.ETH_P_ALL << 8);
+            int on = 1;
+            if (wire < 0 || Libc.bind(wire, sll, sll.Length) < 0
+                || Libc.setsockopt(wire, Libc.SOL_PACKET, Libc.PACKET_IGNORE_OUTGOING, ref on, 4) < 0)
+                throw new IOException("wire end " + name + "w: errno " + Marshal.GetLastWin32Error());
+            state.Tap = tap;
+            state.Wire = wire;
+            foreach (int fd in new[] { wire, tap })
+            {
+                uint flags = fd == wire ? NDISAPI.PACKET_FLAG_ON_RECEIVE : NDISAPI.PACKET_FLAG_ON_SEND;
+                Interlocked.Increment(ref s_Readers);
+                new Thread(() => Read(state, fd, flags)) { IsBackground = true, Name = "NDIS " + name }.Start();
+            }
+        }
+
+        private static void Read(AdapterState state, int fd, uint deviceFlags)
+        {
+            byte[] buffer = new byte[65536];
+            Libc.pollfd[] poll = { new Libc.pollfd() { fd = fd, events = Libc.POLLIN } };
+            while (s_Open)
+            {
+                if (Libc.poll(poll, (UIntPtr)1, 200) <= 0)
+                {
+                    // a frame queued just as the program reset its packet event is signalled again
+                    lock (state.Queue)
+                        if (state.Queue.Count > 0 && state.PacketEvent != null)
+                            state.PacketEvent.Set();
+                    continue;
+                }
+                long n = (long)Libc.read(fd, buffer, (UIntPtr)buffer.Length);
+                if (n > 0)
+                {
+                    byte[] frame = new byte[n];
+                    Array.Copy(buffer, frame, n);
+                    IndicateFrame(state.Adapter.Name, frame, deviceFlags);
+                }
+            }
+            Libc.close(fd);
+            Interlocked.Decrement(ref s_Readers);
+        }
+
+        private static class Libc
+        {
+            public const int O_RDWR = 2, AF_PACKET = 17, SOCK_RAW = 3, ETH_P_ALL = 3, SOL_PACKET = 263, PACKET_IGNORE_OUTGOING = 23;
+            public const short IFF_TAP = 0x0002, IFF_NO_PI = 0x1000, POLLIN = 1;
+            public const ulong TUNSETIFF = 0x400454ca; // _IOW('T', 202, int) on x86-64 and arm64
+
+            public struct pollfd
+            {
+                public int fd;
+                public short events, revents;
+            }
+
+            [DllImport("libc", SetLastError = true)] public static extern int open(string path, int flags);
+            [DllImport("libc", SetLastError = true)] public static extern int close(int fd);
+            [DllImport("libc", SetLastError = true)] public static extern int ioctl(int fd, UIntPtr request, byte[] arg);
+            [DllImport("libc", SetLastError = true)] public static extern int socket(int domain, int type, int protocol);
+            [DllImport("libc", SetLastError = true)] public static extern int bind(int fd, byte[] addr, int length);
+            [DllImport("libc", SetLastError = true)] public static extern int setsockopt(int fd, int level, int name, ref int value, int length);
+            [DllImport("libc", SetLastError = true)] public static extern uint if_nametoindex(string name);
+            [DllImport("libc", SetLastError = true)] public static extern int poll([In, Out] pollfd[] fds, UIntPtr count, int timeout);
+            [DllImport("libc", SetLastError = true)] public static extern IntPtr read(int fd, byte[] buffer, UIntPtr count);
+            [DllImport("libc", SetLastError = true)] public static extern IntPtr write(int fd, byte[] buffer, UIntPtr count);
         }
 
         private static List<StandInAdapter> GetMachineAdapters()

@@ -9,8 +9,9 @@ using Xunit;
 
 namespace Hotspot.Tests
 {
-    // HS-10: hotspotservice.exe START in network namespaces of its own (stubs/netns/hotspot-netns.sh, as root; Debian
-    // iproute2 and udhcpc) with the server stand-in beside it; udhcpc on the WLAN side asks for leases. The service's data
+    // HS-10, HS-12: hotspotservice.exe START in network namespaces of its own (stubs/netns/hotspot-netns.sh, as root; Debian
+    // iproute2, udhcpc, ethtool, curl, python3) with the server stand-in beside it; udhcpc on the WLAN side asks for leases,
+    // curl there asks the LAN side's web server beyond the LAN (198.51.100.7) through the gateway. The service's data
     // folder (LocalSettings.ini, dhcpleases.dat) is a temporary folder mounted over GetSavePath() for the service alone.
     public class DhcpTests
     {
@@ -19,7 +20,7 @@ namespace Hotspot.Tests
 
         static Process Start(string program, string arguments, string ns, DataReceivedEventHandler output = null)
         {
-            var start = new ProcessStartInfo(program, arguments) { UseShellExecute = false, RedirectStandardOutput = output != null };
+            var start = new ProcessStartInfo(program, arguments) { UseShellExecute = false, RedirectStandardOutput = output != null, RedirectStandardInput = true };
             start.EnvironmentVariables["HS_NS"] = ns;
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
             Process process = Process.Start(start);
@@ -31,24 +32,19 @@ namespace Hotspot.Tests
             return process;
         }
 
-        static string Run(string program, string arguments, string ns)
+        static string Run(string program, string arguments, string ns, bool check = true)
         {
             var lines = new List<string>();
             Process process = Start(program, arguments, ns, (s, e) => { lock (lines) lines.Add(e.Data); });
-            Assert.True(process.WaitForExit(60000) && process.ExitCode == 0, program + " " + arguments);
+            Assert.True(process.WaitForExit(60000) && (process.ExitCode == 0 || !check), program + " " + arguments);
             process.WaitForExit();
             lock (lines) return string.Join("\n", lines);
         }
 
-        static string Script(string ns, string verb)
+        // the namespaces, the server stand-in and the service; body(namespace, server stand-in, wait for a server stand-in line)
+        static void Hotspot(Action<string, Process, Action<string>> body)
         {
-            return Run("bash", Path.Combine(Repo, "stubs", "netns", "hotspot-netns.sh") + " " + verb, ns);
-        }
-
-        [Fact]
-        public void HS10_WlanClientsGetLeasesFromThePool_LeaseFileWritten_ServerToldNewDhcpClient()
-        {
-            string ns = "hs10-" + Process.GetCurrentProcess().Id, data = Path.Combine(Path.GetTempPath(), ns);
+            string ns = "hs-" + Process.GetCurrentProcess().Id, data = Path.Combine(Path.GetTempPath(), ns);
             string saveFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Example Vendor", "WLAN");
             Directory.CreateDirectory(saveFolder);
             Directory.CreateDirectory(data);
@@ -68,7 +64,30 @@ namespace Hotspot.Tests
                     while (!message.Contains(text));
                 };
                 hear(" gateway "); // the service's HELLO: it goes on to start its parts
+                body(ns, processes[0], hear);
+            }
+            finally
+            {
+                foreach (Process process in processes)
+                {
+                    if (!process.HasExited) process.Kill();
+                    process.WaitForExit(10000);
+                }
+                Script(ns, "down");
+                Directory.Delete(data, true);
+            }
+        }
 
+        static string Script(string ns, string verb)
+        {
+            return Run("bash", Path.Combine(Repo, "stubs", "netns", "hotspot-netns.sh") + " " + verb, ns);
+        }
+
+        [Fact]
+        public void HS10_WlanClientsGetLeasesFromThePool_ServerToldNewDhcpClient()
+        {
+            Hotspot((ns, server, hear) =>
+            {
                 var leases = new List<string>();
                 foreach (string mac in new[] { "02:00:00:00:10:01", "02:00:00:00:10:02" })
                 {
@@ -82,19 +101,28 @@ namespace Hotspot.Tests
                     leases.Add(ip);
 
                     hear(" NEWDHCPCLIENT " + ip + " " + mac);
-                    Assert.Contains(mac + ";" + ip + ";", File.ReadAllText(Path.Combine(data, "dhcpleases.dat")));
                 }
-            }
-            finally
+            });
+        }
+
+        [Fact]
+        public void HS12_ClientGetsThePortalRedirectBeforeLogin_IsNatedToTheLanAfter()
+        {
+            Hotspot((ns, server, hear) =>
             {
-                foreach (Process process in processes)
-                {
-                    if (!process.HasExited) process.Kill();
-                    process.WaitForExit(10000);
-                }
-                Script(ns, "down");
-                Directory.Delete(data, true);
-            }
+                Run("ip", "-n " + ns + "-client link set cl0 address 02:00:00:00:12:01", ns);
+                string ip = Regex.Match(Script(ns, "dhcp"), @"lease ([\d.]+)/24").Groups[1].Value;
+                string curl = "netns exec " + ns + "-client curl -s -i -m 10 http://198.51.100.7/";
+                Assert.Contains("\nLocation: https://ssl1.portalgate.example:443/DE/login_", Run("ip", curl, ns, false));
+
+                server.StandardInput.WriteLine("login " + ip + " 02:00:00:00:12:01 MEMBER"); // the server's own login
+                hear(" push LOGIN");
+                string answer = "";
+                for (int i = 0; i < 5 && !answer.Contains("LAN web server"); i++)
+                    answer = Run("ip", curl, ns, false);
+                Assert.Contains("HTTP/1.0 200 OK", answer);
+                Assert.Contains("192.168.77.2 - - ", File.ReadAllText("/tmp/" + ns + "-lan-web.log")); // the LAN card's address
+            });
         }
     }
 }

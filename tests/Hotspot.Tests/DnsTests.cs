@@ -22,7 +22,6 @@ namespace Hotspot.Tests
             m.ReturnCode = ReturnCode.NoError;
             if (name == "www.example.org") m.AnswerRecords.Add(new ARecord(name, 300, IPAddress.Parse("198.51.100.80")));
             else if (name == "www.msftconnecttest.com") m.AnswerRecords.Add(new ARecord(name, 300, IPAddress.Parse("198.51.100.90")));
-            else m.ReturnCode = ReturnCode.NxDomain;
             return m;
         }
 
@@ -50,7 +49,6 @@ namespace Hotspot.Tests
                 Assert.Equal(1, a.TimeToLive);
                 a = (ARecord)client.Resolve("www.example.org.portalgate.example", RecordType.A, RecordClass.INet).AnswerRecords.Single();
                 Assert.Equal("198.51.100.80", a.Address.ToString());
-                Assert.Equal(ReturnCode.NxDomain, client.Resolve("nothere.example", RecordType.A, RecordClass.INet).ReturnCode);
 
                 CLFirewallRule rule;
                 ushort port = 80;

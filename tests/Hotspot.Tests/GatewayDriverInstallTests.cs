@@ -1,5 +1,7 @@
-// HS-4: the install counter of the gateway's filter driver (HKLM\SOFTWARE\Fabrikam\Drivers, value BLNDISRD).
-using InstallDriverHelper;
+// HS-4: the driver verbs of hotspotservice.exe: the install counter of the gateway's filter driver
+// (HKLM\SOFTWARE\Fabrikam\Drivers, value BLNDISRD) and the driver install tool (snetcfg stand-in, calls in SNETCFG_LOG).
+using System;
+using System.IO;
 using Microsoft.Win32;
 using Xunit;
 
@@ -8,36 +10,47 @@ namespace Hotspot.Tests
     [Collection("Hotspot")]
     public class GatewayDriverInstallTests
     {
-        public GatewayDriverInstallTests(GatewayFixture gw)
-        {
-        }
-
         private static object Value()
         {
             using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Fabrikam\Drivers"))
                 return key == null ? null : key.GetValue("BLNDISRD");
         }
 
-        [Fact]
-        public void InstallersAreCounted_TheDriverStaysUntilTheLastIsRemoved()
+        // runs a verb as the program does and returns the snetcfg calls so far; HOME is the temporary folder meanwhile, where
+        // UNINSTALL's netsh stand-in removes the SSL binding
+        private static string Verb(string verb, string folder)
         {
-            object before = Value();
+            string home = Environment.GetEnvironmentVariable("HOME"), log = Path.Combine(folder, "snetcfg.log");
+            Environment.SetEnvironmentVariable("HOME", folder);
+            Environment.SetEnvironmentVariable("SNETCFG_LOG", log);
             try
             {
-                bool installed;
+                typeof(RaldeZa.WLANMain).Assembly.EntryPoint.Invoke(null, new object[] { new[] { verb } });
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("HOME", home);
+            }
+            return File.Exists(log) ? File.ReadAllText(log) : "";
+        }
+
+        [Fact]
+        public void InstallVerbsCountInstallers_TheDriverIsRemovedWithTheLast()
+        {
+            object before = Value();
+            string folder = Path.Combine(Path.GetTempPath(), "hs4-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
                 Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Fabrikam\Drivers").SetValue("BLNDISRD", "");
-                Assert.True(CLNetworkFilterDriverInstallCounter.isDriverInstalled(out installed));
-                Assert.False(installed);
-                Assert.True(CLNetworkFilterDriverInstallCounter.AddInstallation("icwlan"));
-                Assert.True(CLNetworkFilterDriverInstallCounter.AddInstallation(" WlanStandalone"));
-                Assert.True(CLNetworkFilterDriverInstallCounter.AddInstallation("ICWLAN"));
+                Verb("INSTALL", folder);
+                string calls = Verb("INSTALLSTANDALONE", folder);
+                Assert.Equal(2, calls.Split(new[] { "|-l blndisrd_lwf.inf -c s -i nt_blndisrd" }, StringSplitOptions.None).Length - 1);
                 Assert.Equal("ICWLAN,WLANSTANDALONE", Value());
-                Assert.True(CLNetworkFilterDriverInstallCounter.RemoveInstallation("icwlan"));
-                Assert.True(CLNetworkFilterDriverInstallCounter.isDriverInstalled(out installed));
-                Assert.True(installed);
-                Assert.True(CLNetworkFilterDriverInstallCounter.RemoveInstallation("WLANSTANDALONE"));
-                Assert.True(CLNetworkFilterDriverInstallCounter.isDriverInstalled(out installed));
-                Assert.False(installed);
+                Assert.DoesNotContain("-u nt_blndisrd", Verb("UNINSTALL", folder));
+                Assert.Equal("WLANSTANDALONE", Value());
+                Assert.Contains("-u nt_blndisrd", Verb("UNINSTALLSTANDALONE", folder));
+                Assert.Equal("", Value());
             }
             finally
             {
@@ -46,6 +59,7 @@ namespace Hotspot.Tests
                     key.DeleteValue("BLNDISRD", false);
                 else
                     key.SetValue("BLNDISRD", before);
+                Directory.Delete(folder, true);
             }
         }
     }

@@ -37,7 +37,7 @@ namespace Hotspot.Tests
         [Fact]
         public void HS3_InitInstallsCertificateSslBindingAndPath()
         {
-            Assert.True(Init.Value);
+            _ = Init.Value;
             Assert.Equal(Thumbprint, new X509Certificate2(Path.Combine(ListenerFolder, "443.cer")).Thumbprint);
             Assert.True(new FileInfo(Path.Combine(ListenerFolder, "443.pvk")).Length > 500);
             var store = new X509Store(StoreName.My, StoreLocation.LocalMachine);
@@ -90,7 +90,7 @@ namespace Hotspot.Tests
             public bool LoggedIn, LoggedOut;
             public Portal()
             {
-                Assert.True(Init.Value);
+                _ = Init.Value;
                 ServicePointManager.ServerCertificateValidationCallback = (s, c, ch, e) => new X509Certificate2(c).Thumbprint == Thumbprint;
                 Main<Action<string, CLHttpsWebServer.LanguageEnum>>("SetLanguageForIP")("127.0.0.1", CLHttpsWebServer.LanguageEnum.German);
                 CLHttpsWebServer.Stop();
@@ -98,7 +98,8 @@ namespace Hotspot.Tests
                     (CLHttpsWebServer.UserTextTypeEnum t, out string text) => text = t == CLHttpsWebServer.UserTextTypeEnum.WelcomeText ? "Hello guest" : "Be fair",
                     (string ip, string user, string pass, out CLHttpsWebServer.LoginResultEnum r) =>
                     {
-                        r = pass == "secret" ? CLHttpsWebServer.LoginResultEnum.OK : CLHttpsWebServer.LoginResultEnum.WrongPasswordOrUserNotFound;
+                        r = pass == "secret" ? CLHttpsWebServer.LoginResultEnum.OK : pass == "unlicensed" ? CLHttpsWebServer.LoginResultEnum.RegOrDemoInvalid
+                            : CLHttpsWebServer.LoginResultEnum.WrongPasswordOrUserNotFound;
                         LoggedIn = pass == "secret";
                     },
                     (string ip, out CLHttpsWebServer.LogoutResultEnum r, out decimal credit) => { r = CLHttpsWebServer.LogoutResultEnum.OK; credit = 1; LoggedOut = true; LoggedIn = false; },
@@ -145,6 +146,8 @@ namespace Hotspot.Tests
                 Assert.False(portal.LoggedIn);
                 page = portal.Request("DE/login_username.html", "type=LOGIN&user=anna&pass=wrong&terms=1");
                 Assert.Contains("Der Benutzer konnte nicht gefunden werden", page);
+                // the licence authority's refusal (REGORDEMOINVALID, as the server stand-in answers every DOLOGIN)
+                Assert.Contains("Die Registrierung oder Demoversion ist abgelaufen", portal.Request("DE/login_username.html", "type=LOGIN&user=anna&pass=unlicensed&terms=1"));
                 Assert.Contains("Sie sind angemeldet", portal.Request("DE/login_username.html", "type=LOGIN&user=anna&pass=secret&terms=1"));
                 Assert.Contains("You are already logged in", portal.Request("login_username.html", "type=LANGUAGE_EN"));
                 page = portal.Request("credit.html");

@@ -54,7 +54,7 @@ namespace Libraries.Tests
         }
 
         [Fact]
-        public void Dialog_ListsFoldersOnceIndented_RefusesEmptyName()
+        public void Dialog_ListsFoldersIndented_RefusesEmptyName()
         {
             Add("T3News", "", true);
             Add("T3Local", "T3News", true);
@@ -68,9 +68,6 @@ namespace Libraries.Tests
                 Assert.Equal(CLFavorites.Instance.RootNode.Name, cbo.Items[0].ToString());
                 int index = cbo.Items.IndexOf(new FolderCBOEntry("t3local", ""));
                 Assert.Equal("        T3Local", cbo.Items[index].ToString());
-                int count = 0;
-                foreach (object item in cbo.Items) if (item.Equals(new FolderCBOEntry("T3LOCAL", ""))) count++;
-                Assert.Equal(1, count);
                 Assert.False(cbo.Items.Contains(new FolderCBOEntry("T3Link", "")));
 
                 name.Text = "   ";

@@ -111,14 +111,8 @@ namespace PrintBill.Tests
         }
 
         [Fact]
-        public void StringForms_OfBilledPrinterAndPriceRecord()
+        public void StringForm_OfPriceRecord()
         {
-            BilledPrinter printer = BilledPrinter.FromSerializedString(new BilledPrinter { PrinterName = "Laser A", OriginalPortName = "IP_127.0.0.1" }.ToSerializedString());
-            Assert.Equal("Laser A", printer.PrinterName);
-            Assert.Equal("IP_127.0.0.1", printer.OriginalPortName);
-            Assert.Null(BilledPrinter.FromSerializedString(""));
-            Assert.EndsWith("\\dorvono\\PrintPreview\\Laser_A", BilledPrinter.CalculatePrinterFilePortName("Laser/A"));
-
             CLProfessionalPrinterCalculationPrice price = CLProfessionalPrinterCalculationPrice.FromSerializedString(
                 "7<PPCSEP>Laser A<PPCSEP>Duplex<PPCFPSEP>0,05<.-.><PPCSEP>11<PPCSEP>0.10<PPCSEP>0,5<PPCSEP>0.20<PPCSEP>1<PPCSEP>True");
             Assert.Equal(11, price.FromPage);

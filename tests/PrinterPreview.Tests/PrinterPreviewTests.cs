@@ -48,7 +48,10 @@ public class PrinterPreviewTests : IDisposable
 
     public void Dispose()
     {
-        // the program's links first (Close raises no DisConnect), then the peers
+        // the program's links first, then the peers. Close raises DisConnect: as in PreviewFRM_Closed the preview is
+        // gone (no reconnect to the print server), and isCloseServerSocket keeps the service's handler from reconnecting
+        CLPrinterPreview.myPreviewFrm = null;
+        CLPrinterPreview.isCloseServerSocket = true;
         CLPrinterPreview.CloseServerSocket();
         CLPrinterPreview.ClosePrintServerSocket();
         typeof(CLPrinterPreview).GetField("CommToService", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
@@ -59,7 +62,6 @@ public class PrinterPreviewTests : IDisposable
         CLPrinterPreview.PaymentDialog = null;
         peers.ForEach(p => p.Dispose());
         CLPrinterPreview.IsClientLocked = false;
-        CLPrinterPreview.myPreviewFrm = null;
         try { Directory.Delete(dir, true); } catch { }
     }
 
@@ -99,20 +101,6 @@ public class PrinterPreviewTests : IDisposable
     }
 
     [Fact]
-    public void PrinterListFromTheService_IsParsedWithTiersAndNotOfferedModes()
-    {
-        PrinterCalculationStruct p = PrinterCalculationStruct.GetDataFromString(CopierB);
-        Assert.Equal("Copier B", p.PrinterName);
-        Assert.Equal(-1m, p.PagePriceColor);
-        Assert.Equal(2, p.BlockPriceList.Count);
-        Assert.Equal(11, p.BlockPriceList[1].From);
-        Assert.Equal(0.05m, p.BlockPriceList[1].Price);
-        Assert.True(p.FreePrintingOnLockScreen);
-        Assert.Equal(2, p.FreePrintingOnLockScreenPageCount);
-        Assert.Equal("PS1", p.PrintServerName);
-    }
-
-    [Fact]
     public void Preview_PricesPagesTimesCopies_FlatAndColour()
     {
         using (PreviewFRM frm = OpenPreview())
@@ -135,6 +123,7 @@ public class PrinterPreviewTests : IDisposable
         using (PreviewFRM frm = OpenPreview())
         {
             SelectPrinter(frm, "Copier B");
+            Assert.Equal("PS1", frm.GetPrintServerNameForSelectedPrinter());  // the print server the job goes to
             Assert.Equal("0.10", Field<TextBox>(frm, "txtPricePage").Text);
             Assert.False(Field<RadioButton>(frm, "rdPrintColor").Enabled);
 
@@ -218,8 +207,8 @@ public class PrinterPreviewTests : IDisposable
             : d[0] == "FILETRANSFER" ? "PRINTING" : null);
     }
 
-    /// <summary>The V2008 preview with Laser A chosen and OK pressed (3 pages, 0.30); the pages carry a dpi, as spooled JPGs do.</summary>
-    PreviewFRM PressOk()
+    /// <summary>The V2008 preview with Laser A chosen (3 pages, 0.30); the pages carry a dpi, as spooled JPGs do.</summary>
+    PreviewFRM ChooseLaserA()
     {
         foreach (string jpg in Directory.GetFiles(dir, "*.jpg"))
         {
@@ -231,7 +220,6 @@ public class PrinterPreviewTests : IDisposable
         CLPrinterPreview.ClientID = "PC1";
         PreviewFRM frm = OpenPreview();
         SelectPrinter(frm, "Laser A");
-        typeof(PreviewFRM).GetMethod("btnOK_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(frm, new object[] { null, EventArgs.Empty });
         return frm;
     }
 
@@ -249,8 +237,9 @@ public class PrinterPreviewTests : IDisposable
     {
         Peer service = Listen(8961, d => d[0] == "REQUESTPRINTERPREVIEWCHECKCREDIT" ? "RESPONSEPRINTERPREVIEWCHECKCREDIT" + Sep + "OK" : null);
         Peer printServer = ListenAsPrintServer();
-        using (PressOk())
+        using (PreviewFRM frm = ChooseLaserA())
         {
+            typeof(PreviewFRM).GetMethod("btnOK_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(frm, new object[] { null, EventArgs.Empty });
             string[] credit = Fields(service.WaitFor("REQUESTPRINTERPREVIEWCHECKCREDIT"));
             Assert.Equal(new[] { "0.30", "PC1" }, new[] { credit[1], credit[2] });
 
@@ -281,12 +270,20 @@ public class PrinterPreviewTests : IDisposable
         return null;
     }
 
-    /// <summary>What the payment dialog's OK does (CLPrinterPreview.ShowPaymentDialog): its code pays the price asked for.</summary>
-    static void Pay(string code, decimal price)
+    /// <summary>Waits for the payment dialog the program opens (CLPrinterPreview.ShowPaymentDialog), enters the code and
+    /// presses its OK.</summary>
+    static void EnterLoginCode(string code)
     {
-        Field<TextBox>(CLPrinterPreview.PaymentDialog, "txtLoginCode").Text = code;
-        CLPrinterPreview.PayingLoginCode = CLPrinterPreview.PaymentDialog.LoginCode;
-        CLPrinterPreview.SendPayment(CLPrinterPreview.PaymentDialog.LoginCode, price, CLPrinterPreview.ClientID);
+        for (int i = 0; i < 200; i++, Thread.Sleep(100))
+        {
+            CLPaymentDialog dlg = CLPrinterPreview.PaymentDialog;
+            if (dlg != null && dlg.Visible && dlg.IsHandleCreated)
+            {
+                dlg.Invoke(new MethodInvoker(() => { Field<TextBox>(dlg, "txtLoginCode").Text = code; Field<Button>(dlg, "btnOK").PerformClick(); }));
+                return;
+            }
+        }
+        throw new TimeoutException("payment dialog");
     }
 
     [Fact]
@@ -297,21 +294,28 @@ public class PrinterPreviewTests : IDisposable
             : d[0] == "SENDPAYMENT" ? "RESPONSESENDPAYMENTRESULT" + Sep + (d[1] == "4711" ? "OK" : "ERROR" + Sep + "Login-Code " + d[1] + " unbekannt.")
             : null);
         Peer printServer = ListenAsPrintServer();
-        using (PressOk())
+        // the preview runs as the program runs it (Application.Run on its UI thread); OK is clicked once it is shown
+        PreviewFRM frm = null;
+        Thread ui = new Thread(() =>
         {
-            service.WaitFor("REQUESTPRINTERPREVIEWCHECKCREDIT");
-            CLPrinterPreview.PaymentDialog = new CLPaymentDialog();
-            Pay("1234", 0.30m);
-            Assert.Equal("Login-Code 1234 unbekannt.", CloseMessageBox());
-            string[] payment = Fields(service.WaitFor("SENDPAYMENT"));
-            Assert.Equal(new[] { "1234", "0.30", "PC1" }, new[] { payment[1], payment[2], payment[3] });
-            Assert.Null(CLPrinterPreview.PayingLoginCode);
-            Assert.Equal(0, printServer.Count);
+            frm = ChooseLaserA();
+            frm.Shown += (s, e) => Field<Button>(frm, "btnOK").PerformClick();
+            Application.Run(frm);
+        });
+        ui.Start();
 
-            Pay("4711", 0.30m);
-            string[] hello = Fields(printServer.WaitFor("HELLO. PLEASURE TO MEET YOU, TOO!"));
-            Assert.Equal("4711", hello[7]);                                   // the paying login code goes with the job
-            Assert.Equal(3, JpgEntries(printServer.WaitFor("FILETRANSFER").ByteData));
-        }
+        EnterLoginCode("1234");
+        Assert.Equal("Login-Code 1234 unbekannt.", CloseMessageBox());
+        string[] payment = Fields(service.WaitFor("SENDPAYMENT"));
+        Assert.Equal(new[] { "1234", "0.30", "PC1" }, new[] { payment[1], payment[2], payment[3] });
+        Assert.Null(CLPrinterPreview.PayingLoginCode);
+        Assert.Equal(0, printServer.Count);
+
+        frm.Invoke(new MethodInvoker(Field<Button>(frm, "btnOK").PerformClick));     // OK again: the dialog opens again
+        EnterLoginCode("4711");
+        string[] hello = Fields(printServer.WaitFor("HELLO. PLEASURE TO MEET YOU, TOO!"));
+        Assert.Equal("4711", hello[7]);                                   // the paying login code goes with the job
+        Assert.Equal(3, JpgEntries(printServer.WaitFor("FILETRANSFER").ByteData));
+        Assert.True(ui.Join(TimeSpan.FromSeconds(20)));                   // PRINTING closes the preview
     }
 }

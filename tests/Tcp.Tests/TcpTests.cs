@@ -80,10 +80,11 @@ public class TcpTests
             Assert.True(client.Connect("127.0.0.1", port));
             Assert.True(connected.WaitOne(Wait));
             client.Close();
+            Assert.True(clientLost.WaitOne(0)); // Close() raises DisConnect on the own side
             Assert.True(serverLost.WaitOne(Wait));
-            Assert.False(clientLost.WaitOne(200)); // Close() raises no DisConnect on the own side
 
             // the server closes
+            clientLost.Reset();
             connected.Reset();
             Assert.True(client.Connect("127.0.0.1", port));
             Assert.True(connected.WaitOne(Wait));
@@ -95,6 +96,35 @@ public class TcpTests
         finally
         {
             client.Close();
+            server.CloseSockets();
+        }
+    }
+
+    [Fact]
+    public void ByteTextSplitOverTwoReads()
+    {
+        int port = FreePort();
+        DataArrivalEventArgs atServer = null;
+        ManualResetEvent serverGot = new ManualResetEvent(false);
+        ServerCommunication server = new ServerCommunication();
+        server.DataArrival += (s, e) => { atServer = e; serverGot.Set(); };
+        server.ListenOnPort(port);
+        byte[] package = PacketHelper.CreatePackage("HELLOWORLD", new byte[0]);
+        try
+        {
+            using (Socket raw = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp) { NoDelay = true })
+            {
+                raw.Connect(IPAddress.Loopback, port);
+                raw.Send(package, 0, 45, SocketFlags.None); // both headers and "HELLO"
+                Thread.Sleep(300);
+                raw.Send(package, 45, package.Length - 45, SocketFlags.None);
+                Assert.True(serverGot.WaitOne(Wait));
+                Assert.Equal("HELLOWORLD", atServer.Data);
+                Assert.Empty(atServer.ByteData);
+            }
+        }
+        finally
+        {
             server.CloseSockets();
         }
     }

@@ -103,7 +103,7 @@ namespace CopyShopManager_AdvancedTCPCommunication
 
 		private string GetAppPath()
 		{
-			string path=Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase).Substring(Path.DirectorySeparatorChar == '/' ? 5 : 6);
+			string path=Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase).Substring(6);
 			
 			if (path.EndsWith("\\"))
 			{

@@ -295,7 +295,7 @@ namespace AdvancedTCPCommunication
               worknc.DataBufferPos += len;
               i += len;
 
-              if (resultSP.dataBuffer.Length == i) // no data left, wait for data
+              if (iRx == i && worknc.DataBufferPos != worknc.DataBuffer.Length) // no data left, wait for data
               {
                 WaitForData(resultSP.m_currentSocket);
                 return;

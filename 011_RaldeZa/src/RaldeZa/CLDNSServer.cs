@@ -293,7 +293,7 @@ namespace RaldeZa
                                 request.AdditionalRecords.Add(record);
                             }
 
-                            request.ReturnCode = answer.ReturnCode;
+                            request.ReturnCode = ReturnCode.NoError;
 
                             return request;
                         }

@@ -271,8 +271,8 @@ namespace RaldeZa
 
                 if (endProgram && m_WaitForEnd != null)
                 {
-                    m_WaitForEnd.Set();
                     Thread.Sleep(500);
+                    m_WaitForEnd.Set();
                 }
             }
             catch (Exception ex)

@@ -25,7 +25,7 @@ namespace MultiLang
 
         static public String ml_string(Int32 StringID, String Text)
         {
-            return ResMgr.GetString("_" + StringID.ToString()) ?? Text;
+            return ResMgr.GetString("_" + StringID.ToString());
         }
 
         static public String ml_resource(Int32 StringID)

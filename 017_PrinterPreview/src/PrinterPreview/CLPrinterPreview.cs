@@ -1147,9 +1147,7 @@ namespace PrinterPreview
                         CommToPrintServer.Close();
                         break;
                 }
-                // a new connection makes the print server greet again, which starts the transfer of this job
-                // (ClientCommunication.Close raises no DisConnect, whose handler would reconnect)
-                TryConnectToPrintServer(printServerName);
+                
             }
             
 			return true;

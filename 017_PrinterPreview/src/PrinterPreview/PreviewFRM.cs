@@ -1342,6 +1342,55 @@ namespace PrinterPreview
         {
             return null;
         }
+
+        /// <summary>
+        /// The chosen pages (V2010: the print server's images, else the chosen EMF/JPG files) as a temporary XPS
+        /// file for the fax; SendFaxRequest deletes it.
+        /// </summary>
+        public override string GetXPSPathToPrint(int FromPage, int ToPage)
+        {
+            try
+            {
+                List<Image> pages = new List<Image>();
+                if (CLPrinterPreview.ProtocolVersion == CLPrinterPreview.ProtocolVersionEnum.V2010)
+                    for (int i = FromPage; i <= ToPage; i++) pages.Add(CLPrinterPreview.PreviewImages[i]);
+                else
+                    foreach (object page in CLFileTransfer.EmfPathList) pages.Add(Image.FromFile(page.ToString()));
+
+                System.Windows.Documents.FixedDocument doc = new System.Windows.Documents.FixedDocument();
+                foreach (Image img in pages)
+                {
+                    MemoryStream png = new MemoryStream();
+                    using (Bitmap bmp = new Bitmap(img))
+                        bmp.Save(png, System.Drawing.Imaging.ImageFormat.Png);
+                    png.Position = 0;
+                    System.Windows.Documents.FixedPage fixedPage = new System.Windows.Documents.FixedPage();
+                    fixedPage.Width = img.Width * 96.0 / img.HorizontalResolution;
+                    fixedPage.Height = img.Height * 96.0 / img.VerticalResolution;
+                    System.Windows.Controls.Image content = new System.Windows.Controls.Image();
+                    content.Source = System.Windows.Media.Imaging.BitmapFrame.Create(png);
+                    content.Width = fixedPage.Width;
+                    content.Height = fixedPage.Height;
+                    fixedPage.Children.Add(content);
+                    System.Windows.Documents.PageContent pageContent = new System.Windows.Documents.PageContent();
+                    ((System.Windows.Markup.IAddChild)pageContent).AddChild(fixedPage);
+                    doc.Pages.Add(pageContent);
+                    if (CLPrinterPreview.ProtocolVersion != CLPrinterPreview.ProtocolVersionEnum.V2010)
+                        img.Dispose(); // frees the page file
+                }
+
+                string filePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString() + ".xps");
+                System.Windows.Xps.Packaging.XpsDocument xps = new System.Windows.Xps.Packaging.XpsDocument(filePath, FileAccess.ReadWrite);
+                System.Windows.Xps.Packaging.XpsDocument.CreateXpsDocumentWriter(xps).Write(doc);
+                xps.Close();
+                return filePath;
+            }
+            catch (Exception ex)
+            {
+                Logwriter.CLLogwriter.getInstance().WriteLog(ex.Message, "GetXPSPathToPrint", Logwriter.CLLogwriter.LogFileType.PrintPreviewLog);
+            }
+            return null;
+        }
 	}
 
 }

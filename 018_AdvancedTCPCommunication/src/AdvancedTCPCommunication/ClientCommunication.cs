@@ -9,7 +9,8 @@ namespace AdvancedTCPCommunication
 {
     /// <summary>
     /// Client end of the TCP link. Uses the packets of ServerCommunication (PacketHelper) and,
-    /// with UseEncryption, its _SET_ENCRYPTION_ handshake. Close() raises no DisConnect.
+    /// with UseEncryption, its _SET_ENCRYPTION_ handshake. Close() raises DisConnect on the calling thread;
+    /// Connect replaces a former connection without it.
     /// </summary>
     public class ClientCommunication
     {
@@ -64,7 +65,7 @@ namespace AdvancedTCPCommunication
         /// <returns>true if connected</returns>
         public bool Connect(string host, int port)
         {
-            Close();
+            CloseSocket(Detach());
             Socket socket = null;
             try
             {
@@ -163,18 +164,33 @@ namespace AdvancedTCPCommunication
         }
 
         /// <summary>
-        /// Closes the connection.
+        /// Closes the connection and raises DisConnect if there was one.
         /// </summary>
         public void Close()
         {
-            Socket socket;
+            Socket socket = Detach();
+            if (socket == null)
+                return;
+            CloseSocket(socket);
+            try
+            {
+                OnDisConnect(new DisConnectEventArgs(socket));
+            }
+            catch (Exception ex)
+            {
+                CommLogWriter.Instance.WriteLog(ex.Message, "Close", CommLogWriter.CommLogFileType.CommunicationDebugLog);
+            }
+        }
+
+        private Socket Detach()
+        {
             lock (m_Lock)
             {
-                socket = m_Socket;
+                Socket socket = m_Socket;
                 m_Socket = null;
                 m_PrivateKey = null;
+                return socket;
             }
-            CloseSocket(socket);
         }
 
         private static void CloseSocket(Socket socket)
