@@ -2,7 +2,8 @@
 // hotspotservice.exe (011 ObjMngCommunication) connects to on ServiceIP:8654 over AdvancedTCPCommunication
 // with encryption. It greets (HELLO), sends SETOPTIONS built from options.txt, answers DOLOGOUT, STATUS
 // and CHANGEPASSWORD (against accounts.txt), logs NEWDHCPCLIENT/REMOVEDDHCPCLIENT, and pushes LOGIN,
-// LOGOUT, LOGGEDINCLIENTS, CUSTOMERMOVED and SETOPTIONS on commands read from standard input.
+// LOGOUT, LOGGEDINCLIENTS, CUSTOMERMOVED and SETOPTIONS on commands read from standard input; a pushed login
+// (login IP MAC TYPE NAME) holds the account NAME of accounts.txt for STATUS, CHANGEPASSWORD and DOLOGOUT.
 // As licence authority it always refuses: every DOLOGIN is answered REGORDEMOINVALID, SETOPTIONS always
 // has web-block off, and after each SETOPTIONS it sends SETREGISTATION False (not registered).
 // Usage: mono HotspotServer.exe [data folder holding options.txt and accounts.txt] [port]
@@ -70,7 +71,7 @@ namespace HotspotServer
         private static string B64(string s) { return Convert.ToBase64String(Encoding.UTF8.GetBytes(s ?? "")); }
         private static string UnB64(string s) { try { return Encoding.UTF8.GetString(Convert.FromBase64String(s)); } catch { return ""; } }
 
-        /// <summary>Commands: login IP MAC TYPE | logout IP | moved IP | clients | options</summary>
+        /// <summary>Commands: login IP MAC TYPE [NAME of accounts.txt] | logout IP | moved IP | clients | options</summary>
         private static void Command(string line)
         {
             string[] p = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
@@ -79,7 +80,8 @@ namespace HotspotServer
             {
                 case "login":
                     if (p.Length < 4) break;
-                    lock (s_Lock) s_Sessions[p[1]] = new Session() { Account = new Account() { Type = p[3], Name = p[1] }, Mac = p[2], LoginTime = DateTime.Now };
+                    Account account = p.Length > 4 ? LoadAccounts().FirstOrDefault(a => a.Name == p[4]) : null;
+                    lock (s_Lock) s_Sessions[p[1]] = new Session() { Account = account ?? new Account() { Type = p[3], Name = p[1] }, Mac = p[2], LoginTime = DateTime.Now };
                     Push("LOGIN" + Sep + p[1] + Sep + p[2] + Sep + p[3]);
                     break;
                 case "logout":
