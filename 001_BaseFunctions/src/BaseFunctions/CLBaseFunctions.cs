@@ -111,7 +111,10 @@ namespace BaseFunctions
 		{
 			try
 			{
-				int startpos = message.IndexOf(" "+valueName+"=")+valueName.Length+2;
+				int namepos = message.IndexOf(" "+valueName+"=");
+				if (namepos == -1)
+					return "";
+				int startpos = namepos+valueName.Length+2;
 				string MessageFind = message.Substring(startpos);
 				if (MessageFind.StartsWith("\""))
 				{
@@ -568,10 +571,7 @@ namespace BaseFunctions
 
 		public static int Gauss(double val)
 		{
-			if (( (int) val ) == val)
-				return (int)val;
-			else
-				return ((int)((int) val + 1));
+			return (int)Math.Ceiling(val);
 		}
 		public static int Gauss(decimal val, string Format)
 		{
@@ -598,10 +598,13 @@ namespace BaseFunctions
 		#region launch an external program (e.g. by an Java-Application)
 		private static string m_sResult;
 		private static Process m_oProc;
+		private static readonly object m_oRunLock = new object();
 
 		public static string Run(string sFilePath, string sArgs, string sInput,
 			string sWorkingDir, int nWaitTime)
 		{
+			lock(m_oRunLock)
+			{
 			m_sResult = "";
 			m_oProc = new Process();
 
@@ -615,8 +618,8 @@ namespace BaseFunctions
 				procInfo.WorkingDirectory = sWorkingDir;
 
 			procInfo.UseShellExecute = false;
-			procInfo.RedirectStandardOutput = true;
-			procInfo.RedirectStandardError = true;
+			procInfo.RedirectStandardOutput = nWaitTime > 0;
+			procInfo.RedirectStandardError = nWaitTime > 0;
 			if(sInput != null && sInput != "")
 				procInfo.RedirectStandardInput = true;
 
@@ -680,6 +683,7 @@ namespace BaseFunctions
 			catch
 			{
 				return null;
+			}
 			}
 		}
 
