@@ -70,6 +70,7 @@ namespace BaseFunctions.ConvertFunctions
         {
             byte isum = 0;
 
+            BitArray = (byte[])BitArray.Clone();
             Array.Reverse(BitArray);
 
             if (BitArray.Length == 8)
