@@ -56,7 +56,7 @@ namespace BaseFunctions.Encryption
             encStream.Close();
             dataStream.Close();
 
-            return new UnicodeEncoding().GetString(dataStream.ToArray());;
+            return Convert.ToBase64String(dataStream.ToArray());
         }
 
         public static String EncryptData(byte[] desKey, byte[] desIV, String data)
@@ -70,7 +70,7 @@ namespace BaseFunctions.Encryption
             encStream.Close();
             dataStream.Close();
 
-            return new UnicodeEncoding().GetString(dataStream.ToArray());
+            return Convert.ToBase64String(dataStream.ToArray());
         }
 
         public static String DecryptData(String data, byte[] desKey, byte[] desIV)
@@ -78,7 +78,16 @@ namespace BaseFunctions.Encryption
             try
             {
                 MemoryStream dataStream = new MemoryStream();
-                byte[] dataToDecrypt = new UnicodeEncoding().GetBytes(data);
+                byte[] dataToDecrypt;
+                try
+                {
+                    dataToDecrypt = Convert.FromBase64String(data);
+                }
+                catch (FormatException)
+                {
+                    // text of an earlier version: the cipher bytes as UTF-16
+                    dataToDecrypt = new UnicodeEncoding().GetBytes(data);
+                }
 
                 var des = new TripleDESCryptoServiceProvider();
                 CryptoStream encStream = new CryptoStream(dataStream, des.CreateDecryptor(desKey, desIV), CryptoStreamMode.Write);
