@@ -16,11 +16,14 @@ namespace BaseFunctions.NetWork
         {
 
             IPAddress ip = IPAddress.Parse(ipAdress);
+            if (ip.AddressFamily != System.Net.Sockets.AddressFamily.InterNetwork)
+                return string.Empty;
 
             byte[] macAddr = new byte[6];
             int macAddrLen = macAddr.Length;
             
-            SendARP((int)ip.Address, 0, macAddr, ref macAddrLen);
+            if (SendARP((int)ip.Address, 0, macAddr, ref macAddrLen) != 0)
+                return string.Empty;
 
             byte[] BAddress = ip.GetAddressBytes();
 
