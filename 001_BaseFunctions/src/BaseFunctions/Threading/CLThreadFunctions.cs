@@ -69,7 +69,7 @@ namespace BaseFunctions.Threading
                 // that of any other process with the same name. This can occur if another process
                 // is using the same process name.
                 if ((p.Id != CurrentProcess.Id)
-                    && Assembly.GetExecutingAssembly().Location.Replace("/", "\\") == CurrentProcess.MainModule.FileName)
+                    && p.MainModule.FileName == CurrentProcess.MainModule.FileName)
                 {
                     return p;
                 }
