@@ -238,11 +238,18 @@ namespace HelperClasses
                         Ptab.PID = processArray1[i].Id.ToString();
                         Ptab.Name = processArray1[i].ProcessName;
                         Ptab.User = "";
-                        if (processArray1[i].ProcessName != "System" && 
-                            processArray1[i].ProcessName != "Idle")
-                            Ptab.EXE = processArray1[i].MainModule.ModuleName;
-                        else
+                        try
+                        {
+                            if (processArray1[i].ProcessName != "System" && 
+                                processArray1[i].ProcessName != "Idle")
+                                Ptab.EXE = processArray1[i].MainModule.ModuleName;
+                            else
+                                Ptab.EXE = "";
+                        }
+                        catch
+                        {
                             Ptab.EXE = "";
+                        }
                         m_SnapShotProcessList.Add(Ptab.PID, Ptab);
                     }
                     catch (Exception )
@@ -325,7 +332,13 @@ namespace HelperClasses
                         //Erzwungenes beenden der Prozesse
                         if (m_EnforceKillProcess.Contains(processArray1[i].ProcessName))
                         {
-                            processArray1[i].Kill();
+                            try
+                            {
+                                processArray1[i].Kill();
+                            }
+                            catch (Exception)
+                            {
+                            }
                         }
                     }
                 }
@@ -466,9 +479,15 @@ namespace HelperClasses
                 {
                     if (processArray1[i].ProcessName.ToUpper() == ProcessName.ToUpper())
                     {
-                        if (fileNameWithPath == null || processArray1[i].MainModule.FileName.ToUpper() == fileNameWithPath.ToUpper())
+                        try
                         {
-                            return true;
+                            if (fileNameWithPath == null || processArray1[i].MainModule.FileName.ToUpper() == fileNameWithPath.ToUpper())
+                            {
+                                return true;
+                            }
+                        }
+                        catch
+                        {
                         }
                     }
                 }
@@ -564,7 +583,11 @@ namespace HelperClasses
                     tokenUser =
                     (TOKEN_USER)System.Runtime.InteropServices.Marshal.PtrToStructure(ptr,
                        typeof(TOKEN_USER));
-                    SID = tokenUser.User.Sid;
+                    int sidLength = 8 + 4 * System.Runtime.InteropServices.Marshal.ReadByte(tokenUser.User.Sid, 1);
+                    byte[] sidBytes = new byte[sidLength];
+                    System.Runtime.InteropServices.Marshal.Copy(tokenUser.User.Sid, sidBytes, 0, sidLength);
+                    SID = System.Runtime.InteropServices.Marshal.AllocHGlobal(sidLength);
+                    System.Runtime.InteropServices.Marshal.Copy(sidBytes, 0, SID, sidLength);
                 }
                 return result;
             }
@@ -589,12 +612,15 @@ namespace HelperClasses
             SID = string.Empty;
             try
             {
-                Process MyProcess = Process.GetProcessById(PID);
-                if (DumpUserInfo(MyProcess.Handle, out pSID))
+                using (Process MyProcess = Process.GetProcessById(PID))
                 {
-                    ConvertSidToStringSid(pSID, ref SID);
+                    if (DumpUserInfo(MyProcess.Handle, out pSID))
+                    {
+                        ConvertSidToStringSid(pSID, ref SID);
+                        System.Runtime.InteropServices.Marshal.FreeHGlobal(pSID);
+                    }
+                    return MyProcess.ProcessName;
                 }
-                return MyProcess.ProcessName;
             }
             catch
             {
