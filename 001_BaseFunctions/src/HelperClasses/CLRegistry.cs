@@ -32,7 +32,8 @@ namespace HelperClasses
 				if( _key == null )
 					_key=HKEY.CreateSubKey(SubSection);
 				
-				_key.SetValue(Name, Value);
+				using (_key)
+					_key.SetValue(Name, Value);
 				return true;
 			}
 			catch
@@ -66,7 +67,15 @@ namespace HelperClasses
 					_key = Microsoft.Win32.Registry.CurrentUser;
 				}
 
-				return WriteRegistryKey(_key, SubSection, Name, Value);
+				try
+				{
+					return WriteRegistryKey(_key, SubSection, Name, Value);
+				}
+				finally
+				{
+					if( UserName != "" && _key != null )
+						_key.Close();
+				}
 			}
 			catch
 			{
@@ -93,7 +102,8 @@ namespace HelperClasses
 					Value=null;
 					return false;
 				}
-				Value=regSubKey.GetValue(Name);
+				using (regSubKey)
+					Value=regSubKey.GetValue(Name);
 
 			}
 			catch
@@ -118,8 +128,10 @@ namespace HelperClasses
 		{
 			try
 			{
-				if (HKEY.OpenSubKey(SubSection, true) != null)
+				Microsoft.Win32.RegistryKey _key=HKEY.OpenSubKey(SubSection, true);
+				if (_key != null)
 				{
+					_key.Close();
 					HKEY.DeleteSubKeyTree(SubSection);
 					return true;
 				}
@@ -158,7 +170,15 @@ namespace HelperClasses
 					_key = Microsoft.Win32.Registry.CurrentUser;
 				}
 
-				return DeleteRegistryKey(_key, SubSection);
+				try
+				{
+					return DeleteRegistryKey(_key, SubSection);
+				}
+				finally
+				{
+					if( UserName != "" && _key != null )
+						_key.Close();
+				}
 
 			}
 			catch
@@ -189,6 +209,10 @@ namespace HelperClasses
 					catch
 					{
 						return false;
+					}
+					finally
+					{
+						_key.Close();
 					}
 				}
 				else
@@ -227,7 +251,15 @@ namespace HelperClasses
 					_key = Microsoft.Win32.Registry.CurrentUser;
 				}
 
-				return DeleteRegistryKey(_key, SubSection, Value);
+				try
+				{
+					return DeleteRegistryKey(_key, SubSection, Value);
+				}
+				finally
+				{
+					if( UserName != "" && _key != null )
+						_key.Close();
+				}
 
 			}
 			catch
@@ -257,12 +289,13 @@ namespace HelperClasses
 		{
 			System.Management.ManagementScope oMs = new System.Management.ManagementScope(@"\root\cimv2"); 
 			System.Management.SelectQuery SelectQuery = new System.Management.SelectQuery("SELECT * FROM Win32_UserAccount");
-			System.Management.ManagementObjectSearcher oSearcher = new System.Management.ManagementObjectSearcher(oMs, SelectQuery);
-			System.Management.ManagementObjectCollection oObjectCollection = oSearcher.Get(); 
 			string szSID="";
+			using (System.Management.ManagementObjectSearcher oSearcher = new System.Management.ManagementObjectSearcher(oMs, SelectQuery))
+			using (System.Management.ManagementObjectCollection oObjectCollection = oSearcher.Get())
 			foreach(System.Management.ManagementObject oReturn in oObjectCollection)
 			{
-				szSID+= oReturn["Name"]?.ToString()+";"+oReturn["SID"]?.ToString()+"|"; 
+				using (oReturn)
+					szSID+= oReturn["Name"]?.ToString()+";"+oReturn["SID"]?.ToString()+"|"; 
 			}
 			return szSID.TrimEnd("|".ToCharArray()).Split("|".ToCharArray());
 
@@ -287,10 +320,11 @@ namespace HelperClasses
 
 			System.Management.ManagementScope oMs = new System.Management.ManagementScope(@"\root\cimv2"); 
 			System.Management.SelectQuery SelectQuery = new System.Management.SelectQuery("SELECT * FROM Win32_UserAccount WHERE NAME = '"+UserName.Replace("\\", "\\\\").Replace("'", "\\'")+"'");
-			System.Management.ManagementObjectSearcher oSearcher = new System.Management.ManagementObjectSearcher(oMs, SelectQuery);
-			System.Management.ManagementObjectCollection oObjectCollection = oSearcher.Get(); 
+			using (System.Management.ManagementObjectSearcher oSearcher = new System.Management.ManagementObjectSearcher(oMs, SelectQuery))
+			using (System.Management.ManagementObjectCollection oObjectCollection = oSearcher.Get())
 			foreach(System.Management.ManagementObject oReturn in oObjectCollection)
 			{
+				using (oReturn)
 				if (oReturn["Name"].ToString().ToUpper().Trim()==UserName.Trim().ToUpper())
 				{
 					if (_Domain!="" && oReturn["Domain"].ToString().ToUpper()!=_Domain.ToUpper())
@@ -318,7 +352,8 @@ namespace HelperClasses
 				if (_users[i].ToUpper().Trim()==UserName.ToUpper().Trim())
 					return true;
 			}
-			return false;
+			string _SID=getUsersID(UserName);
+			return _SID!="" && System.Array.Exists(_users, u => u.ToUpper().Trim()==_SID.ToUpper().Trim());
 		}
 
 
@@ -331,8 +366,8 @@ namespace HelperClasses
 		{
 			System.Management.ManagementScope oMs = new System.Management.ManagementScope(@"\root\cimv2"); 
 			System.Management.SelectQuery SelectQuery = new System.Management.SelectQuery("SELECT * FROM Win32_UserAccount WHERE NAME = '"+UserName.Replace("\\", "\\\\").Replace("'", "\\'")+"'");
-			System.Management.ManagementObjectSearcher oSearcher = new System.Management.ManagementObjectSearcher(oMs, SelectQuery);
-			System.Management.ManagementObjectCollection oObjectCollection = oSearcher.Get(); 
+			using (System.Management.ManagementObjectSearcher oSearcher = new System.Management.ManagementObjectSearcher(oMs, SelectQuery))
+			using (System.Management.ManagementObjectCollection oObjectCollection = oSearcher.Get())
 			if(oObjectCollection.Count!=0)
 				return true;
 			else
