@@ -56,9 +56,10 @@ namespace HelperClasses
 		public int ShellExecute(string Command, string Arguments, bool WaitForExit, bool UseShellExecute, StringDictionary EnvironmentVariables)
 		{
 					
+			Process p=null;
 			try
 			{
-				Process p=new Process();
+				p=new Process();
 				p.EnableRaisingEvents=false;
 				p.StartInfo.FileName=Command;
 
@@ -77,7 +78,7 @@ namespace HelperClasses
 					p.StartInfo.UseShellExecute=false;
 					foreach (System.Collections.DictionaryEntry _Item in EnvironmentVariables)
 					{
-						p.StartInfo.EnvironmentVariables.Add(_Item.Key.ToString(),_Item.Value.ToString());
+						p.StartInfo.EnvironmentVariables[_Item.Key.ToString()]=_Item.Value.ToString();
 					}
 					p.StartInfo.CreateNoWindow=true;
 				}
@@ -96,13 +97,26 @@ namespace HelperClasses
 			{
 				return 0;
 			}
+			finally
+			{
+				if (p!=null)
+					p.Dispose();
+			}
 			
 		}
 
 		
 		public System.Diagnostics.ThreadState GetThreadState(int id)
 		{			
-			Process p = Process.GetProcessById(id);
+			Process p;
+			try
+			{
+				p = Process.GetProcessById(id);
+			}
+			catch (ArgumentException)
+			{
+				p = null;
+			}
 			if (p != null)
 			{
 				return p.Threads[0].ThreadState;
@@ -130,6 +144,10 @@ namespace HelperClasses
 				{
 					return ThreadState.Running;
 				}
+			}
+			catch (ArgumentException)
+			{
+				return ThreadState.Stopped;
 			}
 			catch
 			{
