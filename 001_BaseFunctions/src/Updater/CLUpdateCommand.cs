@@ -339,7 +339,10 @@ namespace Updater
             }
             string file = Path.GetFileName(filePath);
             string temp = RemoveSpecialPaths(filePath);
-            temp = temp.Replace(file, "");
+            if (file != "")
+            {
+                temp = temp.Replace(file, "");
+            }
             if (temp.StartsWith("\\"))
             {
                 temp = temp.Remove(0, 1);
@@ -421,7 +424,7 @@ namespace Updater
             {
                 Registry.ReadRegistryKey(Microsoft.Win32.Registry.LocalMachine, @"SOFTWARE\blue image\PaymentTerminal", "Path", out PayTerminalPath);
             }
-            if (PayTerminalPath == null)
+            if (PayTerminalPath == null || string.IsNullOrEmpty(PayTerminalPath.ToString()))
             {
                 Registry.ReadRegistryKey(Microsoft.Win32.Registry.LocalMachine, @"SOFTWARE\Wow6432Node\blue image\GalviTro2008 PaymentTerminal", "Path", out PayTerminalPath);
                 if (PayTerminalPath == null || string.IsNullOrEmpty(PayTerminalPath.ToString()))
@@ -701,6 +704,8 @@ namespace Updater
                     if (File.Exists(destination))
                     {
                         File.SetAttributes(destination, FileAttributes.Normal);
+                        if (File.Exists(source))
+                            File.Delete(destination);
                     }
 
                 }
