@@ -441,7 +441,10 @@ namespace Updater
                         break;
                 }
             }
-            catch { }
+            catch (Exception e)
+            {
+                WriteToLog("CopyDATFile: " + e.Message);
+            }
         }
         //-------------
         // Event-Handler
