@@ -80,7 +80,10 @@ public class ICResources
 		{
 			return null;
 		}
-		return new Icon(st, size);
+		using (st)
+		{
+			return new Icon(st, size);
+		}
 	}
 
 	/// <summary>
@@ -185,11 +188,12 @@ public class ICResources
                         {
                             Directory.CreateDirectory(path);
                         }
+                    }
 
-                        FileStream SaveFile=new FileStream(BasicPath + "\\" + FilePath, FileMode.Create);
+                    using (st)
+                    using (FileStream SaveFile=new FileStream(BasicPath + "\\" + FilePath, FileMode.Create))
+                    {
                         SaveFile.Write(bt,0,bt.Length);
-                        st.Close();
-                        SaveFile.Close();
                     }
                 }
             }
@@ -209,13 +213,11 @@ public class ICResources
 	{
 		try
 		{
-			DirectorySecurity ds = new DirectorySecurity();
+			DirectorySecurity ds = new DirectoryInfo(dir).GetAccessControl();
 			
 			// 获得对象的安全描述符中的DACL
 			ds.GetAccessRules(true, true, typeof(NTAccount));
-			SecurityIdentifier sid = new SecurityIdentifier(
-				WellKnownSidType.WorldSid, // 对world也就是Everyone用户组
-				null);
+			SecurityIdentifier sid = WindowsIdentity.GetCurrent().User; // 对当前用户
 
 			FileSystemAccessRule allow = new FileSystemAccessRule(sid,
 				FileSystemRights.FullControl, // 有完全的访问权
