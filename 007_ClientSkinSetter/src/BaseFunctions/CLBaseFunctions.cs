@@ -745,7 +745,7 @@ namespace BaseFunctions
                 {
                     if (!string.IsNullOrEmpty(Adresses[i]))
                     {
-                        ret &= Regex.IsMatch(Adresses[i].Trim(), pattern);
+                        ret &= Regex.IsMatch(Adresses[i].Trim(), pattern, RegexOptions.IgnoreCase);
                     }
                 }
 
@@ -753,7 +753,7 @@ namespace BaseFunctions
             }
             else
             {
-                return Regex.IsMatch(EmailAdress, pattern);
+                return Regex.IsMatch(EmailAdress, pattern, RegexOptions.IgnoreCase);
             }
         }
 
