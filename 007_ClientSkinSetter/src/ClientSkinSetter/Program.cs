@@ -118,7 +118,7 @@ namespace ClientSkinSetter
 
                 string sTempFile = Path.GetDirectoryName(Target) + "\\tempres2.dll";
 
-                File.Copy(Source, sTempFile);
+                File.Copy(Source, sTempFile, true);
                 MoveFileEx(sTempFile, Target, MOVEFILE_REPLACE_EXISTING | MOVEFILE_DELAY_UNTIL_REBOOT);
             }
             catch
