@@ -1085,6 +1085,7 @@ namespace Beldator.ElraTor
 			// Marshal returned array.
 			byte[] dataArray = new byte[widthMult4 * iResulutionY];
 			Marshal.Copy(pBitmap, dataArray, 0, dataArray.Length);
+			FAPIFree(pBitmap);
 
 			// Proceed bitmap copy procedure.
 			ByteArrayToBitmap(dataArray, iResolutionX, iResulutionY, rowOffset, ref bitmap);
@@ -1119,6 +1120,7 @@ namespace Beldator.ElraTor
 			// Marshal returned pointer to pixel data.
 			byte[] pixelArray = new byte[w * h];
 			Marshal.Copy(pPixel, pixelArray, 0, pixelArray.Length);
+			FAPIFree(pPixel);
 
 			// Determine length of each bitmap row (multiple of 4 bytes).
 			int widthMult4 = w + (4 - w % 4) % 4;
@@ -1165,6 +1167,7 @@ namespace Beldator.ElraTor
 			// Marshal returned pointer to pixel data.
 			byte[] pixelArray = new byte[width * height];
 			Marshal.Copy(pPixel, pixelArray, 0, pixelArray.Length);
+			FAPIFree(pPixel);
 
 			// Determine length of each bitmap row (multiple of 4 bytes).
 			int widthMult4 = width + (4 - width % 4) % 4;
@@ -1226,7 +1229,7 @@ namespace Beldator.ElraTor
 						FapiSecurityLevel securityLevel,
 						out FapiResult result)		// result parameter
 		{
-			if (ID.Length > 9)
+			if (ID != null && ID.Length > 8)
 				throw new ArgumentOutOfRangeException("ID");
 
 			result = FapiResult.UNKNOWN;
@@ -1330,7 +1333,7 @@ namespace Beldator.ElraTor
 						out FapiResult result,
 						out int score)
 		{
-			if (ID.Length > 9)
+			if (ID != null && ID.Length > 8)
 				throw new ArgumentOutOfRangeException("ID");
 
 			if (reference == null)
@@ -1369,7 +1372,7 @@ namespace Beldator.ElraTor
 											out int score,
 											out int matchIndex)
 		{
-			result = FapiResult.KNOWN;
+			result = FapiResult.UNKNOWN;
 			score = 0;
 			matchIndex = 0;
 
