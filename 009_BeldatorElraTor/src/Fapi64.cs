@@ -753,6 +753,7 @@ namespace Beldator.ElraTor
 			byte[] pixelArray = new byte[width*resY];
 
 			Marshal.Copy (pPicture, pixelArray, 0, pixelArray.Length);
+			FAPIFree (pPicture);
 
 			ByteArrayToBitmap (pixelArray, resX, resY, rowOffset, ref bitmap);
 
@@ -773,6 +774,7 @@ namespace Beldator.ElraTor
 			byte[] pixelArray = new byte[width*height];
 
 			Marshal.Copy (pPixel, pixelArray, 0, pixelArray.Length);
+			FAPIFree (pPixel);
 
 			int realWidth = width+((4-width%4)%4);
 			byte[] bitmapArray=new byte[realWidth*height];
@@ -801,6 +803,7 @@ namespace Beldator.ElraTor
 			byte[] pixelArray=new byte[width * height];
 
 			Marshal.Copy (pPixel, pixelArray, 0, pixelArray.Length);
+			FAPIFree (pPixel);
 
 			int realWidth = width + ((4 - width % 4) % 4);
 			byte[] bitmapArray = new byte[realWidth * height];
@@ -833,7 +836,7 @@ namespace Beldator.ElraTor
 			FapiSecurityLevel securityLevel,
 			out FapiResult result)
 		{
-			if (ID.Length > 9)
+			if (ID != null && ID.Length >= 9)
 				throw new ArgumentOutOfRangeException ("ID");
 
 			result = FapiResult.UNKNOWN;
@@ -913,7 +916,7 @@ namespace Beldator.ElraTor
 			out FapiResult result,
 			out int score)
 		{
-			if (ID.Length > 9)
+			if (ID != null && ID.Length >= 9)
 				throw new ArgumentOutOfRangeException ("ID");
 
 			if (reference == null)
@@ -941,7 +944,7 @@ namespace Beldator.ElraTor
 			out int score,
 			out int matchIndex)
 		{
-			result = FapiResult.KNOWN;
+			result = FapiResult.UNKNOWN;
 			score = 0;
 			matchIndex = 0;
 
