@@ -102,7 +102,8 @@ namespace CalbeLio
                 int millisec1 = Environment.TickCount;
                 TimeSpan timeout = TimeSpan.FromMilliseconds(timeoutMilliseconds);
 
-                service.Stop();
+                if (service.Status != ServiceControllerStatus.Stopped)
+                    service.Stop();
                 service.WaitForStatus(ServiceControllerStatus.Stopped, timeout);
 
                 // count the rest of the timeout
