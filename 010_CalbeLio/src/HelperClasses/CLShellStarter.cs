@@ -31,7 +31,8 @@ namespace HelperClasses
 			try
 			{
 				
-				Process proc = new Process();
+				using (Process proc = new Process())
+				{
 			
 				proc.EnableRaisingEvents = false;
 				proc.StartInfo.FileName = Command;
@@ -46,7 +47,10 @@ namespace HelperClasses
 				if(proc.Start())
 					OnProcessStarted(new ProcessStartedEventArgs(Command, false));
 				else
+				{
 					OnProcessStarted(new ProcessStartedEventArgs(Command, true));
+					return 0;
+				}
 
 				if (WaitForExit)
 				{
@@ -56,6 +60,7 @@ namespace HelperClasses
 				}
 				else
 					return proc.Id;
+				}
 			}
       
 			catch (Exception)
@@ -74,8 +79,17 @@ namespace HelperClasses
 			//here we check if the Command also parameters
 			if(CommandWithArguments.StartsWith("\""))
 			{
-				Command = CommandWithArguments.Substring(1, CommandWithArguments.IndexOf("\"", 2) - 1);
-				Arguments = CommandWithArguments.Substring(CommandWithArguments.IndexOf("\"", 2) + 1);
+				int end = CommandWithArguments.IndexOf("\"", Math.Min(2, CommandWithArguments.Length));
+				if (end == -1)
+				{
+					Command = CommandWithArguments.Substring(1);
+					Arguments = "";
+				}
+				else
+				{
+					Command = CommandWithArguments.Substring(1, end - 1);
+					Arguments = CommandWithArguments.Substring(end + 1);
+				}
 			}
 			else if (CommandWithArguments.IndexOf(" ") == -1)
 			{
@@ -93,7 +107,15 @@ namespace HelperClasses
 
 		public System.Diagnostics.ThreadState GetThreadState(int id)
 		{
-			Process p = Process.GetProcessById(id);
+			Process p;
+			try
+			{
+				p = Process.GetProcessById(id);
+			}
+			catch (ArgumentException)
+			{
+				p = null;
+			}
 
 			if( p != null)
 				return p.Threads[0].ThreadState;
@@ -115,6 +137,10 @@ namespace HelperClasses
 					return ThreadState.Running;
 			}
 
+			catch (ArgumentException)
+			{
+				return ThreadState.Stopped;
+			}
 			catch
 			{
 				return ThreadState.Error;
