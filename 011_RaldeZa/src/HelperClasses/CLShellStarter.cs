@@ -47,7 +47,8 @@ namespace HelperClasses
         {
             try
             {
-                Process process = new Process();
+                using (Process process = new Process())
+                {
                 process.EnableRaisingEvents = false;
                 process.StartInfo.FileName = Command;
                 int pos = Command.LastIndexOf(@"\");
@@ -64,6 +65,7 @@ namespace HelperClasses
                 else
                 {
                     this.OnProcessStarted(new ProcessStartedEventArgs(Command, true));
+                    return 0;
                 }
                 // Polls every 100 ms until the process exits, then returns 0; without waiting it
                 // returns the process id. Failures also return 0, so only the event's Error flag
@@ -77,6 +79,7 @@ namespace HelperClasses
                     return 0;
                 }
                 return process.Id;
+                }
             }
             catch
             {
@@ -95,8 +98,17 @@ namespace HelperClasses
             // input splits at the first space.
             if (CommandWithArguments.StartsWith("\""))
             {
-                Command = CommandWithArguments.Substring(1, CommandWithArguments.IndexOf("\"", 2) - 1);
-                Arguments = CommandWithArguments.Substring(CommandWithArguments.IndexOf("\"", 2) + 1);
+                int end = CommandWithArguments.IndexOf("\"", Math.Min(2, CommandWithArguments.Length));
+                if (end == -1)
+                {
+                    Command = CommandWithArguments.Substring(1);
+                    Arguments = "";
+                }
+                else
+                {
+                    Command = CommandWithArguments.Substring(1, end - 1);
+                    Arguments = CommandWithArguments.Substring(end + 1);
+                }
             }
             else if (CommandWithArguments.IndexOf(" ") == -1)
             {
@@ -115,11 +127,18 @@ namespace HelperClasses
 
         public System.Diagnostics.ThreadState GetThreadState(int id)
         {
-            Process p = Process.GetProcessById(id);
+            Process p;
+            try
+            {
+                p = Process.GetProcessById(id);
+            }
+            catch (ArgumentException)
+            {
+                p = null;
+            }
             if (p != null)
             {
-                // Reports the state of the first thread only. GetProcessById throws for an unknown
-                // id, and that is not caught here.
+                // Reports the state of the first thread only.
                 return p.Threads[0].ThreadState;
             }
             return System.Diagnostics.ThreadState.Unknown;
@@ -139,10 +158,14 @@ namespace HelperClasses
             {
                 Process p = Process.GetProcessById(id);
                 if (p == null) return ThreadState.Error;
-                // Error covers an unknown id and any other exception, such as a process that
-                // cannot be queried.
+                // An unknown id is an exited process; Error covers any other exception, such as
+                // a process that cannot be queried.
                 if (!p.HasExited) return ThreadState.Running;
                 else return ThreadState.Stopped;
+            }
+            catch (ArgumentException)
+            {
+                return ThreadState.Stopped;
             }
             catch
             {
