@@ -58,7 +58,6 @@ namespace HotSpotService.Log
                     foreach (MacUsageEntry Entry in ListToRemove)
                     {
                         ListStrings.Add(EtherAddrToString(Convert.FromBase64String(Entry.Mac)) + " - " + Entry.StartTime.ToString() + " - " + Entry.LastUsage.ToString());
-                        UsageList.Remove(Entry.Mac);
                     }
 
                     if (ListStrings.Count > 0)
@@ -70,6 +69,10 @@ namespace HotSpotService.Log
                             Directory.CreateDirectory(Path);
                         }
                         System.IO.File.AppendAllLines(Path + File, ListStrings);
+                        foreach (MacUsageEntry Entry in ListToRemove)
+                        {
+                            UsageList.Remove(Entry.Mac);
+                        }
                     }
                 }
                 catch
@@ -101,7 +104,6 @@ namespace HotSpotService.Log
                     foreach (MacUsageEntry Entry in ListToRemove)
                     {
                         ListStrings.Add(EtherAddrToString(Convert.FromBase64String(Entry.Mac)) + " - " + Entry.StartTime.ToString() + " - " + Entry.LastUsage.ToString());
-                        UsageList.Remove(Entry.Mac);
                     }
 
                     if (ListStrings.Count > 0)
@@ -113,6 +115,10 @@ namespace HotSpotService.Log
                             Directory.CreateDirectory(Path);
                         }
                         System.IO.File.AppendAllLines(Path + File, ListStrings);
+                        foreach (MacUsageEntry Entry in ListToRemove)
+                        {
+                            UsageList.Remove(Entry.Mac);
+                        }
                     }
                 }
                 catch
