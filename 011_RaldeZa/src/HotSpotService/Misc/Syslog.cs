@@ -83,10 +83,10 @@ namespace HotSpotService.Misc
         #region Singleton stuff :P
 
         //Singleton class (yeah :P)
-        private static Syslog s_Instance;
+        private static readonly Syslog s_Instance = new Syslog();
         public static Syslog Instance
         {
-            get { return s_Instance ?? (s_Instance = new Syslog()); }
+            get { return s_Instance; }
         }
 
         #endregion
