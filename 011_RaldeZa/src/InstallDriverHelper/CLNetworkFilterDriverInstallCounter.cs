@@ -174,7 +174,7 @@ namespace InstallDriverHelper
                 if (rk == null)
                     rk = HKEY.CreateSubKey(SubSection);
 
-                rk.SetValue(Name, Value);
+                using (rk) rk.SetValue(Name, Value);
 
                 return true;
             }
@@ -203,7 +203,7 @@ namespace InstallDriverHelper
                 }
                 exception = null;
 
-                value = rk.GetValue(name);
+                using (rk) value = rk.GetValue(name);
 
             }
             catch (Exception ex)
