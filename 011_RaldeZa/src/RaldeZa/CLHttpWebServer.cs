@@ -148,7 +148,8 @@ namespace RaldeZa
 
                 try
                 {
-                    StartAcceptConnections();
+                    if (!StartAcceptConnections())
+                        return;
                     Thread.Sleep(Timeout.Infinite);
                 }
                 // Server stopped
@@ -218,6 +219,7 @@ namespace RaldeZa
 
                 catch (Exception )
                 {
+                    mySocket.Close();
                 }
 
 
@@ -253,6 +255,7 @@ namespace RaldeZa
 
                     m_ServerSock.Listen(16);
                     m_ServerSock.BeginAccept(new AsyncCallback(OnClientConnect), m_ServerSock);
+                    m_Ready = true;
 
                     return true;
                 }
@@ -282,6 +285,7 @@ namespace RaldeZa
                     catch (Exception)
                     {
                     }
+                    return;
                 }
                 catch (Exception)
                 {
@@ -292,6 +296,7 @@ namespace RaldeZa
                     catch (Exception)
                     {
                     }
+                    return;
                 }
                 try
                 {
@@ -338,13 +343,12 @@ namespace RaldeZa
                     int iRx = clientSocket.EndReceive(asyn);
                     if (iRx == 0)
                     {
-                        System.Threading.Thread.Sleep(10);
-                        WaitForData(theSockId.m_currentSocket);
+                        clientSocket.Close();
                         return;
                     }
 
 
-                    String request = Encoding.UTF8.GetString(theSockId.dataBuffer);
+                    String request = Encoding.UTF8.GetString(theSockId.dataBuffer, 0, iRx);
                     Dictionary<string, string> RequestTokens = getRequestTokens(request);
 
                     if (request.StartsWith("GET"))
@@ -465,7 +469,7 @@ namespace RaldeZa
                         {
                             string[] strParts = strLines[i].Split(new char[] { ':' }, 2);
 
-                            list.Add(strParts[0].Trim().ToUpper(), strParts[1].Trim());
+                            list[strParts[0].Trim().ToUpper()] = strParts[1].Trim();
                         }
                     }
                 }
