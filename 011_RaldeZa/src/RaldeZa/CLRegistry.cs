@@ -44,7 +44,10 @@ namespace RaldeZa
                     }
 
 
-                    registryKey.SetValue(Name, Value); 
+                    using (registryKey)
+                    {
+                        registryKey.SetValue(Name, Value);
+                    }
 
 
                     return true;
