@@ -22,6 +22,7 @@ namespace RaldeZa.Firewall
     private static List<UInt32> s_FreeWebsites;
     private static Object s_LoggedInFirewallRulesListLock = new Object ();
     private static Object s_NotLoggedInFirewallRulesListLock = new Object ();
+    private static Object s_FreeWebsitesLock = new Object ();
     static SortedList<int, CLFirewallRule> NotLoggedInFirewallRules =
                                                     new SortedList<int, CLFirewallRule> ();
 
@@ -225,8 +226,8 @@ namespace RaldeZa.Firewall
       {
         SrcIPAddressStart = htonl ((UInt32)wlanGatewayAddress.Address),
         SrcIPAddressEnd = htonl ((UInt32)wlanGatewayAddress.Address),
-        SrcPortStart = 68,
-        SrcPortEnd = 68,
+        SrcPortStart = 67,
+        SrcPortEnd = 67,
         DstIPAddressStart = htonl ((UInt32)IPAddress.None.Address),
         DstIPAddressEnd = htonl ((UInt32)IPAddress.None.Address),
         DstPortStart = s_PortMin,
@@ -264,7 +265,7 @@ namespace RaldeZa.Firewall
         Protocol = CLFirewallRule.ProtocolEnum.All
       }, 0, RuleTypeEnum.NotLoggedInRule);
 
-      if (ICWLANSettings.Instance.AllowLAN == false && LoggedInFirewallRules.Count == 0)
+      bool blockLAN = ICWLANSettings.Instance.AllowLAN == false && LoggedInFirewallRules.Count == 0;
       {
         s_BlockLANFirewallRule = new CLFirewallRule ()
         {
@@ -282,7 +283,8 @@ namespace RaldeZa.Firewall
       }
 
 
-      AddFirewallRule (s_BlockLANFirewallRule, 0, RuleTypeEnum.LoggedInRule);
+      if (blockLAN)
+        AddFirewallRule (s_BlockLANFirewallRule, 0, RuleTypeEnum.LoggedInRule);
       // options the server sent before the firewall was set up (SETOPTIONS) apply now
       SetFirewallRules (ICWLANSettings.Instance.FirewallSetting, ICWLANSettings.Instance.FirewallRules,
         ICWLANSettings.Instance.FirewallAllowedApps, ICWLANSettings.Instance.AllowLAN);
@@ -350,7 +352,7 @@ namespace RaldeZa.Firewall
       {
         if (dstPort == 80 || dstPort == 443)
         {
-          lock (s_FreeWebsites)
+          lock (s_FreeWebsitesLock)
           {
             if ((s_FreeWebsites != null) && (s_FreeWebsites.Contains (dstIP)))
               return true;
@@ -367,7 +369,7 @@ namespace RaldeZa.Firewall
       {
         if (srcPort == 80 || srcPort == 443)
         {
-          lock (s_FreeWebsites)
+          lock (s_FreeWebsitesLock)
           {
             if ((s_FreeWebsites != null) && (s_FreeWebsites.Contains (srcIP)))
               return true;
@@ -446,7 +448,7 @@ namespace RaldeZa.Firewall
 
     public static void SetFreewebsites (List<UInt32> list)
     {
-      lock (s_FreeWebsites)
+      lock (s_FreeWebsitesLock)
       {
         s_FreeWebsites = list;
       }
@@ -455,7 +457,7 @@ namespace RaldeZa.Firewall
 
     private static void AddSystemFreewebSites ()
     {
-      lock (s_FreeWebsites)
+      lock (s_FreeWebsitesLock)
       {
       }
     }
@@ -486,10 +488,10 @@ namespace RaldeZa.Firewall
 
     public static void AddFreeWebSite (IPAddress ip)
     {
-      if (ip == IPAddress.None)
+      if (IPAddress.None.Equals (ip))
         return;
 
-      lock (s_FreeWebsites)
+      lock (s_FreeWebsitesLock)
       {
         var netIP = htonl ((UInt32)ip.Address);
         if (!s_FreeWebsites.Contains (netIP))
