@@ -393,6 +393,7 @@ namespace RaldeZa.Gateway
 
                 // Close driver
                 NdisApiWrapper.Ndisapi.CloseFilterDriver(CLGateway.s_FilterDriverPointer);
+                CLGateway.s_FilterDriverPointer = IntPtr.Zero;
 
                 CLGateway.OnGatewayStopped();
 
@@ -404,6 +405,9 @@ namespace RaldeZa.Gateway
                 Logwriter.CLLogwriter.getInstance().WriteLog("ErrorInt:" + implIndength.ToString() + " " + ex.Message, "StartGateway"
                         , Logwriter.CLLogwriter.LogFileType.ErrorLog);
                 Console.WriteLine(ex.ToString());
+                if (CLGateway.s_FilterDriverPointer != IntPtr.Zero)
+                    NdisApiWrapper.Ndisapi.CloseFilterDriver(CLGateway.s_FilterDriverPointer);
+                CLGateway.s_FilterDriverPointer = IntPtr.Zero;
             }
         } // E# StartGateway()
 
@@ -481,7 +485,11 @@ namespace RaldeZa.Gateway
                     {
                         byte[] tmp_orginalAddress = null;
                         lock (s_LoggedInIPsLock)
-                            tmp_orginalAddress = s_LoggedInIPs[pIpHeader->Src];
+                            if (!s_LoggedInIPs.TryGetValue(pIpHeader->Src, out tmp_orginalAddress))
+                            {
+                                dropPacket = true;
+                                return;
+                            }
                         if ((packetHeader->source.b1 != CLGateway.s_LocalLANAdapterMACAddress[0])
                             || (packetHeader->source.b2 != CLGateway.s_LocalLANAdapterMACAddress[1])
                             || (packetHeader->source.b3 != CLGateway.s_LocalLANAdapterMACAddress[2])
@@ -854,13 +862,14 @@ namespace RaldeZa.Gateway
                             {
                                 TrafficCountList.Add(time, new SortedList<uint, ulong>());
                             }
-                            if (!TrafficCountList[time].ContainsKey(pIpHeader->Dest))
+                            UInt32 clientIP = isSourceLogged && adapter.NatState == CLGateway.AdapterClass.NatStateEnum.Client ? htonl(srcIP) : pIpHeader->Dest;
+                            if (!TrafficCountList[time].ContainsKey(clientIP))
                             {
-                                TrafficCountList[time].Add(pIpHeader->Dest, (UInt64)packetLen);
+                                TrafficCountList[time].Add(clientIP, (UInt64)packetLen);
                             }
                             else
                             {
-                                TrafficCountList[time][pIpHeader->Dest] += (UInt64)packetLen;
+                                TrafficCountList[time][clientIP] += (UInt64)packetLen;
                             }
                         }
 
@@ -1326,6 +1335,7 @@ namespace RaldeZa.Gateway
                 TCP_AdapterList m_tcpAdapterList;
                 m_tcpAdapterList = new TCP_AdapterList();
                 GCHandle m_gch = GCHandle.Alloc(m_tcpAdapterList);
+                m_gch.Free();
 
                 // Controle if driver is loaded
                 if (NdisApiWrapper.Ndisapi.IsDriverLoaded(driverPtr))
