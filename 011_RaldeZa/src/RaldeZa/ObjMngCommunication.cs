@@ -333,6 +333,8 @@ namespace RaldeZa
         public void Stop()
         {
             m_Stopped = true;
+            m_CheckConnectionTimer.Enabled = false;
+            m_PingTimer.Enabled = false;
             m_WaitForDisconnect.Set();
         }
 
@@ -350,6 +352,7 @@ namespace RaldeZa
                 this.WaitEvent = waitEvent;
                 this.AwaitAnswerTimer = new System.Timers.Timer();
                 this.AwaitAnswerTimer.Interval = 1000 * 5;
+                this.AwaitAnswerTimer.AutoReset = false;
                 AwaitAnswerTimer.Elapsed += new ElapsedEventHandler(AwaitAnswerTimer_Elapsed);
                 this.AwaitAnswerTimer.Start();
             }
