@@ -531,13 +531,16 @@ namespace RaldeZa
             {
                 return false;
             }
-            foreach (var item in s_WLANIPs)
+            lock (s_WLANIPs)
             {
-                if (item.Value != null && item.Value.MAC != null && item.Value.MAC.Length == mac.Length && item.Value.MAC.Length == 6
-                    && item.Value.MAC[0] == mac[0] && item.Value.MAC[1] == mac[1] && item.Value.MAC[2] == mac[2]
-                    && item.Value.MAC[3] == mac[3] && item.Value.MAC[4] == mac[4] && item.Value.MAC[5] == mac[5])
+                foreach (var item in s_WLANIPs)
                 {
-                    return true;
+                    if (item.Value != null && item.Value.MAC != null && item.Value.MAC.Length == mac.Length && item.Value.MAC.Length == 6
+                        && item.Value.MAC[0] == mac[0] && item.Value.MAC[1] == mac[1] && item.Value.MAC[2] == mac[2]
+                        && item.Value.MAC[3] == mac[3] && item.Value.MAC[4] == mac[4] && item.Value.MAC[5] == mac[5])
+                    {
+                        return true;
+                    }
                 }
             }
             return false;
@@ -882,11 +885,14 @@ namespace RaldeZa
 
         private static CLHttpsWebServer.IPLoginState GetIPLoginState(string ipAddress)
         {
-            if (s_WLANIPs.ContainsKey(ipAddress))
+            lock (s_WLANIPs)
             {
-                if (s_WLANIPs[ipAddress].State == ICWLANHelper.IPStateEnum.AllowAccess)
+                if (s_WLANIPs.ContainsKey(ipAddress))
                 {
-                    return CLHttpsWebServer.IPLoginState.LoggedIn;
+                    if (s_WLANIPs[ipAddress].State == ICWLANHelper.IPStateEnum.AllowAccess)
+                    {
+                        return CLHttpsWebServer.IPLoginState.LoggedIn;
+                    }
                 }
             }
             return CLHttpsWebServer.IPLoginState.NotLoggedIn;
