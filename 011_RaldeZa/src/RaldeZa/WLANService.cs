@@ -402,7 +402,11 @@ namespace RaldeZa {
 		static void SetPath() {
 			try {
 				Misc.CLRegistry reg = new Misc.CLRegistry();
-				reg.WriteRegistryKey(Microsoft.Win32.Registry.LocalMachine, @"SOFTWARE\Northwind Vendor\GalviTro WLAN", "Path", CLCommonFunctions.GetAppPath());
+				string error;
+				if (!reg.WriteRegistryKey(Microsoft.Win32.Registry.LocalMachine, @"SOFTWARE\Northwind Vendor\GalviTro WLAN", "Path", CLCommonFunctions.GetAppPath(), out error)) {
+					Console.Error.WriteLine("Could not store install path: " + error);
+					Environment.ExitCode = 1;
+				}
 			} catch {
 
 			}
@@ -411,7 +415,11 @@ namespace RaldeZa {
 		static void SetPathStandalone() {
 			try {
 				Misc.CLRegistry reg = new Misc.CLRegistry();
-				reg.WriteRegistryKey(Microsoft.Win32.Registry.LocalMachine, @"SOFTWARE\Northwind Vendor\HotSpotManager", "Path", CLCommonFunctions.GetAppPath());
+				string error;
+				if (!reg.WriteRegistryKey(Microsoft.Win32.Registry.LocalMachine, @"SOFTWARE\Northwind Vendor\HotSpotManager", "Path", CLCommonFunctions.GetAppPath(), out error)) {
+					Console.Error.WriteLine("Could not store install path: " + error);
+					Environment.ExitCode = 1;
+				}
 			} catch {
 
 			}
