@@ -8,7 +8,7 @@ namespace WebBlockDNS.Filter
     public class Cache
     {
         //Singleton Object
-        private static Cache s_Instance;
+        private static Cache s_Instance = new Cache();
 
         private SortedList<string, CacheItem> m_URLHashTable = new SortedList<string, CacheItem>(8096);
         private int m_HashTableSize = 8096;
@@ -47,13 +47,13 @@ namespace WebBlockDNS.Filter
 
             try
             {
-                if (m_URLHashTable.Count >= m_HashTableSize)
-                {
-                    ReorganizeHashTable();
-                }
-
                 lock (m_CacheLock)
                 {
+                    if (m_URLHashTable.Count >= m_HashTableSize)
+                    {
+                        ReorganizeHashTable();
+                    }
+
                     if (itemToAdd.Path == null)
                     {
                         //we store a complete domain
@@ -150,6 +150,7 @@ namespace WebBlockDNS.Filter
         public CacheResultEnum CheckCache(string domain, string path, ICWLANSettings.WebBlockCategoriesEnum categories)
         {
 
+            lock (m_CacheLock)
             try
             {
                 CacheItem item = null;
