@@ -105,7 +105,7 @@ namespace WebBlockDNS.Filter
             string serverDomain = null;
             string serverPath = null;
             ICWLANSettings.WebBlockCategoriesEnum category = ICWLANSettings.WebBlockCategoriesEnum.DontBlock;
-            WebBlockOnlineFilter.WebBlockOnlineFilterResultEnum result = WebBlockOnlineFilter.Instance.CheckURL(checkItemDomain+checkItemPath, requestedPath,requestedCategories, out serverDomain, out serverPath, out category);
+            WebBlockOnlineFilter.WebBlockOnlineFilterResultEnum result = WebBlockOnlineFilter.Instance.CheckURL(checkItemDomain, checkItemPath,requestedCategories, out serverDomain, out serverPath, out category);
 
             switch (result)
             {
