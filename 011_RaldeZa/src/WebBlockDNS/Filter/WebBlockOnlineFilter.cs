@@ -9,7 +9,7 @@ namespace WebBlockDNS.Filter
     public class WebBlockOnlineFilter
     {
         //Singleton Object
-        private static WebBlockOnlineFilter s_Instance;
+        private static WebBlockOnlineFilter s_Instance = new WebBlockOnlineFilter();
 
         public static WebBlockOnlineFilter Instance
         {
@@ -306,6 +306,8 @@ namespace WebBlockDNS.Filter
                     }
                     else
                     {
+                        m_LastConnectTry = DateTime.Now;
+                        m_ConnectionError = true;
                         return false;
                     }
                 }
@@ -340,6 +342,22 @@ namespace WebBlockDNS.Filter
             }
         }
 
+        private string ReadResponse()
+        {
+            System.Net.Sockets.NetworkStream stream = m_Client.GetStream();
+            System.IO.MemoryStream response = new System.IO.MemoryStream();
+            int value;
+            while ((value = stream.ReadByte()) != ';')
+            {
+                if (value == -1)
+                {
+                    throw new System.IO.IOException();
+                }
+                response.WriteByte((byte)value);
+            }
+            return System.Text.Encoding.Default.GetString(response.ToArray()).TrimEnd('\0', ';');
+        }
+
         private bool SendCommand(string data, out string result)
         {
             lock (m_LockWebSend)
@@ -358,10 +376,8 @@ namespace WebBlockDNS.Filter
                     byte[] buffer = System.Text.Encoding.Default.GetBytes(data);
                     m_Client.GetStream().Write(buffer, 0, buffer.Length);
                     m_LastSend = DateTime.Now;
-                    buffer = new byte[1000];
-                    m_Client.GetStream().Read(buffer, 0, buffer.Length);
                     //we can use this for all commands, cmd is identical in all commands
-                    result = System.Text.Encoding.Default.GetString(buffer).TrimEnd('\0', ';');
+                    result = ReadResponse();
                     return true;
                 }
                 catch (Exception)
@@ -377,10 +393,8 @@ namespace WebBlockDNS.Filter
                         byte[] buffer = System.Text.Encoding.Default.GetBytes(data);
                         m_Client.GetStream().Write(buffer, 0, buffer.Length);
                         m_LastSend = DateTime.Now;
-                        buffer = new byte[1000];
-                        m_Client.GetStream().Read(buffer, 0, buffer.Length);
                         //we can use this for all commands, cmd is identical in all commands
-                        result = System.Text.Encoding.Default.GetString(buffer).TrimEnd('\0', ';');
+                        result = ReadResponse();
 
                         return true;
 
