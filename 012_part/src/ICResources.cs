@@ -48,7 +48,10 @@ public class ICResources
         {
             return null;
         }
-        return new System.Drawing.Icon(str, size);
+        using (str)
+        {
+            return new System.Drawing.Icon(str, size);
+        }
     }
 
     public static System.IO.Stream GetIconStream(string IconName)
