@@ -21,7 +21,10 @@ namespace DalvaRia.CommonObjects
                     {
                         localKey = HKEY.CreateSubKey(SubSection);
                     }
-                    localKey.SetValue(Name, Value);
+                    using (localKey)
+                    {
+                        localKey.SetValue(Name, Value);
+                    }
 
                     return true;
                 }
@@ -42,7 +45,10 @@ namespace DalvaRia.CommonObjects
                     Value = null;
                     return false;
                 }
-                Value = localKey.GetValue(Name);
+                using (localKey)
+                {
+                    Value = localKey.GetValue(Name);
+                }
                 
             }
             catch
@@ -61,6 +67,7 @@ namespace DalvaRia.CommonObjects
                 
                 if (localkey != null)
                 {
+                    localkey.Close();
                     HKEY.DeleteSubKeyTree(SubSection);
                     return true;
                 }
@@ -82,7 +89,10 @@ namespace DalvaRia.CommonObjects
                 {
                     try
                     {
-                        localkey.DeleteValue(Value);
+                        using (localkey)
+                        {
+                            localkey.DeleteValue(Value);
+                        }
                         return true;
                     }
                     catch
