@@ -27,7 +27,10 @@ namespace HelperClasses
                     {
                         localKey = HKEY.CreateSubKey(SubSection);
                     }
-                    localKey.SetValue(Name, Value);
+                    using (localKey)
+                    {
+                        localKey.SetValue(Name, Value);
+                    }
 
                     return true;
                 }
@@ -47,7 +50,10 @@ namespace HelperClasses
                 {
                     string UserID = getUserSID_(UserName);
                     if (UserID == "") { return false; }
-                    HKEY = Microsoft.Win32.Registry.Users.OpenSubKey(UserID, true);
+                    using (HKEY = Microsoft.Win32.Registry.Users.OpenSubKey(UserID, true))
+                    {
+                        return WriteRegistryKey(HKEY, SubSection, Name, Value);
+                    }
                 }
                 else
                 {
@@ -96,7 +102,10 @@ namespace HelperClasses
                     value = null;
                     return false;
                 }
-                value = localKey.GetValue(name);
+                using (localKey)
+                {
+                    value = localKey.GetValue(name);
+                }
             }
             catch
             {
@@ -114,6 +123,7 @@ namespace HelperClasses
                 
                 if (localkey != null)
                 {
+                    localkey.Dispose();
                     HKEY.DeleteSubKeyTree(subSection);
                     return true;
                 }
@@ -134,7 +144,10 @@ namespace HelperClasses
                 {
                     string UserID = getUserSID_(UserName);
                     if (UserID == "") { return false; }
-                    HKEY = Microsoft.Win32.Registry.Users.OpenSubKey(UserID, true);
+                    using (HKEY = Microsoft.Win32.Registry.Users.OpenSubKey(UserID, true))
+                    {
+                        return DeleteRegistryKey(HKEY, SubSection);
+                    }
                 }
                 else
                 {
@@ -180,7 +193,10 @@ namespace HelperClasses
                 {
                     string UserID = getUserSID_(UserName);
                     if (UserID == "") { return false; }
-                    HKEY = Microsoft.Win32.Registry.Users.OpenSubKey(UserID, true);
+                    using (HKEY = Microsoft.Win32.Registry.Users.OpenSubKey(UserID, true))
+                    {
+                        return DeleteRegistryKey(HKEY, SubSection, Value);
+                    }
                 }
                 else
                 {
@@ -203,17 +219,20 @@ namespace HelperClasses
             SelectQuery query =
                 new SelectQuery("SELECT * FROM Win32_UserAccount");
 
-            ManagementObjectSearcher searcher =
-                new ManagementObjectSearcher(scope, query);
-
-            ManagementObjectCollection queryCollection = searcher.Get();
-
-            string res = "";
-            foreach (ManagementObject usr in queryCollection)
+            using (ManagementObjectSearcher searcher =
+                new ManagementObjectSearcher(scope, query))
+            using (ManagementObjectCollection queryCollection = searcher.Get())
+            {
+                string res = "";
+                foreach (ManagementObject usr in queryCollection)
                 {
-                res=res+usr["Name"]?.ToString() + ";"+usr["SID"]?.ToString() +"|";
+                    using (usr)
+                    {
+                        res=res+usr["Name"]?.ToString() + ";"+usr["SID"]?.ToString() +"|";
+                    }
+                }
+                return res.TrimEnd("|".ToCharArray()).Split("|".ToCharArray());
             }
-            return res.TrimEnd("|".ToCharArray()).Split("|".ToCharArray());
         }
         /// <param name="UserName"> format username (optional domain\username) </param>
         public string getUserSID_(string UserName)
@@ -231,21 +250,24 @@ namespace HelperClasses
             SelectQuery query =
                 new SelectQuery("SELECT * FROM Win32_UserAccount WHERE NAME = '"+EscapeWqlString(UserName)+"'");
 
-            ManagementObjectSearcher searcher =
-                new ManagementObjectSearcher(scope, query);
-
-            ManagementObjectCollection queryCollection = searcher.Get();
-
-            foreach (ManagementObject usr in queryCollection)
+            using (ManagementObjectSearcher searcher =
+                new ManagementObjectSearcher(scope, query))
+            using (ManagementObjectCollection queryCollection = searcher.Get())
+            {
+                foreach (ManagementObject usr in queryCollection)
                 {
-                    if (usr["Name"].ToString().Trim().ToUpperInvariant()==UserName.Trim().ToUpperInvariant())
+                    using (usr)
                     {
-                        if (UserDomain == "" || usr["Domain"].ToString().ToUpperInvariant()==UserDomain.ToUpperInvariant())
+                        if (usr["Name"].ToString().Trim().ToUpperInvariant()==UserName.Trim().ToUpperInvariant())
                         {
-                            return usr["SID"].ToString();
+                            if (UserDomain == "" || usr["Domain"].ToString().ToUpperInvariant()==UserDomain.ToUpperInvariant())
+                            {
+                                return usr["SID"].ToString();
+                            }
                         }
                     }
                 }
+            }
             return "";
         }
 
@@ -271,16 +293,16 @@ namespace HelperClasses
             SelectQuery query =
                 new SelectQuery("SELECT * FROM Win32_UserAccount WHERE NAME = '" + EscapeWqlString(UserName) + "'");
 
-            ManagementObjectSearcher searcher =
-                new ManagementObjectSearcher(scope, query);
-
-            ManagementObjectCollection queryCollection = searcher.Get();
-
-            if (queryCollection.Count == 0)
+            using (ManagementObjectSearcher searcher =
+                new ManagementObjectSearcher(scope, query))
+            using (ManagementObjectCollection queryCollection = searcher.Get())
             {
-                return false;
+                if (queryCollection.Count == 0)
+                {
+                    return false;
+                }
+                return true;
             }
-            return true;
 
         }
 
@@ -293,8 +315,11 @@ namespace HelperClasses
                 {
                     return false;
                 }
-                List<string> valueNames = new List<string>(localKey.GetValueNames());
-                return valueNames.Contains(valueName);
+                using (localKey)
+                {
+                    List<string> valueNames = new List<string>(localKey.GetValueNames());
+                    return valueNames.Contains(valueName);
+                }
             
             }
             catch
