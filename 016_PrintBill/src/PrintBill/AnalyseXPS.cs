@@ -84,17 +84,19 @@ namespace PrintBill
             }
 
 
-            System.Printing.LocalPrintServer currPrintServer = new System.Printing.LocalPrintServer(System.Printing.PrintSystemDesiredAccess.AdministrateServer);
-            System.Printing.PrintQueueCollection myPrintQueues = currPrintServer.GetPrintQueues();
-
+            using (System.Printing.LocalPrintServer currPrintServer = new System.Printing.LocalPrintServer())
+            using (System.Printing.PrintQueueCollection myPrintQueues = currPrintServer.GetPrintQueues())
+            {
             foreach (System.Printing.PrintQueue pq in myPrintQueues)
             {
                 if (pq.Name == printName)
                 {
-                    System.Printing.Interop.PrintTicketConverter ptConverter =
-                new System.Printing.Interop.PrintTicketConverter(pq.Name, pq.ClientPrintSchemaVersion);
-                    System.Printing.PrintTicket pTicket =
-                      ptConverter.ConvertDevModeToPrintTicket(devModeBlock);
+                    System.Printing.PrintTicket pTicket;
+                    using (System.Printing.Interop.PrintTicketConverter ptConverter =
+                new System.Printing.Interop.PrintTicketConverter(pq.Name, pq.ClientPrintSchemaVersion))
+                    {
+                        pTicket = ptConverter.ConvertDevModeToPrintTicket(devModeBlock);
+                    }
 
                     result.Duplex = (pTicket.Duplexing == Duplexing.TwoSidedLongEdge || pTicket.Duplexing == Duplexing.TwoSidedShortEdge);
 
@@ -131,6 +133,7 @@ namespace PrintBill
                     return;
                 }
             }
+            }
         }
 
         private static string GetStandardPrinterProperties(string printerName)
@@ -141,11 +144,13 @@ namespace PrintBill
             {
                 return null;
             }
-            PrintTicketConverter ptc = new PrintTicketConverter(printerName, queue.ClientPrintSchemaVersion);
+            using (queue)
+            using (PrintTicketConverter ptc = new PrintTicketConverter(printerName, queue.ClientPrintSchemaVersion))
+            {
+                PrintTicket ticket = queue.DefaultPrintTicket;
 
-            PrintTicket ticket = queue.DefaultPrintTicket;
-
-            return Convert.ToBase64String(ptc.ConvertPrintTicketToDevMode(ticket, BaseDevModeType.UserDefault));
+                return Convert.ToBase64String(ptc.ConvertPrintTicketToDevMode(ticket, BaseDevModeType.UserDefault));
+            }
         }
 
         private static PrintQueue GetPrintQueue(string printerName)
@@ -154,14 +159,16 @@ namespace PrintBill
             EnumeratedPrintQueueTypes[] enumerationFlags = { EnumeratedPrintQueueTypes.Local };
 
             // Create a local print server object.
-            LocalPrintServer printServer = new LocalPrintServer();
-
-            // Enumerate local printers using filter.
-            foreach (PrintQueue pq in printServer.GetPrintQueues(enumerationFlags))
+            using (LocalPrintServer printServer = new LocalPrintServer())
             {
-                if (pq.Name.ToUpper() == printerName.ToUpper())
+                // Enumerate local printers using filter.
+                foreach (PrintQueue pq in printServer.GetPrintQueues(enumerationFlags))
                 {
-                    return pq;
+                    if (pq.Name.ToUpper() == printerName.ToUpper())
+                    {
+                        return pq;
+                    }
+                    pq.Dispose();
                 }
             }
 
