@@ -212,13 +212,19 @@ namespace PrintBill
                 if (match.Length == matchIndex)
                 {
                     //start
-                    for (int j = i + 2; j < byteArray.Length; j++)
+                    int start = i + 2;
+                    while (start < byteArray.Length && byteArray[start] == 32)
                     {
-                        if (byteArray[j] == 13 || byteArray[j] == (new Byte[] { 32 })[0])
+                        start++;
+                    }
+                    for (int j = start; j < byteArray.Length; j++)
+                    {
+                        if (byteArray[j] == 13 || byteArray[j] == 10 || byteArray[j] == (new Byte[] { 32 })[0])
                         {
                             //end
 
-                            return Convert.ToInt32(System.Text.Encoding.UTF8.GetString(byteArray, i + 2, j - i - 2));
+                            int copies;
+                            return int.TryParse(System.Text.Encoding.UTF8.GetString(byteArray, start, j - start), out copies) ? copies : -1;
                         }
                     }
                     break;
@@ -472,6 +478,10 @@ namespace PrintBill
             }
 
             string[] splits = System.Text.Encoding.UTF8.GetString(byteArray, startIndex, endIndex - startIndex).Trim().Split(new char[] { ' ' });
+            if (splits.Length < 4)
+            {
+                return GetDocumentPageMediaSizeNameFromPS2(byteArray, startPos);
+            }
             // Dann sind die die 3 und 4 Element die Größe des Blattes
             // 0 0 595 842
             double x = 0;
@@ -853,12 +863,17 @@ namespace PrintBill
                 bmp.UnlockBits(bmp_in);
 
 
-                for (long i = 0; i < rgbValues.Length; i += 4)
+                int pixelSize = bmp.PixelFormat == System.Drawing.Imaging.PixelFormat.Format24bppRgb ? 3 : 4;
+                int rowBytes = pixelSize == 3 ? bmp.Width * 3 : bmp_in.Stride;
+                for (long row = 0; row < bmp.Height; row++)
                 {
-                    // if one color is not equal to others - it contains color (RGB)
-                    if ((rgbValues[i] != rgbValues[i + 1]) || (rgbValues[i] != rgbValues[i + 2]))
+                    for (long i = row * bmp_in.Stride; i + 2 < row * bmp_in.Stride + rowBytes; i += pixelSize)
                     {
-                        return true;
+                        // if one color is not equal to others - it contains color (RGB)
+                        if ((rgbValues[i] != rgbValues[i + 1]) || (rgbValues[i] != rgbValues[i + 2]))
+                        {
+                            return true;
+                        }
                     }
                 }
                 return false;
