@@ -187,13 +187,14 @@ namespace PrintBill
             if (String.IsNullOrEmpty(baseFileName))
                 return;
             EnumeratedPrintQueueTypes[] printQueuesOnLocalMachine = new EnumeratedPrintQueueTypes[] { EnumeratedPrintQueueTypes.Local };
-            LocalPrintServer ps = new LocalPrintServer();
-
             ObservableCollection<BilledPrinter> oPrinters = CLSettings.GetInstance().Printers;
             if (oPrinters == null)
                 return;
 
-            foreach (PrintQueue printer in ps.GetPrintQueues())
+            using (LocalPrintServer ps = new LocalPrintServer())
+            using (PrintQueueCollection printQueues = ps.GetPrintQueues())
+            foreach (PrintQueue printer in printQueues)
+            using (printer)
             {
                 string printerFileName = BilledPrinter.CalculatePrinterFilePortName(printer.Name);
                 if (!String.IsNullOrEmpty(printerFileName) && (printerFileName.StartsWith(baseFileName)))
@@ -407,21 +408,29 @@ namespace PrintBill
             IPAddress address;
             if (!IPAddress.TryParse(GetPrintPortIPAdress(AnalyseDocumentResult.RealPort), out address))
             {
+                clientSocket.Close();
                 MessageBox.Show(Properties.Resources.Ausdruck_nicht_möglich_da_es_s, Tools.GetProductName(), MessageBoxButton.OK);
                 return;
             }
 
             IPEndPoint endpoint = new IPEndPoint(address, 9100);
-            clientSocket.Connect(endpoint);
-            clientSocket.SendFile(mPrinterDataFileName);
-            clientSocket.Shutdown(SocketShutdown.Both);
-            clientSocket.Close();
+            try
+            {
+                clientSocket.Connect(endpoint);
+                clientSocket.SendFile(mPrinterDataFileName);
+                clientSocket.Shutdown(SocketShutdown.Both);
+            }
+            finally
+            {
+                clientSocket.Close();
+            }
 
             Close();
         }
 
         private void Window_Closing(object sender, CancelEventArgs e)
         {
+            ObjMngCommunication.Instance.Action -= Instance_Action;
             DeletePrinterFiles();
         }
 
