@@ -22,8 +22,8 @@ namespace PrintBill
 
         public static void DisablePrintHook()
         {
-            Byte[] driverName = Encoding.Unicode.GetBytes("winspool");
-            Byte[] discommand = Encoding.Unicode.GetBytes("UNHOOK");
+            Byte[] driverName = Encoding.Unicode.GetBytes("winspool\0");
+            Byte[] discommand = Encoding.Unicode.GetBytes("UNHOOK\0");
             IntPtr hDc = CreateDCW(driverName, discommand, null, IntPtr.Zero);
         }
     }
