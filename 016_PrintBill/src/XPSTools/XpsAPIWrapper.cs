@@ -103,6 +103,20 @@ internal static class NativeMethods
 }
 
 /// <summary>
+/// Status of an XPS print job.
+/// </summary>
+[StructLayout(LayoutKind.Sequential)]
+internal struct XPS_JOB_STATUS
+{
+    public uint jobId;
+    public int currentDocument;
+    public int currentPage;
+    public int currentPageTotal;
+    public int completion;
+    public int jobStatus;
+}
+
+/// <summary>
 /// Interface to monitor and cancel a print job.
 /// </summary>
 [ComImport]
@@ -123,7 +137,7 @@ internal interface IXpsPrintJob
     /// Please see http://msdn.microsoft.com/en-us/library/dd371546(VS.85).aspx
     /// for the details of XPS_JOB_STATUS structure.
     /// </returns>
-    IntPtr GetJobStatus();
+    XPS_JOB_STATUS GetJobStatus();
 }
 
 /// <summary>
