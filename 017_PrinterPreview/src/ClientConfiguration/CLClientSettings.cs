@@ -947,7 +947,8 @@ namespace ClientConfiguration
 					//Printers
 					//####################
 					{
-						int PrinterCount = xmlfile.ReadInt("Printer","PrinterCount", 0);
+						PrinterCount = xmlfile.ReadInt("Printer","PrinterCount", 0);
+						instance.PrinterList.Clear();
 		
 						string Printer;
 						string[] fields;
