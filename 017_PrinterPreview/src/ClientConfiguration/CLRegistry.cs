@@ -26,7 +26,14 @@ namespace ClientConfiguration
                 {
                     key = HKEY.CreateSubKey(SubSection);
                 }
-                key.SetValue(Name, Value);
+                try
+                {
+                    key.SetValue(Name, Value);
+                }
+                finally
+                {
+                    key.Close();
+                }
                 return true;
             }
             catch
@@ -49,7 +56,14 @@ namespace ClientConfiguration
                     Value = null;
                     return false;
                 }
-                Value = key.GetValue(Name);
+                try
+                {
+                    Value = key.GetValue(Name);
+                }
+                finally
+                {
+                    key.Close();
+                }
             }
             catch
             {
@@ -73,6 +87,7 @@ namespace ClientConfiguration
                 RegistryKey key = HKEY.OpenSubKey(SubSection, true);
                 if (key != null)
                 {
+                    key.Close();
                     HKEY.DeleteSubKeyTree(SubSection);
                     return true;
                 }
@@ -103,6 +118,10 @@ namespace ClientConfiguration
                     catch
                     {
                         return false;
+                    }
+                    finally
+                    {
+                        key.Close();
                     }
                 }
                 return false;
