@@ -17,8 +17,8 @@ namespace CreateFax
             if (System.IO.File.Exists(ImagePath) == false)
                 return false;
 
-            Bitmap b = new Bitmap(ImagePath);
-            return GetFaxTIFF(b, out TiffByteData);
+            using (Bitmap b = new Bitmap(ImagePath))
+                return GetFaxTIFF(b, out TiffByteData);
         }
 
         public bool GetFaxTIFF(string ImagePath, out System.Drawing.Image Tiff)
@@ -26,8 +26,8 @@ namespace CreateFax
             Tiff = null;
             if (System.IO.File.Exists(ImagePath) == false)
                 return false;
-            Bitmap b = new Bitmap(ImagePath);
-            return GetFaxTIFF(b, out Tiff);
+            using (Bitmap b = new Bitmap(ImagePath))
+                return GetFaxTIFF(b, out Tiff);
         }
 
         public bool GetFaxTIFF(Image bmp, out System.Drawing.Image Tiff)
@@ -75,7 +75,7 @@ namespace CreateFax
                     EncoderParameter encoderParameter = new EncoderParameter(System.Drawing.Imaging.Encoder.Compression, (long)EncoderValue.CompressionCCITT4);
                     encoderParameters.Param[0] = encoderParameter;
                     MemoryStream ms = new MemoryStream();
-                    Tiff.Save(ms, info, encoderParameters);
+                    using (Tiff) Tiff.Save(ms, info, encoderParameters);
                     ms.Position = 0;
                     TiffByteData = new byte[ms.Length];
                     ms.Read(TiffByteData, 0, (int)ms.Length);
@@ -171,7 +171,7 @@ namespace CreateFax
                     // A pixel becomes white (bit set, palette entry 1 in the default 1bpp palette)
                     // only when these three bytes sum past 600 of a possible 765; otherwise it
                     // stays black.
-                    if (bitmapData[offset + 1] + bitmapData[offset + 2] + bitmapData[offset + 3] > threshold)
+                    if (bitmapData[offset] + bitmapData[offset + 1] + bitmapData[offset + 2] > threshold)
                         newPixel += (byte)bit;
                     if (bit == 1)
                     { // We are on the next byte
@@ -196,6 +196,7 @@ namespace CreateFax
             }
             Marshal.Copy(newBitmap, 0, bData.Scan0, size);
             faxBmp.UnlockBits(bData);
+            bitmap850dpi.Dispose();
             return faxBmp;
         }
 
