@@ -268,6 +268,8 @@ namespace HelperClasses
                         {
                             returnValue = GetValueFromLine(line, entry);
                             valueFound = returnValue != null;
+                            if (valueFound)
+                                returnValue = line.Substring(line.IndexOf("=") + 1).Trim();
                         }
                         SaveEntry(returnValue, entry);
                         file.Close();
@@ -401,6 +403,12 @@ namespace HelperClasses
                     break;
                 case iniEntries.iniWriteTelephoneSystemLog:
                     if (line.StartsWith("WriteTelephoneSystemLog".ToUpperInvariant()))
+                    {
+                        return line.Substring(line.IndexOf("=") + 1).Trim();
+                    }
+                    break;
+                case iniEntries.iniWriteErrorLog:
+                    if (line.StartsWith("WriteErrorLog".ToUpperInvariant()))
                     {
                         return line.Substring(line.IndexOf("=") + 1).Trim();
                     }
