@@ -31,7 +31,8 @@ namespace HelperClasses
                 {
                     MyKey = HKEY.CreateSubKey(SubSection);
                 }
-                MyKey.SetValue(Name, Value);
+                using (MyKey)
+                    MyKey.SetValue(Name, Value);
                 return true;
             }
             catch
@@ -53,7 +54,8 @@ namespace HelperClasses
                     if (SID == "")
                         return false;
                     // Open current user key
-                    HKEY = Registry.Users.OpenSubKey(SID, true);
+                    using (HKEY = Registry.Users.OpenSubKey(SID, true))
+                        return WriteRegistryKey(HKEY, SubSection, Name, Value);
                 }
                 else // Open current user key
                     HKEY = Registry.CurrentUser;
@@ -77,8 +79,9 @@ namespace HelperClasses
                 // If section doesn' exist, create it
                 if (MyKey == null)
                 {
-                    HKEY.CreateSubKey(SubSection);
+                    MyKey = HKEY.CreateSubKey(SubSection);
                 }
+                MyKey?.Close();
                 return true;
             }
             catch
@@ -98,7 +101,8 @@ namespace HelperClasses
                     value = null;
                     return false;
                 }
-                value = MyKey.GetValue(name);
+                using (MyKey)
+                    value = MyKey.GetValue(name);
             }
             catch
             {
@@ -117,8 +121,10 @@ namespace HelperClasses
         {
             try
             {
-                if (HKEY.OpenSubKey(subSection, true) != null)
+                RegistryKey MyKey = HKEY.OpenSubKey(subSection, true);
+                if (MyKey != null)
                 {
+                    MyKey.Close();
                     HKEY.DeleteSubKeyTree(subSection);
                     return true;
                 }
@@ -143,7 +149,8 @@ namespace HelperClasses
                     string SID = getUserSID_(UserName);
                     if (SID == "")
                         return false;
-                    HKEY = Registry.Users.OpenSubKey(SID, true);
+                    using (HKEY = Registry.Users.OpenSubKey(SID, true))
+                        return DeleteRegistryKey(HKEY, SubSection);
                 }
                 else
                     HKEY = Registry.CurrentUser;
@@ -164,6 +171,7 @@ namespace HelperClasses
                 RegistryKey MyKey = HKEY.OpenSubKey(SubSection, true);
                 if (MyKey != null)
                 {
+                    using (MyKey)
                     try
                     {
                         MyKey.DeleteValue(Value);
@@ -195,7 +203,8 @@ namespace HelperClasses
                     string SID = getUserSID_(UserName);
                     if (SID == "")
                         return false;
-                    HKEY = Registry.Users.OpenSubKey(SID, true);
+                    using (HKEY = Registry.Users.OpenSubKey(SID, true))
+                        return DeleteRegistryKey(HKEY, SubSection, Value);
                 }
                 else
                     HKEY = Registry.CurrentUser;
@@ -243,10 +252,11 @@ namespace HelperClasses
                 Domain = Splitted[0];
             ManagementScope objScope = new ManagementScope(@"\root\cimv2");
             SelectQuery objQuery = new SelectQuery("SELECT * FROM Win32_UserAccount WHERE NAME = '" + EscapeWqlString(UserName) + "'");
-            ManagementObjectSearcher objSearcher = new ManagementObjectSearcher(objScope, objQuery);
-            ManagementObjectCollection objCol = objSearcher.Get();
+            using (ManagementObjectSearcher objSearcher = new ManagementObjectSearcher(objScope, objQuery))
+            using (ManagementObjectCollection objCol = objSearcher.Get())
             foreach (ManagementObject oReturn in objCol)
             {
+                using (oReturn)
                 if (oReturn["Name"].ToString().Trim().ToUpperInvariant() == UserName.Trim().ToUpperInvariant())
                     if (Domain == "" || oReturn["Domain"].ToString().ToUpperInvariant() == Domain.ToUpperInvariant())
                         return oReturn["SID"].ToString();
@@ -291,7 +301,9 @@ namespace HelperClasses
                 RegistryKey MyKey = HKEY.OpenSubKey(subSection, false);
                 if (MyKey == null)
                     return false;
-                List<string> names = new List<string>(MyKey.GetValueNames());
+                List<string> names;
+                using (MyKey)
+                    names = new List<string>(MyKey.GetValueNames());
                 return names.Contains(valueName);
             }
             catch
