@@ -157,6 +157,7 @@ namespace Logwriter
                 case LogFileType.ClientDebugLog: return ("Debug.log");
                 case LogFileType.ClientErrorLog: return ("ClientError.log");
                 case LogFileType.ServiceErrorLog: return ("ServiceError.log");
+                case LogFileType.ServiceWarningLog: return ("ServiceWarning.log");
                 case LogFileType.ClientComLog: return ("Com.log");
                 case LogFileType.ServerErrorLog: return ("ServerError.log");
                 case LogFileType.ServerWarningLog: return ("ServerWarning.log");
@@ -224,7 +225,7 @@ namespace Logwriter
             {
                 if (RingBuffer.Count == 0)
                     return false;
-                FileName = "RingBuffer" + DateTime.Now.ToString("ddMMyyyyHHmmss") + FileName;
+                FileName = "RingBuffer" + DateTime.Now.ToString("ddMMyyyyHHmmss") + GetLogFileName(type);
 
                 if (!Directory.Exists(getAppLogFilePath()))
                 {
