@@ -44,12 +44,13 @@ namespace PrintPreview
             fis.Close();
             ms.Write(barrData, 0, barrData.Length);            
                     
+            if (m_xpsDoc != null)
+                m_xpsDoc.Close();
             m_xpsDoc = new System.Windows.Xps.Packaging.XpsDocument(Path, FileAccess.Read);
             ctrl.Document = m_xpsDoc.GetFixedDocumentSequence();//XPS文档的传入。
             ctrl.MaxPagesAcross = 1;
             ctrl.FitToHeight();
             m_TotalPages = ctrl.PageCount;
-            m_xpsDoc.Close();
         }
         public int GetPageCount()
         {
@@ -72,6 +73,11 @@ namespace PrintPreview
             if (ctrl == null)
                 return;
             ctrl.Document = null;
+            if (m_xpsDoc != null)
+            {
+                m_xpsDoc.Close();
+                m_xpsDoc = null;
+            }
             try
             {
                 File.Delete(m_Path);
@@ -114,7 +120,7 @@ namespace PrintPreview
                         for (int i = 1; i <= fdr.FixedPages.Count; i++)
                         {
                             System.Windows.Xps.Packaging.IXpsFixedPageReader fpr = fdr.FixedPages[i - 1];
-                            if (FromPage > i && ToPage < i)
+                            if (FromPage > i || ToPage < i)
                             {
                                 foreach (PackageRelationship relation in package.GetPart(fpr.Uri).GetRelationships())
                                 {
@@ -199,6 +205,11 @@ namespace PrintPreview
                 if (ctrl == null)
                     return;                
                 ctrl.Document = null;
+                if (m_xpsDoc != null)
+                {
+                    m_xpsDoc.Close();
+                    m_xpsDoc = null;
+                }
             }
             catch
             {
