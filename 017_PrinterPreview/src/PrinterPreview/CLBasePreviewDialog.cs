@@ -133,7 +133,7 @@ namespace PrinterPreview
                 if (lines[i] != null && lines[i].Trim() != "")
                 {
                     // Add PrinterName
-                    m_PrintersFromDatFile.Add(lines[i].Trim().TrimStart(new char[] { '*' }).ToLower(), null);
+                    m_PrintersFromDatFile[lines[i].Trim().TrimStart(new char[] { '*' }).ToLower()] = null;
 
                     // Is this the standard printer?
                     if (lines[i].StartsWith("*"))
