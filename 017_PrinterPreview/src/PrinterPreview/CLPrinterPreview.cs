@@ -716,7 +716,9 @@ namespace PrinterPreview
                     "_Page_" + (i + 1).ToString() + ".bmp";
                 MemoryStream tmpMem = new MemoryStream();
                 encoder.Save(tmpMem);
-                Image tmpImage = Image.FromStream(tmpMem);
+                Image tmpSrcImage = Image.FromStream(tmpMem);
+                Image tmpImage = new Bitmap(tmpSrcImage);
+                tmpSrcImage.Dispose();
                 tmpMem.Close();
                 returnList.Add(tmpImage);
             }
@@ -861,7 +863,7 @@ namespace PrinterPreview
 			for(int i = 0; i < String1.Length; i++)
 			{
 				if(String2.Length <= i || String1[i] != String2[i]) break;
-				ret = i;
+				ret = i + 1;
 			}
 			return ret;
 		}
@@ -1192,6 +1194,8 @@ namespace PrinterPreview
 
 		private static void CommToPrintServer_DisConnect(object sender, DisConnectEventArgs e)
 		{
+			if (myPreviewFrm == null)
+				return;
 			connectErrorPS = 0;		
 			while (!TryConnectToPrintServer(myPreviewFrm.GetPrintServerNameForSelectedPrinter()) & connectErrorPS < 5) 
 			{
@@ -1402,18 +1406,21 @@ namespace PrinterPreview
         {
             MemoryStream tmpQuellStream = new MemoryStream(buffer);
             System.Drawing.Image oldImage = System.Drawing.Image.FromStream(tmpQuellStream);
-            tmpQuellStream.Close();
             System.Drawing.Bitmap bm = new Bitmap(oldImage);
             bm.SetResolution(oldImage.HorizontalResolution, oldImage.VerticalResolution);
             Graphics gr = Graphics.FromImage(bm);
             gr.Clear(System.Drawing.Color.White);
             gr.DrawImage(oldImage, new System.Drawing.Point(0, 0));
+            gr.Dispose();
             MemoryStream tmpMem = new MemoryStream();
             bm.Save(tmpMem, ImageFormat.Jpeg);
+            bm.Dispose();
             byte[] newBuffer = new byte[tmpMem.Length];
             tmpMem.Position = 0;
             tmpMem.Read(newBuffer, 0, newBuffer.Length);
             tmpMem.Close();
+            oldImage.Dispose();
+            tmpQuellStream.Close();
             oldImage = null;
             return newBuffer;
         }
