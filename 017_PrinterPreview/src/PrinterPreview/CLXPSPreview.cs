@@ -849,10 +849,10 @@ namespace PrinterPreview
 
         private void SetPagePrice(bool setStandardPrintType)
         {
-            m_NoCheckPriceChangeEvent = true;
             if (cboPrinter.SelectedIndex == -1)
                 //Keiner ist ausgewählt
                 return;
+            m_NoCheckPriceChangeEvent = true;
 
             decimal pageCount = 0;
             decimal tmpPrice = 0;
@@ -868,7 +868,10 @@ namespace PrinterPreview
                     PrinterCalculationStruct selectedPrinter = m_PrinterList[cboPrinter.Text];
 
                     if (selectedPrinter == null)
+                    {
+                        m_NoCheckPriceChangeEvent = false;
                         return;
+                    }
 
                     // Freedruck am Sperrscreen prüfen
                     if (selectedPrinter.FreePrintingOnLockScreen && CLPrinterPreview.IsClientLocked)
@@ -1110,6 +1113,11 @@ namespace PrinterPreview
                         int pageStart = Convert.ToInt32(txtPrintPageFrom.Text);
                         int pageEnd = Convert.ToInt32(txtPrintPageTo.Text);
 
+                        if (pageEnd > maxPages)
+                        {
+                            txtPrintPageTo.Text = maxPages.ToString();
+                            pageEnd = maxPages;
+                        }
                         if (pageStart == 0)
                         {
                             txtPrintPageFrom.Text = "1";
@@ -1119,14 +1127,6 @@ namespace PrinterPreview
                         {
                             txtPrintPageFrom.Text = pageEnd.ToString();
                             pageStart = pageEnd;
-                        }
-                        else
-                        {
-                            if (pageEnd > maxPages)
-                            {
-                                txtPrintPageTo.Text = maxPages.ToString();
-                                pageEnd = maxPages;
-                            }
                         }
                         txtPages.Text = ((decimal)(pageEnd - pageStart + 1) * nExemplar.Value).ToString();
                     }
@@ -1297,17 +1297,17 @@ namespace PrinterPreview
         private void StartPrinting(bool colour)
         {
 
+            if (string.IsNullOrEmpty(cboPrinter.Text))
+            {
+                MessageBox.Show(ml.ml_string(62, "Bitte wählen Sie einen Drucker aus."), Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return;
+            }
+
             decimal price = GetPrintPrice(colour);
 
             if (price < 0)
             {
                 Logwriter.CLLogwriter.getInstance().WriteLog("Print-Price < 0. Aborting print.", "PreviewFrm.btnOK_Click", CLLogwriter.LogFileType.PrintPreviewLog);
-                return;
-            }
-
-            if (string.IsNullOrEmpty(cboPrinter.Text))
-            {
-                MessageBox.Show(ml.ml_string(62, "Bitte wählen Sie einen Drucker aus."), Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
 
@@ -1556,14 +1556,24 @@ namespace PrinterPreview
         private void SetColorModeFontStyle()
         {
             if (chkBlack.Checked)
-                chkBlack.Font = new Font(chkBlack.Font, FontStyle.Bold);
+                SetCheckBoxFontStyle(chkBlack, FontStyle.Bold);
             else
-                chkBlack.Font = new Font(chkBlack.Font, FontStyle.Regular);
+                SetCheckBoxFontStyle(chkBlack, FontStyle.Regular);
 
             if (chkColor.Checked)
-                chkColor.Font = new Font(chkColor.Font, FontStyle.Bold);
+                SetCheckBoxFontStyle(chkColor, FontStyle.Bold);
             else
-                chkColor.Font = new Font(chkColor.Font, FontStyle.Regular);
+                SetCheckBoxFontStyle(chkColor, FontStyle.Regular);
+        }
+
+        private void SetCheckBoxFontStyle(CheckBox box, FontStyle style)
+        {
+            Font oldFont = box.Font;
+            if (oldFont.Style == style)
+                return;
+            box.Font = new Font(oldFont, style);
+            if (box.Parent == null || !object.ReferenceEquals(oldFont, box.Parent.Font))
+                oldFont.Dispose();
         }
 
 
