@@ -230,6 +230,7 @@ namespace PrinterPreview
             {
                 EnableOKButtonDelegate del = new EnableOKButtonDelegate(EnableOkButton);
                 this.Invoke(del, new object[] { enable });
+                return;
             }
             this.btnOK.Enabled = enable;
         }
@@ -286,7 +287,10 @@ namespace PrinterPreview
             width = (int)newWidth;
             height = (int)newHeight;
 
+            Image oldImage = EMFPreview.Image;
             EMFPreview.Image = ImageResize(emfImg, new System.Drawing.Size(width, height));
+            if (oldImage != null)
+                oldImage.Dispose();
 
             if (disposeImage)
             {
@@ -390,6 +394,11 @@ namespace PrinterPreview
 					{
                         int firstPage = Convert.ToInt32(txtPrintPageFrom.Text);
                         int lastPage = Convert.ToInt32(txtPrintPageTo.Text);
+                        if (lastPage > pagesInFolder)
+                        {
+                            txtPrintPageTo.Text = pagesInFolder.ToString();
+                            lastPage = pagesInFolder;
+                        }
                         if (firstPage == 0)
                         {
                             txtPrintPageFrom.Text = "1";
@@ -399,11 +408,6 @@ namespace PrinterPreview
                         {
                             txtPrintPageFrom.Text = lastPage.ToString();
                             firstPage = lastPage;
-                        }
-                        else if (lastPage > pagesInFolder)
-                        {
-                            txtPrintPageTo.Text = pagesInFolder.ToString();
-                            lastPage = pagesInFolder;
                         }
                         txtPages.Text = ((decimal)(lastPage - firstPage + 1) * nExemplar.Value).ToString();
                     }
@@ -546,7 +550,7 @@ namespace PrinterPreview
                             if (myEMFs4.Length > 0)
                             {
                                 bool hasToCheckEMPEmpty = true;
-                                while (hasToCheckEMPEmpty)
+                                while (hasToCheckEMPEmpty && myEMFs4.Length > 0)
                                 {
                                     if (IsEMFEmpty(myEMFs4[myEMFs4.Length - 1]))
                                     {
@@ -620,9 +624,9 @@ namespace PrinterPreview
 
 		private void SetPagePrice()
 		{
-            m_NoCheckPriceChangeEvent = true;
             if (cboPrinter.SelectedIndex == -1)
                 return;
+            m_NoCheckPriceChangeEvent = true;
             decimal pageCount = 0;
 			decimal pricePerPage = 0;
 			try
@@ -633,7 +637,10 @@ namespace PrinterPreview
 				{
 					PrinterCalculationStruct myPrinter = m_PrinterList[cboPrinter.Text];
 					if (myPrinter == null)
+                    {
+                        m_NoCheckPriceChangeEvent = false;
                         return;
+                    }
 
                     if (myPrinter.FreePrintingOnLockScreen == true && CLPrinterPreview.IsClientLocked == true)
                     {
@@ -896,6 +903,12 @@ namespace PrinterPreview
                             myEMFList.Add(m_PageList[i]);
                             fileInfo += m_PageFileInfoList[i] + "|";
                         }
+                    }
+                    if (fileInfo == null)
+                    {
+                        lblStatus.Text = MultiLang.ml.ml_string(54, "Bereit zum Ausdrucken");
+                        btnOK.Enabled = true;
+                        return;
                     }
                     CLFileTransfer.EmfPathList = myEMFList;
                 }
