@@ -64,7 +64,7 @@ namespace System.Windows.Forms
             {
                 try
                 {
-                    decimal value = Convert.ToInt32(this.Text);
+                    decimal value = Convert.ToDecimal(this.Text);
                     this.Text = value.ToString("0");
                 }
                 catch
@@ -313,7 +313,7 @@ namespace System.Windows.Forms
                 string sValue = value;
                 try
                 {
-                    decimal dValue = Convert.ToDecimal(sValue);
+                    decimal dValue = Convert.ToDecimal(sValue.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
                     base.Text = dValue.ToString(this.ValueFormatString);
                 }
                 catch
@@ -328,7 +328,7 @@ namespace System.Windows.Forms
         {
             try
             {
-                decimal d = Convert.ToDecimal(this.Text);
+                decimal d = Convert.ToDecimal(this.Text.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
                 this.Text = d.ToString(this.ValueFormatString);
             }
             catch
@@ -355,7 +355,7 @@ namespace System.Windows.Forms
         {
             try
             {
-                decimal d = Convert.ToDecimal(this.Text);
+                decimal d = Convert.ToDecimal(this.Text.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
                 this.Text = d.ToString("0.##");
             }
             catch
