@@ -7,13 +7,13 @@ public static class CLWinPrintSpoolerHelper
 		try
 		{
 			string data = (string)Environment.GetFolderPath(Environment.SpecialFolder.System) + "\\Spool\\PRINTERS";
-			RegistryKey registryKey = Registry.LocalMachine.OpenSubKey("Software\\Microsoft\\Windows NT\\CurrentVersion\\Print\\Printers");
+			using (RegistryKey registryKey = Registry.LocalMachine.OpenSubKey("Software\\Microsoft\\Windows NT\\CurrentVersion\\Print\\Printers"))
 			if (registryKey != null)
 			{
 				string[] subKeyNames = registryKey.GetSubKeyNames();
 				for (int i = 0; i < subKeyNames.Length; i++)
 				{
-					RegistryKey registryKey2 = registryKey.OpenSubKey(subKeyNames[i], writable: true);
+					using (RegistryKey registryKey2 = registryKey.OpenSubKey(subKeyNames[i], writable: true))
 					if (registryKey2 != null && registryKey2.GetValue("Print Processor") != null)
 					{
 						string text = registryKey2.GetValue("Print Processor").ToString();
@@ -43,13 +43,13 @@ public static class CLWinPrintSpoolerHelper
 	{
 		try
 		{
-			RegistryKey registryKey = Registry.LocalMachine.OpenSubKey("Software\\Microsoft\\Windows NT\\CurrentVersion\\Print\\Printers");
+			using (RegistryKey registryKey = Registry.LocalMachine.OpenSubKey("Software\\Microsoft\\Windows NT\\CurrentVersion\\Print\\Printers"))
 			if (registryKey != null)
 			{
 				string[] subKeyNames = registryKey.GetSubKeyNames();
 				for (int i = 0; i < subKeyNames.Length; i++)
 				{
-					RegistryKey registryKey2 = registryKey.OpenSubKey(subKeyNames[i], writable: true);
+					using (RegistryKey registryKey2 = registryKey.OpenSubKey(subKeyNames[i], writable: true))
 					if (registryKey2 != null && registryKey2.GetValue("Print Processor") != null)
 					{
 						string text = registryKey2.GetValue("Print Processor").ToString();
