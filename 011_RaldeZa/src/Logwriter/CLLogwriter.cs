@@ -197,10 +197,9 @@ namespace Logwriter
                 string strType = null;
                 if ((WriteLogFileType & type) != type) return false;
                 if (RingBuffer.Count == 0) return false;
-                // The name is "RingBuffer" plus a ddMMyyyyHHmmss stamp with no extension; strType
-                // is still null here and adds nothing. Two dumps within the same second append to
-                // one file.
-                strType = "RingBuffer" + DateTime.Now.ToString("ddMMyyyyHHmmss") + strType;
+                // The name is "RingBuffer" plus a ddMMyyyyHHmmss stamp and the type's log name. Two
+                // dumps within the same second append to one file.
+                strType = "RingBuffer" + DateTime.Now.ToString("ddMMyyyyHHmmss") + GetLogFileName(type);
                 if (!Directory.Exists(getAppLogFilePath()))
                 {
                     Directory.CreateDirectory(getAppLogFilePath());
