@@ -144,6 +144,7 @@ namespace PrintBill
 
         private void Window_Closing(object sender, CancelEventArgs e)
         {
+            ObjMngCommunication.Instance.Action -= Instance_Action;
             foreach (string extension in new string[] { ".new", ".info", ".port" })
             {
                 if (File.Exists(mFileName + extension))
