@@ -101,6 +101,10 @@ namespace PrintBill.Tests
         [InlineData("\u001b%-12345X@PJL SET QTY = 4\r\n@PJL ENTER LANGUAGE = POSTSCRIPT\r\n", "", true, 595, 842, 4, true, "ISOA4")]
         // PostScript only: NumCopies, the grey colour model and /PageSize[] when there is no %%PageBoundingBox
         [InlineData("", "<</ProcessColorModel /DeviceGray>> setpagedevice\r\n<< /NumCopies 2 >> setpagedevice\r\n", false, 842, 1191, 2, false, "ISOA3")]
+        // NumCopies ended by a bare line feed or written with two spaces; %%PageBoundingBox (atend) falls back to /PageSize[]
+        [InlineData("", "<< /NumCopies 2\n>> setpagedevice\r\n", true, 595, 842, 2, true, "ISOA4")]
+        [InlineData("", "<< /NumCopies  2 >> setpagedevice\r\n", true, 595, 842, 2, true, "ISOA4")]
+        [InlineData("", "%%PageBoundingBox: (atend)\r\n", false, 842, 1191, 1, true, "ISOA3")]
         public void Header_GivesCopiesColourModeAndPageSize(string header, string setup, bool pageBoundingBox, int width, int height, int copies, bool supportsColor, string pageSize)
         {
             AnalyseDocumentResult result = Analyse(MakeJob(header, setup, pageBoundingBox, width, height, Red));

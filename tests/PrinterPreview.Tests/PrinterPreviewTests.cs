@@ -118,6 +118,21 @@ public class PrinterPreviewTests : IDisposable
     }
 
     [Fact]
+    public void Preview_PricesOnlyPagesThatExist_WhenTheRangeEndsBeyondThem()
+    {
+        using (PreviewFRM frm = OpenPreview())
+        {
+            SelectPrinter(frm, "Laser A");
+            Field<RadioButton>(frm, "rdPrintOnlyPage").Checked = true;
+            Field<TextBox>(frm, "txtPrintPageFrom").Text = "";
+            Field<TextBox>(frm, "txtPrintPageTo").Text = "9";
+            Field<TextBox>(frm, "txtPrintPageFrom").Text = "0";
+            Assert.Equal("3", Field<TextBox>(frm, "txtPages").Text);
+            Assert.Equal("0.30", Field<TextBox>(frm, "txtPricePrint").Text);
+        }
+    }
+
+    [Fact]
     public void Preview_UsesTheTierOfThePageCount_AndOffersNoColourAtMinusOne()
     {
         using (PreviewFRM frm = OpenPreview())
