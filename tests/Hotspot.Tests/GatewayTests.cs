@@ -92,6 +92,12 @@ namespace Hotspot.Tests
             ulong before = Traffic(client);
             Assert.NotNull(m_Gw.Pass(GatewayFixture.WlanName, Frames.Tcp(gw, me, Web, 443, client, 40010, 0x18, "0123456789"), FromHost));
             Assert.Equal(before + 10, Traffic(client));
+
+            // what the client sends is counted once for its address (WLAN card, then routed out through the LAN card)
+            before = Traffic(client);
+            m_Gw.Pass(GatewayFixture.WlanName, Frames.Tcp(me, gw, client, 40010, Web, 443, 0x18, "0123456789"), FromNet);
+            m_Gw.Pass(m_Gw.LanName, Frames.Tcp(lan, router, client, 40010, Web, 443, 0x18, "0123456789"), FromHost);
+            Assert.Equal(before + 10, Traffic(client));
         }
 
         private static ulong Traffic(string ip)

@@ -37,7 +37,9 @@ namespace Hotspot.Tests
                         Interlocked.Increment(ref s_Questions);
                         string answer = q[1].EndsWith("blocked.example") ? "CHECKSITE|BLOCKED_DOMAIN|blocked.example|1;" : "CHECKSITE|OK_NOENTRIES;";
                         byte[] a = Encoding.ASCII.GetBytes(answer);
-                        stream.Write(a, 0, a.Length);
+                        stream.Write(a, 0, 10);                     // the answer comes in two segments
+                        Thread.Sleep(100);
+                        stream.Write(a, 10, a.Length - 10);
                     }
                 }
             }) { IsBackground = true }.Start();
