@@ -56,7 +56,10 @@ public class ICResources
         }
         else
         {
-            return new Icon(IconStream, size);
+            using (IconStream)
+            {
+                return new Icon(IconStream, size);
+            }
         }
     }
     public static System.IO.Stream GetIconStream(string IconName)
