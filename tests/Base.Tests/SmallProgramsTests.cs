@@ -84,6 +84,17 @@ namespace Base.Tests
         }
 
         [Fact]
+        public void SkinSetterStagesTheSkinOverAnEarlierStagedOne()
+        {
+            string app = InstallSkinSetter("7.0");
+            MakeSkin(Path.Combine(app, "ClientResources.dll"), "OldBlue", "");
+            MakeSkin(Path.Combine(app, "Skins", "Blue.dll"), "Blue", "OldBlue");
+            File.WriteAllText(Path.Combine(app, "tempres2.dll"), "staged by an earlier run");
+            RunSkinSetter(app, Path.Combine(app, "pending"));
+            Assert.Contains("\"Blue\"", SkinName(Path.Combine(app, "tempres2.dll")));
+        }
+
+        [Fact]
         public void CheckGinaRemovesOnlyTheGinaValue()
         {
             const string winlogon = "SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion\\Winlogon";

@@ -104,6 +104,7 @@ public class InteropTests
         Assert.NotEqual(0, Fapi64.AcquireArchiveEx("/nonexistent/dir/a.arc", FapiOpenMode.READ, null, out archive));
         Assert.Null(archive);
         Assert.Throws<ArgumentOutOfRangeException>(() => { FapiUserData u; Fapi64.GetUserData(new FapiArchive(), "123456789", out u); });
+        Assert.Throws<ArgumentOutOfRangeException>(() => { FapiResult r; int s; Fapi64.VerifyVersusBioDataEx(new FapiArchive(), null, "123456789", out r, out s); });
         FapiUserData[] users;
         string path = Path.GetTempFileName();
         Assert.Equal(0, Fapi64.AcquireArchiveEx(path, FapiOpenMode.WRITE, null, out archive));
