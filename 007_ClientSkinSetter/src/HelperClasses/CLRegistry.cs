@@ -43,7 +43,8 @@ namespace HelperClasses
                     Key = HKEY.CreateSubKey(SubSection);
                 }
 
-                Key.SetValue(Name, Value);
+                using (Key)
+                    Key.SetValue(Name, Value);
 
                 return true;
             } catch {
@@ -72,7 +73,8 @@ namespace HelperClasses
 
                     // Okay so we are specifying a user and we have it's SID.
                     // Let's find the SID in the registry.
-                    Key = Microsoft.Win32.Registry.Users.OpenSubKey(SID, true);
+                    using (Key = Microsoft.Win32.Registry.Users.OpenSubKey(SID, true))
+                        return WriteRegistryKey(Key, SubSection, Name, Value);
 
                 }
                 else
@@ -114,6 +116,7 @@ namespace HelperClasses
                     Key = HKEY.CreateSubKey(SubSection);
                 }
 
+                Key?.Close();
                 return true;
             }
             catch
@@ -141,7 +144,8 @@ namespace HelperClasses
                     return false;
                 }
 
-                value = Key.GetValue(name);
+                using (Key)
+                    value = Key.GetValue(name);
             }
             catch
             {
@@ -167,10 +171,12 @@ namespace HelperClasses
         {
             try
             {
-                if (HKEY.OpenSubKey(subSection, true) == null)
+                var Key = HKEY.OpenSubKey(subSection, true);
+                if (Key == null)
                 {
                     return false;
                 }
+                Key.Close();
                 HKEY.DeleteSubKeyTree(subSection);
                 return true;
             }
@@ -208,7 +214,8 @@ namespace HelperClasses
 
                     // Okay so we are specifying a user and we have it's SID.
                     // Let's find the SID in the registry.
-                    Key = Microsoft.Win32.Registry.Users.OpenSubKey(SID, true);
+                    using (Key = Microsoft.Win32.Registry.Users.OpenSubKey(SID, true))
+                        return DeleteRegistryKey(Key, SubSection);
                 }
                 else
                 {
@@ -237,6 +244,7 @@ namespace HelperClasses
                 }
 
 
+                using (RegistryKey)
                 try
                 {
                     RegistryKey.DeleteValue(Value);
@@ -284,7 +292,8 @@ namespace HelperClasses
 
                     // Okay so we are specifying a user and we have it's SID.
                     // Let's find the SID in the registry.
-                    Key = Microsoft.Win32.Registry.Users.OpenSubKey(SID, true);
+                    using (Key = Microsoft.Win32.Registry.Users.OpenSubKey(SID, true))
+                        return DeleteRegistryKey(Key, SubSection, Value);
 
                 }
                 else
@@ -316,18 +325,19 @@ namespace HelperClasses
 
             SelectQuery SelectQuery = new SelectQuery("SELECT * FROM Win32_UserAccount");
 
+            string Users = "";
+
             //object enumerate query
-            ManagementObjectSearcher QueryObject = new ManagementObjectSearcher(ManagementScope, SelectQuery);
+            using (ManagementObjectSearcher QueryObject = new ManagementObjectSearcher(ManagementScope, SelectQuery))
 
             //Get collection of users
-            ManagementObjectCollection QueryObjectCollection = QueryObject.Get();
-
-            string Users = "";
+            using (ManagementObjectCollection QueryObjectCollection = QueryObject.Get())
 
             //Extract users
             foreach (ManagementObject Users_Loopvar in QueryObjectCollection)
             {
-                Users += Users_Loopvar["Name"] + ";" + Users_Loopvar["SID"] + "|";
+                using (Users_Loopvar)
+                    Users += Users_Loopvar["Name"] + ";" + Users_Loopvar["SID"] + "|";
             }
 
             return Users.TrimEnd("|".ToCharArray()).Split("|".ToCharArray());
@@ -358,13 +368,14 @@ namespace HelperClasses
             SelectQuery SelectQuery = new SelectQuery("SELECT * FROM Win32_UserAccount WHERE NAME = '" + EscapeWqlString(UserName) + "'");
 
             //object enumerate query
-            ManagementObjectSearcher QueryObject = new ManagementObjectSearcher(ManagementScope, SelectQuery);
+            using (ManagementObjectSearcher QueryObject = new ManagementObjectSearcher(ManagementScope, SelectQuery))
 
             //Get collection of users
-            ManagementObjectCollection QueryObjectCollection = QueryObject.Get();
+            using (ManagementObjectCollection QueryObjectCollection = QueryObject.Get())
 
             foreach (ManagementObject Users_Loopvar in QueryObjectCollection)
             {
+                using (Users_Loopvar)
                 if (Users_Loopvar["Name"].ToString().Trim().ToUpperInvariant() == UserName.Trim().ToUpperInvariant())
                 {
                     if(Domain == "" || Users_Loopvar["Domain"].ToString().ToUpperInvariant() == Domain.ToUpperInvariant())
@@ -407,7 +418,9 @@ namespace HelperClasses
                     return true;
                 }
             }
-            return false;
+            // The hives are named by SID
+            string SID = getUserSID_(UserName);
+            return SID != "" && Array.Exists(Users, user => user.ToUpperInvariant().Trim() == SID.ToUpperInvariant().Trim());
         }
 
 
@@ -418,10 +431,10 @@ namespace HelperClasses
             SelectQuery SelectQuery = new SelectQuery("SELECT * FROM Win32_UserAccount WHERE NAME = '" + EscapeWqlString(UserName) + "'");
 
             //object enumerate query
-            ManagementObjectSearcher QueryObject = new ManagementObjectSearcher(ManagementScope, SelectQuery);
+            using (ManagementObjectSearcher QueryObject = new ManagementObjectSearcher(ManagementScope, SelectQuery))
 
             //Get collection of users
-            ManagementObjectCollection QueryObjectCollection = QueryObject.Get();
+            using (ManagementObjectCollection QueryObjectCollection = QueryObject.Get())
 
             if(QueryObjectCollection.Count == 0)
             {
@@ -457,7 +470,9 @@ namespace HelperClasses
                 }
 
                 // Now check if the name exists.
-                List<string> Values = new List<string>(Key.GetValueNames());
+                List<string> Values;
+                using (Key)
+                    Values = new List<string>(Key.GetValueNames());
                 //Check for String Value 
                 return Values.Contains(valueName);
 
