@@ -106,11 +106,17 @@ namespace Updater.Tests
                 Assert.Equal("/w|/c|" + service + @"\Update\ClientUpdate|" + AppDir + "|[NONE]",
                     CLUpdateCommand.ReplaceVariables("[ICWLAN]|[CALTETIA]|[CLIENTUPDATE]|[APPPATH]|[NONE]"));
                 Assert.Equal("", CLUpdateCommand.ReplaceVariables(null));
+                // an empty payment terminal path falls back to the GalviTro2008 key
+                Registry.LocalMachine.CreateSubKey(@"SOFTWARE\blue image\PaymentTerminal").SetValue("Path", "");
+                Registry.LocalMachine.CreateSubKey(@"SOFTWARE\blue image\GalviTro2008 PaymentTerminal").SetValue("Path", "/p");
+                Assert.Equal("/p", CLUpdateCommand.ReplaceVariables("[PAYMENTTERMINAL]"));
             }
             finally
             {
                 Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Northwind Vendor\GalviTro WLAN", false);
                 Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\dorvono\GalviTro2008 CALTETIA", false);
+                Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\blue image\PaymentTerminal", false);
+                Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\blue image\GalviTro2008 PaymentTerminal", false);
             }
         }
 
@@ -131,6 +137,12 @@ namespace Updater.Tests
             File.WriteAllText(Path.Combine(service, "m.txt"), "m");
             Assert.True(Run("2|m|[SERVICE]\\m.txt|[SERVICE]\\Update\\|||False|", out error));
             Assert.True(File.Exists(Path.Combine(service, "Update", "m.txt")) && !File.Exists(Path.Combine(service, "m.txt")));
+            // a move replaces an existing target; without a source it keeps the target
+            File.WriteAllText(Path.Combine(service, "m.txt"), "m2");
+            Assert.True(Run("2|m|[SERVICE]\\m.txt|[SERVICE]\\Update\\|||False|", out error));
+            Assert.Equal("m2", File.ReadAllText(Path.Combine(service, "Update", "m.txt")));
+            Assert.False(Run("2|m|[SERVICE]\\m.txt|[SERVICE]\\Update\\|||False|", out error));
+            Assert.Equal("m2", File.ReadAllText(Path.Combine(service, "Update", "m.txt")));
             // create directory only where the conditional folder exists
             Assert.False(Run("16|d|[SERVICE]\\A|[SERVICE]\\missing|||False|", out error));
             Assert.True(Run("16|d|[SERVICE]\\A\\B|[SERVICE]|||False|", out error));
