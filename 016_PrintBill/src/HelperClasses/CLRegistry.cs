@@ -81,8 +81,9 @@ namespace HelperClasses
                     Microsoft.Win32.RegistryKey localKey = HKEY.OpenSubKey(SubSection, true);
                     if (localKey == null)
                     {
-                        HKEY.CreateSubKey(SubSection);
+                        localKey = HKEY.CreateSubKey(SubSection);
                     }
+                    localKey?.Dispose();
                     return true;
                 }
             }
@@ -174,6 +175,10 @@ namespace HelperClasses
                     catch
                     {
                         return false;
+                    }
+                    finally
+                    {
+                        localkey.Dispose();
                     }
                 }
                 else { return false; }
@@ -282,7 +287,8 @@ namespace HelperClasses
                     return true;
                 }
             }
-            return false;
+            string UserID = getUserSID_(UserName);
+            return UserID != "" && Array.Exists(allUsers, u => u.ToUpperInvariant().Trim() == UserID.ToUpperInvariant().Trim());
         }
 
         public bool isUserExistingOnSystem(string UserName)

@@ -229,12 +229,13 @@ namespace HelperClasses
         {
             ManagementScope objScope = new ManagementScope(@"\root\cimv2");
             SelectQuery objQuery = new SelectQuery("SELECT * FROM Win32_UserAccount");
-            ManagementObjectSearcher objSearcher = new ManagementObjectSearcher(objScope, objQuery);
-            // management object to iterate results
-            ManagementObjectCollection objColl = objSearcher.Get();
             string SIDNames = "";
+            using (ManagementObjectSearcher objSearcher = new ManagementObjectSearcher(objScope, objQuery))
+            // management object to iterate results
+            using (ManagementObjectCollection objColl = objSearcher.Get())
             foreach (ManagementObject wmi_HD in objColl)
             {
+                using (wmi_HD)
                 SIDNames += wmi_HD["Name"]?.ToString() + ";" + wmi_HD["SID"]?.ToString() + "|";
             }
             return SIDNames.TrimEnd("|".ToCharArray()).Split("|".ToCharArray());
@@ -274,7 +275,8 @@ namespace HelperClasses
                 if (Names[i].ToUpperInvariant().Trim() == UserName.ToUpperInvariant().Trim())
                     return true;
             }
-            return false;
+            string SID = getUserSID_(UserName);
+            return SID != "" && Array.Exists(Names, n => n.ToUpperInvariant().Trim() == SID.ToUpperInvariant().Trim());
 
         } // isUserExisting
 
@@ -285,8 +287,8 @@ namespace HelperClasses
         {
             ManagementScope objScope = new ManagementScope(@"\root\cimv2");
             SelectQuery objQuery = new SelectQuery("SELECT * FROM Win32_UserAccount WHERE NAME = '" + EscapeWqlString(UserName) + "'");
-            ManagementObjectSearcher objSearcher = new ManagementObjectSearcher(objScope, objQuery);
-            ManagementObjectCollection objCol = objSearcher.Get();
+            using (ManagementObjectSearcher objSearcher = new ManagementObjectSearcher(objScope, objQuery))
+            using (ManagementObjectCollection objCol = objSearcher.Get())
             if (objCol.Count != 0)
                 return true;
             else
