@@ -3,7 +3,7 @@ using System.Threading;
 using CopyShopManagerCommunication;
 using Framework = CopyShopManagerCommunication.CopyShopManager_CommunicationFramework;
 
-// CSM-1: a shop manager (server) and a monitor (client) on loopback exchange Messages and their answers.
+// A shop manager (server) and a monitor (client) on loopback exchange Messages and their answers.
 // Usage: CsmExample.exe [port]   (default 18655)
 class Program
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using KioskBrowser.BrowserUserControl;
 
-// KB-1 example: what a host browser control does with the favorites.
+// Example: what a host browser control does with the favorites.
 //   FavoritesExample.exe          build a tree, rename, move, delete with and without children
 //   FavoritesExample.exe dialog   the same tree, then the create-folder dialog; the new folder is added
 class Program

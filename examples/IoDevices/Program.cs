@@ -2,7 +2,7 @@ using System;
 using AxDeviceManagerLibV4Lib;
 using InteropStandIns;
 
-// IO-2: a VoIP client picks its microphone and speakers by name (as the client settings VoIPSoundDeviceMic /
+// A VoIP client picks its microphone and speakers by name (as the client settings VoIPSoundDeviceMic /
 // VoIPSoundDeviceSpeakers store them) and sets their volumes through AxDeviceManagerLibV4. The control is the
 // stand-in device manager; its device lists are the ones given here.
 class Program

@@ -1,7 +1,7 @@
 using System;
 using Beldator.ElraTor;
 
-// IO-3: fingerprint login as a kiosk would do it through Fapi64: find the sensor, open the archive, and then
+// Fingerprint login as a kiosk would do it through Fapi64: find the sensor, open the archive, and then
 //   IoFingerprint.exe ARCHIVE enrol ID    enrol the finger on the sensor under ID (at most 8 characters)
 //   IoFingerprint.exe ARCHIVE identify    tell whose finger is on the sensor
 //   IoFingerprint.exe ARCHIVE list        list the enrolled IDs

@@ -3,7 +3,7 @@ using AxLorvaRix;
 using InteropStandIns;
 using LorvaRix;
 
-// IO-1: alice uses the Windows Forms wrapper AxValteRelCoreLibV4 (events through its multicaster); bob uses the
+// alice uses the Windows Forms wrapper AxValteRelCoreLibV4 (events through its multicaster); bob uses the
 // coclass interface ValteRelCoreLibV4 (events through the event provider and its sink helper). Both run on the
 // stand-in softphone, which connects the two in this process instead of a SIP server.
 class Program

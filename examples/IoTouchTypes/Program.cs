@@ -1,7 +1,7 @@
 using System;
 using EldaTor;
 
-// IO-4: the native EldaTor component reports a touch as an int; a caller turns it into TOUCH_TYPES and back.
+// The native EldaTor component reports a touch as an int; a caller turns it into TOUCH_TYPES and back.
 // Arguments: raw values as the component would report them (default: 0 to 5).
 class Program
 {

@@ -12,7 +12,7 @@ using Client = ClientRes::ICResources;
 using PrintServer = PrintServerRes::ICResources;
 using Server = ServerRes::ICResources;
 
-// RES-1..RES-3 example.
+// The resources example.
 //   ResourcesExample.exe               ClientResources (006) by culture, skin setting, CheckValid;
 //                                      PrintServerResources (012) and ServerResources (013) settings, CheckValid
 //   ResourcesExample.exe expand DIR    ClientResources.ExpandResources(DIR) and the files it wrote

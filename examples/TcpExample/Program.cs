@@ -4,7 +4,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using AdvancedTCPCommunication;
 
-// TCP-1: a server and a client on loopback exchange text and a byte payload with encryption on.
+// A server and a client on loopback exchange text and a byte payload with encryption on.
 // Usage: TcpExample.exe [port]   (default 18654)
 class Program
 {

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Hotspot.Tests
 {
-    // HS-10, HS-12: hotspotservice.exe START in network namespaces of its own (stubs/netns/hotspot-netns.sh, as root; Debian
+    // hotspotservice.exe START in network namespaces of its own (stubs/netns/hotspot-netns.sh, as root; Debian
     // iproute2, udhcpc, ethtool, curl, python3) with the server stand-in beside it; udhcpc on the WLAN side asks for leases,
     // curl there asks the LAN side's web server beyond the LAN (198.51.100.7) through the gateway. The service's data
     // folder (LocalSettings.ini, dhcpleases.dat) is a temporary folder mounted over GetSavePath() for the service alone.
@@ -84,7 +84,7 @@ namespace Hotspot.Tests
         }
 
         [Fact]
-        public void HS10_WlanClientsGetLeasesFromThePool_ServerToldNewDhcpClient()
+        public void WlanClientsGetLeasesFromThePool_ServerToldNewDhcpClient()
         {
             Hotspot((ns, server, hear) =>
             {
@@ -106,7 +106,7 @@ namespace Hotspot.Tests
         }
 
         [Fact]
-        public void HS12_ClientGetsThePortalRedirectBeforeLogin_IsNatedToTheLanAfter()
+        public void ClientGetsThePortalRedirectBeforeLogin_IsNatedToTheLanAfter()
         {
             Hotspot((ns, server, hear) =>
             {

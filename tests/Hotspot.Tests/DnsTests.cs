@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Hotspot.Tests
 {
-    // HS-9: the hotspot's DNS server (port 53 on loopback addresses; run as root) with an upstream DNS stand-in.
+    // The hotspot's DNS server (port 53 on loopback addresses; run as root) with an upstream DNS stand-in.
     [Collection("Hotspot")]
     public class DnsTests
     {
@@ -31,7 +31,7 @@ namespace Hotspot.Tests
         }
 
         [Fact]
-        public void HS9_PortalNameIsAnsweredOtherNamesForwardedCaptiveTestsFreed()
+        public void PortalNameIsAnsweredOtherNamesForwardedCaptiveTestsFreed()
         {
             var upstream = new DnsServer(new IPEndPoint(Upstream, 53), 1, 0, Answer);
             upstream.Start();

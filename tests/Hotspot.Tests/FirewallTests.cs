@@ -1,4 +1,4 @@
-// HS-11: the firewall rules (ObjMngFirewall): captive rules, user rules from SETOPTIONS, free websites, restart.
+// The firewall rules (ObjMngFirewall): captive rules, user rules from SETOPTIONS, free websites, restart.
 using System;
 using System.Collections.Generic;
 using System.Net;

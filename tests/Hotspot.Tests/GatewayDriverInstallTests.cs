@@ -1,4 +1,4 @@
-// HS-4: the driver verbs of hotspotservice.exe: the install counter of the gateway's filter driver
+// The driver verbs of hotspotservice.exe: the install counter of the gateway's filter driver
 // (HKLM\SOFTWARE\Fabrikam\Drivers, value BLNDISRD) and the driver install tool (snetcfg stand-in, calls in SNETCFG_LOG).
 using System;
 using System.IO;
@@ -38,7 +38,7 @@ namespace Hotspot.Tests
         public void InstallVerbsCountInstallers_TheDriverIsRemovedWithTheLast()
         {
             object before = Value();
-            string folder = Path.Combine(Path.GetTempPath(), "hs4-" + Guid.NewGuid().ToString("N"));
+            string folder = Path.Combine(Path.GetTempPath(), "driverinstall-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             try
             {

@@ -1,4 +1,4 @@
-// HS-12/HS-15: the gateway (CLGateway) on frames handed to the NDIS driver stand-in.
+// The gateway (CLGateway) on frames handed to the NDIS driver stand-in.
 using System;
 using System.Collections.Generic;
 using System.IO;

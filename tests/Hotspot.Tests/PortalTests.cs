@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Hotspot.Tests
 {
-    // HS-3 INIT, HS-7 HTTP redirect, HS-8 HTTPS portal (port 443, the certificate INIT binds; run as root).
+    // INIT, HTTP redirect, HTTPS portal (port 443, the certificate INIT binds; run as root).
     [Collection("HotSpotService")]
     public class PortalTests
     {
@@ -35,7 +35,7 @@ namespace Hotspot.Tests
         }
 
         [Fact]
-        public void HS3_InitInstallsCertificateSslBindingAndPath()
+        public void InitInstallsCertificateSslBindingAndPath()
         {
             _ = Init.Value;
             Assert.Equal(Thumbprint, new X509Certificate2(Path.Combine(ListenerFolder, "443.cer")).Thumbprint);
@@ -47,7 +47,7 @@ namespace Hotspot.Tests
         }
 
         [Fact]
-        public void HS7_RedirectChoosesThePortalPageByHost()
+        public void RedirectChoosesThePortalPageByHost()
         {
             Main<Action<string, CLHttpsWebServer.LanguageEnum>>("SetLanguageForIP")("127.0.0.1", CLHttpsWebServer.LanguageEnum.German);
             CLHttpWebServer web = CLHttpWebServer.Instance;
@@ -133,7 +133,7 @@ namespace Hotspot.Tests
         }
 
         [Fact]
-        public void HS8_PortalLoginLanguageStatusAndLogout()
+        public void PortalLoginLanguageStatusAndLogout()
         {
             var portal = new Portal();
             try
@@ -166,7 +166,7 @@ namespace Hotspot.Tests
         }
 
         [Fact]
-        public void HS8_ChangePasswordShowsTheErrorOfEachCase()
+        public void ChangePasswordShowsTheErrorOfEachCase()
         {
             var portal = new Portal { LoggedIn = true };
             try

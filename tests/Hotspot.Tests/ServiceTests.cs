@@ -17,7 +17,7 @@ using Xunit;
 
 namespace Hotspot.Tests
 {
-    // HS-1, HS-2, HS-5, HS-6, HS-14: the service's start, its controller link (:8655) and its server link (ServiceIP:8654,
+    // The service's start, its controller link (:8655) and its server link (ServiceIP:8654,
     // 127.0.0.1 when no LocalSettings.ini names another). The test plays the controller and the server. The service
     // runs in its own process (its Stop would stop the gateway the other tests run in this one); controller links stay
     // open: a controller that disconnects makes the service close and reopen all controller links.
@@ -113,7 +113,7 @@ namespace Hotspot.Tests
         }
 
         [Fact]
-        public void HS1_ServiceHostRunsTheServiceUnderTheInstalledName()
+        public void ServiceHostRunsTheServiceUnderTheInstalledName()
         {
             string lockFile = Path.Combine(Path.GetTempPath(), "hotspotservice-" + Guid.NewGuid().ToString("N") + ".lock");
             Run("mono-service", "--debug -n:HotSpotService -l:" + lockFile + " " + Exe, host =>
@@ -125,7 +125,7 @@ namespace Hotspot.Tests
         }
 
         [Fact]
-        public void HS2_StartRunsUntilTheControllerClosesTheService()
+        public void StartRunsUntilTheControllerClosesTheService()
         {
             Run("mono", Exe + " START", service =>
             {
@@ -136,7 +136,7 @@ namespace Hotspot.Tests
         }
 
         [Fact]
-        public void HS5_ControllerLinkAnswersAndRestartsOnLocalSettingsChanged()
+        public void ControllerLinkAnswersAndRestartsOnLocalSettingsChanged()
         {
             Run("mono", Exe + " START", service =>
             {
@@ -157,7 +157,7 @@ namespace Hotspot.Tests
         }
 
         [Fact]
-        public void HS6_ServerLinkAppliesOptionsLoginsAndGetsDhcpClients()
+        public void ServerLinkAppliesOptionsLoginsAndGetsDhcpClients()
         {
             _ = ServerLink.Value;
             string b64 = Convert.ToBase64String(Encoding.UTF8.GetBytes("free.example"));
@@ -191,7 +191,7 @@ namespace Hotspot.Tests
         }
 
         [Fact]
-        public void HS14_AutoLogoutLogsOutClientsWithTooLittleTraffic_DologoutToServer()
+        public void AutoLogoutLogsOutClientsWithTooLittleTraffic_DologoutToServer()
         {
             _ = ServerLink.Value;
             const string ip = "10.0.0.80";

@@ -1,4 +1,4 @@
-// HS-13: the web-block verdict (URLCheck) from the online filter service and the cache that answers repeats.
+// The web-block verdict (URLCheck) from the online filter service and the cache that answers repeats.
 using System;
 using System.Net;
 using System.Net.Sockets;

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Libraries.Tests
 {
-    // KB-1: the favorites tree (a process-wide singleton: each test uses its own names) and its create-folder dialog.
+    // The favorites tree (a process-wide singleton: each test uses its own names) and its create-folder dialog.
     public class FavoritesTests
     {
         static CLFavoritesNode Add(string name, string parent, bool folder)

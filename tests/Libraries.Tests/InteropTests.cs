@@ -8,7 +8,7 @@ using InteropStandIns;
 using LorvaRix;
 using Xunit;
 
-// IO-1..IO-4: the interop wrappers on the stand-in controls and the fapi.dll stand-in.
+// The interop wrappers on the stand-in controls and the fapi.dll stand-in.
 public class InteropTests
 {
     private static void Start(_DValteRelCoreLibV4 phone, string user)
@@ -26,7 +26,7 @@ public class InteropTests
     }
 
     [Fact]
-    public void Io1_CallEventsReachTheAxMulticasterAndTheCoclassSinkHelper()
+    public void CallEventsReachTheAxMulticasterAndTheCoclassSinkHelper()
     {
         List<string> seen = new List<string>();
         AxValteRelCoreLibV4 alice = new StandInAxValteRelCoreLibV4(new StandInSoftphone());
@@ -35,11 +35,11 @@ public class InteropTests
         alice.inviteIncoming += (s, e) => { seen.Add("alice incoming from " + e.caller); alice.answerCall(e.sessionId); };
         alice.inviteClosed += (s, e) => seen.Add("alice closed");
         bob.inviteAnswered += (int id, ref string reason, int code, int v, ref string a, ref string vc) => seen.Add("bob answered " + code);
-        Start(alice, "io1alice");
-        Start(bob, "io1bob");
-        string to = "sip:io1alice@example.test";
+        Start(alice, "alice");
+        Start(bob, "bob");
+        string to = "sip:alice@example.test";
         bob.terminateCall(bob.call(ref to, 1));
-        Assert.Equal(new[] { "alice registered", "alice incoming from sip:io1bob@example.test", "bob answered 200", "alice closed" }, seen);
+        Assert.Equal(new[] { "alice registered", "alice incoming from sip:bob@example.test", "bob answered 200", "alice closed" }, seen);
         alice.Dispose();
     }
 
@@ -56,7 +56,7 @@ public class InteropTests
     }
 
     [Fact]
-    public void Io2_DeviceListsAndVolumesGoThroughTheAxWrapper()
+    public void DeviceListsAndVolumesGoThroughTheAxWrapper()
     {
         AxDeviceManagerLibV4Lib.AxDeviceManagerLibV4 dm = new StandInAxDeviceManagerLibV4(new StandInDeviceManager(new[] { "cam" }, new[] { "mic0", "mic1" }, new[] { "spk" }));
         Assert.Equal(0, dm.initialize());
@@ -70,7 +70,7 @@ public class InteropTests
     }
 
     [Fact]
-    public void Io3_EnrolAndIdentifyThroughFapi64()
+    public void EnrolAndIdentifyThroughFapi64()
     {
         string path = Path.GetTempFileName();
         IntPtr it = IntPtr.Zero;
@@ -115,7 +115,7 @@ public class InteropTests
     }
 
     [Fact]
-    public void Io4_TouchTypesHaveTheNativeValues()
+    public void TouchTypesHaveTheNativeValues()
     {
         Assert.Equal(new[] { 0, 1, 2, 3, 4 }, new[] { (int)TOUCH_TYPES.TOUCH_TYPE_NORMAL, (int)TOUCH_TYPES.TOUCH_TYPE_RIGHT, (int)TOUCH_TYPES.TOUCH_TYPE_LEFT, (int)TOUCH_TYPES.TOUCH_TYPE_DOWN, (int)TOUCH_TYPES.TOUCH_TYPE_UP });
     }

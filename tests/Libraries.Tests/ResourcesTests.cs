@@ -16,7 +16,7 @@ using Server = ServerRes::ICResources;
 
 namespace Libraries.Tests
 {
-    // RES-1..RES-3: the resource assemblies as built (ClientResources 006, PrintServerResources 012, ServerResources 013).
+    // The resource assemblies as built (ClientResources 006, PrintServerResources 012, ServerResources 013).
     public class ResourcesTests
     {
         static string Page(string culture)
@@ -34,7 +34,7 @@ namespace Libraries.Tests
         }
 
         [Fact]
-        public void Res1_ClientSkin_CultureFallback_Setting_Valid()
+        public void ClientSkin_CultureFallback_Setting_Valid()
         {
             Assert.Contains("Willkommen", Page("de-DE"));
             Assert.Contains("Welcome", Page("fr-FR"));
@@ -47,7 +47,7 @@ namespace Libraries.Tests
         }
 
         [Fact]
-        public void Res1_ExpandResources_WritesTheFolders()
+        public void ExpandResources_WritesTheFolders()
         {
             string dir = Path.Combine(Path.GetTempPath(), "expand" + Guid.NewGuid().ToString("N"));
             try
@@ -101,7 +101,7 @@ namespace Libraries.Tests
         }
 
         [Fact]
-        public void Res2_PrintServerResources_SettingsAndValid()
+        public void PrintServerResources_SettingsAndValid()
         {
             Assert.Equal("Root", PrintServer.GetSettings().DocumentElement.Name);
             Assert.Equal("PrintServer", PrintServer.GetCommonValue("Name"));
@@ -113,7 +113,7 @@ namespace Libraries.Tests
         }
 
         [Fact]
-        public void Res3_ServerResources_SettingsAndValid()
+        public void ServerResources_SettingsAndValid()
         {
             Assert.Equal(Server.WhiteLabelEnum.dorvono, Server.GetWhiteLabel());
             Assert.Equal("Server", Server.GetCommonValue("Name"));
