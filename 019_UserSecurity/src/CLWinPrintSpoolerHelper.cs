@@ -6,32 +6,32 @@ public static class CLWinPrintSpoolerHelper
 	{
 		try
 		{
-			string data = (string)Environment.GetFolderPath(Environment.SpecialFolder.System) + "\\Spool\\PRINTERS";
-			using (RegistryKey registryKey = Registry.LocalMachine.OpenSubKey("Software\\Microsoft\\Windows NT\\CurrentVersion\\Print\\Printers"))
-			if (registryKey != null)
+			string spoolDirectory = Environment.GetFolderPath(Environment.SpecialFolder.System) + "\\Spool\\PRINTERS";
+			using (RegistryKey printersKey = Registry.LocalMachine.OpenSubKey("Software\\Microsoft\\Windows NT\\CurrentVersion\\Print\\Printers"))
+			if (printersKey != null)
 			{
-				string[] subKeyNames = registryKey.GetSubKeyNames();
+				string[] subKeyNames = printersKey.GetSubKeyNames();
 				for (int i = 0; i < subKeyNames.Length; i++)
 				{
-					using (RegistryKey registryKey2 = registryKey.OpenSubKey(subKeyNames[i], writable: true))
-					if (registryKey2 != null && registryKey2.GetValue("Print Processor") != null)
+					using (RegistryKey printerKey = printersKey.OpenSubKey(subKeyNames[i], writable: true))
+					if (printerKey != null && printerKey.GetValue("Print Processor") != null)
 					{
-						string text = registryKey2.GetValue("Print Processor").ToString();
-						if (text.ToLower() == "icfaxprocessor" || text.ToLower() == "icprintprocessor" || text.ToLower() == "svprintprocessor")
+						string printProcessor = printerKey.GetValue("Print Processor").ToString();
+						if (printProcessor.ToLower() == "icfaxprocessor" || printProcessor.ToLower() == "icprintprocessor" || printProcessor.ToLower() == "svprintprocessor")
 						{
-							if (registryKey2.GetValue("SpoolDirectory") == null || registryKey2.GetValue("SpoolDirectory").ToString().Length == 0)
+							if (printerKey.GetValue("SpoolDirectory") == null || printerKey.GetValue("SpoolDirectory").ToString().Length == 0)
 							{
-								registryKey2.SetValue("SpoolDirectory", data);
+								printerKey.SetValue("SpoolDirectory", spoolDirectory);
 							}
 						}
-						registryKey2.Close();
+						printerKey.Close();
 					}
 					else
 					{
-						registryKey2?.Close();
+						printerKey?.Close();
 					}
 				}
-				registryKey.Close();
+				printersKey.Close();
 			}
 		}
 		catch
@@ -43,35 +43,35 @@ public static class CLWinPrintSpoolerHelper
 	{
 		try
 		{
-			using (RegistryKey registryKey = Registry.LocalMachine.OpenSubKey("Software\\Microsoft\\Windows NT\\CurrentVersion\\Print\\Printers"))
-			if (registryKey != null)
+			using (RegistryKey printersKey = Registry.LocalMachine.OpenSubKey("Software\\Microsoft\\Windows NT\\CurrentVersion\\Print\\Printers"))
+			if (printersKey != null)
 			{
-				string[] subKeyNames = registryKey.GetSubKeyNames();
+				string[] subKeyNames = printersKey.GetSubKeyNames();
 				for (int i = 0; i < subKeyNames.Length; i++)
 				{
-					using (RegistryKey registryKey2 = registryKey.OpenSubKey(subKeyNames[i], writable: true))
-					if (registryKey2 != null && registryKey2.GetValue("Print Processor") != null)
+					using (RegistryKey printerKey = printersKey.OpenSubKey(subKeyNames[i], writable: true))
+					if (printerKey != null && printerKey.GetValue("Print Processor") != null)
 					{
-						string text = registryKey2.GetValue("Print Processor").ToString();
-						if (text.ToLower() == "icfaxprocessor" || text.ToLower() == "icprintprocessor" || text.ToLower() == "svprintprocessor")
+						string printProcessor = printerKey.GetValue("Print Processor").ToString();
+						if (printProcessor.ToLower() == "icfaxprocessor" || printProcessor.ToLower() == "icprintprocessor" || printProcessor.ToLower() == "svprintprocessor")
 						{
-							object value = registryKey2.GetValue("Attributes");
-							if (value != null)
+							object attributesValue = printerKey.GetValue("Attributes");
+							if (attributesValue != null)
 							{
-								int value2 = 0;
-								int.TryParse(value.ToString(), out value2);
-								int value3 = value2 | 0x200 | 1;
-								registryKey2.SetValue("Attributes", value3);
+								int attributes = 0;
+								int.TryParse(attributesValue.ToString(), out attributes);
+								int newAttributes = attributes | 0x200 | 1;
+								printerKey.SetValue("Attributes", newAttributes);
 							}
 						}
-						registryKey2.Close();
+						printerKey.Close();
 					}
 					else
 					{
-						registryKey2?.Close();
+						printerKey?.Close();
 					}
 				}
-				registryKey.Close();
+				printersKey.Close();
 			}
 		}
 		catch

@@ -17,10 +17,10 @@ namespace UpdateHelper
 			}
 			if (args.Length >= 1)
 			{
-				string text = args[0].ToUpper().Trim();
-				if (!(text == "CHECKGINA"))
+				string verb = args[0].ToUpper().Trim();
+				if (!(verb == "CHECKGINA"))
 				{
-					if (!(text == "CHECKPRINTER"))
+					if (!(verb == "CHECKPRINTER"))
 					{
 						return;
 					}
@@ -50,8 +50,8 @@ namespace UpdateHelper
 
 		private static void CheckGinaRegEntries()
 		{
-			CLRegistry cLRegistry = new CLRegistry();
-			cLRegistry.DeleteRegistryKey(Registry.LocalMachine, "SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion\\Winlogon", "GinaDLL");
+			CLRegistry registry = new CLRegistry();
+			registry.DeleteRegistryKey(Registry.LocalMachine, "SOFTWARE\\Microsoft\\Windows NT\\CurrentVersion\\Winlogon", "GinaDLL");
 			CLUserSecurity.getInstance().InstallDwl();
 		}
 	}
