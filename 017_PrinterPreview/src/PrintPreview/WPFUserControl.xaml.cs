@@ -17,7 +17,7 @@ using System.Data.SqlClient;
 namespace PrintPreview
 {
     /// <summary>
-    /// Interaction logic for UserControl1.xaml
+    /// Interaction logic for WPFUserControl.xaml
     /// </summary>
     public partial class WPFUserControl : System.Windows.Controls.UserControl
     {
