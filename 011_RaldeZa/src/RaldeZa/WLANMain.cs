@@ -664,8 +664,7 @@ namespace RaldeZa
 
         private URLCheck.IsAllowedResultEnum Check(string domain, IPAddress clientAddress)
         {
-            URLCheck.IsAllowedResultEnum result = WebBlockDNS.Filter.URLCheck.Instance.CheckSite(clientAddress.ToString(), domain, null);
-            return result;
+            return WebBlockDNS.Filter.URLCheck.Instance.CheckSite(clientAddress.ToString(), domain, null);
         }
 
         private static bool GetOption_CanCustomerChangePassword(string ip)

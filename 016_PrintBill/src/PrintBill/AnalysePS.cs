@@ -43,8 +43,7 @@ namespace PrintBill
             try
             {
                 PSAnalyser analyser = new PSAnalyser(psFileName);
-                AnalyseDocumentResult result =  await analyser.AnalysePS(new XPSTools.Parameters { RequiredSize = new System.Drawing.Size(200, 200) }, mainWindow) ;
-                return result;
+                return await analyser.AnalysePS(new XPSTools.Parameters { RequiredSize = new System.Drawing.Size(200, 200) }, mainWindow) ;
             }
             catch(Exception ex)
             {

@@ -219,7 +219,7 @@ namespace PrintBill
                     }
                     for (int j = start; j < byteArray.Length; j++)
                     {
-                        if (byteArray[j] == 13 || byteArray[j] == 10 || byteArray[j] == (new Byte[] { 32 })[0])
+                        if (byteArray[j] == 13 || byteArray[j] == 10 || byteArray[j] == 32)
                         {
                             //end
 

@@ -1165,7 +1165,7 @@ namespace PrinterPreview
                         }
                         else
                         {
-                            maxPages = (int)m_PageList.Count;
+                            maxPages = m_PageList.Count;
                         }
                         break;
                     }

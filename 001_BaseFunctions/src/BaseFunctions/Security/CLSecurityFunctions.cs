@@ -17,8 +17,7 @@ namespace BaseFunctions.Security
 
                 WindowsIdentity currentWindowsIdentity = (WindowsIdentity)principal.Identity;
 
-                bool AdminRole = principal.IsInRole(WindowsBuiltInRole.Administrator);
-                return AdminRole;
+                return principal.IsInRole(WindowsBuiltInRole.Administrator);
             }
 
             catch
