@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.Serialization;
 using System.Threading;
 using AdvancedTCPCommunication;
 using CopyShopManagerCommunication;
@@ -130,6 +132,15 @@ public class TcpTests
     }
 
     [Fact]
+    public void SerializedDataComesBackButOtherTypesAreRefused()
+    {
+        List<string> prices = new List<string> { "Copier A", "0.10" };
+        Assert.Equal(prices, CommonTCPFunctions.DeSerializeObject(CommonTCPFunctions.SerializeObject(prices)));
+        Assert.Throws<SerializationException>(() => CommonTCPFunctions.DeSerializeObject(CommonTCPFunctions.SerializeObject(new Version(1, 0))));
+        Assert.Throws<SerializationException>(() => CommonTCPFunctions.DeSerializeObjectFromByteArray(CommonTCPFunctions.SerializeObjectToByteArray(new Version(1, 0))));
+    }
+
+    [Fact]
     public void SendReturnAnswersAndTimesOut()
     {
         int port = FreePort();
@@ -139,6 +150,8 @@ public class TcpTests
         {
             shopManager.InitializeListening(port, (h, m) => new Framework.MessageResponse(new Framework.Message(m.MessageID, "answer to " + m.MessageData)));
             monitor.Connected += (s, e) => connected.Set();
+            monitor.InitializeConnection("127.0.0.1", FreePort(), (h, m) => null); // nobody listens there
+            Thread.Sleep(300);
             monitor.InitializeConnection("127.0.0.1", port, (h, m) => null);
             Assert.True(connected.WaitOne(Wait));
 
@@ -151,6 +164,10 @@ public class TcpTests
             Assert.True(answered.WaitOne(Wait));
             Assert.Null(viaCallback.Exception);
             Assert.Equal("answer to B", viaCallback.Result.MessageData);
+
+            // data of a type that is no plain data is not rebuilt: no answer comes
+            response = monitor.SendDataAndWaitForAnswer(new Framework.Message("ID", new Version(1, 0)), TimeSpan.FromMilliseconds(500));
+            Assert.Equal("TIMEOUT", response.Exception.Message);
 
             // no connection: no answer comes, the wait ends with TIMEOUT
             Framework alone = new Framework();

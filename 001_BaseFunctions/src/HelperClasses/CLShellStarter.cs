@@ -38,7 +38,7 @@ namespace HelperClasses
 		/// <param name="Arguments">Arguments to be passed to the Commandline</param>
 		/// <param name="WaitforExit">true to wait for the end of shell execution</param>
 		/// <param name="EnvironmentVariables">Environment Variables to be given with the specified CommandLine</param>
-		/// <returns>0 if waiting for exit, otherwise the process id</returns>
+		/// <returns>0 if waiting for exit, otherwise the process id; -1 if the command could not be started</returns>
 		public int ShellExecute(string Command, string Arguments, bool WaitForExit, StringDictionary EnvironmentVariables)
 		{
 			return ShellExecute(Command, Arguments, WaitForExit, false, EnvironmentVariables);
@@ -52,7 +52,7 @@ namespace HelperClasses
 		/// <param name="WaitforExit">true to wait for the end of shell execution</param>
 		/// <param name="UseShellExecute">true executes by Windows-API ShellExecute() , otherwise by CreateProcess()</param>
 		/// <param name="EnvironmentVariables">Environment Variables to be given with the specified CommandLine</param>
-		/// <returns>0 if waiting for exit, otherwise the process id</returns>
+		/// <returns>0 if waiting for exit, otherwise the process id; -1 if the command could not be started</returns>
 		public int ShellExecute(string Command, string Arguments, bool WaitForExit, bool UseShellExecute, StringDictionary EnvironmentVariables)
 		{
 					
@@ -95,7 +95,7 @@ namespace HelperClasses
 			}
 			catch (Exception )
 			{
-				return 0;
+				return -1;
 			}
 			finally
 			{

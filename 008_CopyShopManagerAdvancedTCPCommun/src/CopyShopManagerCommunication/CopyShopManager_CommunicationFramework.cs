@@ -187,11 +187,22 @@ namespace CopyShopManagerCommunication
     /// <param name="checkConnectionByPing">Whether the connection is checked by sending pings</param>
     public void InitializeConnection(String serverHostName, Int32 port, ReceiveDataCallback callBack, bool checkConnectionByPing)
     {
+      // a connect thread of an earlier call keeps its host and port: end it, a new one starts below
+      if (InitConnectionThread != null)
+      {
+        m_StopRequested = true;
+        InitConnectionThread.Join();
+        InitConnectionThread = null;
+      }
+      m_StopRequested = false;
+
       if (m_ClientComm != null)
       {
         m_ClientComm.DataArrival -= new DataArrivalEventHandler(ClientComm_DataArrival);
         m_ClientComm.Connected -= new ConnectEventHandler(ClientComm_Connected);
         m_ClientComm.DisConnect -= new DisConnectEventHandler(ClientComm_DisConnect);
+        m_ClientComm.Close();
+        IsConnected = false;
       }
 
       m_ClientComm = new ClientCommunication();
@@ -832,6 +843,7 @@ namespace CopyShopManagerCommunication
           stMemstream.Write(SerializedObjectByteArray, 0, SerializedObjectByteArray.Length);
           stMemstream.Position = 0;
           BinaryFormatter binFormatter = new BinaryFormatter();
+          binFormatter.Binder = new DataTypesBinder(typeof(InternalMessage), typeof(Message));
 
           Object objDeserialisedObject = binFormatter.Deserialize(stMemstream);
           stMemstream.Close();

@@ -94,6 +94,7 @@ namespace CopyShopManager_AdvancedTCPCommunication
         stMemstream.Write(SerializedObjectByteArray, 0, SerializedObjectByteArray.Length);
         stMemstream.Position = 0;
         System.Runtime.Serialization.Formatters.Binary.BinaryFormatter binFormatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+        binFormatter.Binder = new AdvancedTCPCommunication.DataTypesBinder();
 
         Object objDeserialisedObject = binFormatter.Deserialize(stMemstream);
         stMemstream.Close();
@@ -115,6 +116,7 @@ namespace CopyShopManager_AdvancedTCPCommunication
         stMemstream.Write(byteData, 0, byteData.Length);
         stMemstream.Position = 0;
         System.Runtime.Serialization.Formatters.Binary.BinaryFormatter binFormatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+        binFormatter.Binder = new AdvancedTCPCommunication.DataTypesBinder();
 
         Object objDeserialisedObject = binFormatter.Deserialize(stMemstream);
         stMemstream.Close();

@@ -20,7 +20,7 @@ namespace AdvancedTCPCommunication
 
 		public AsyncCallback pfnWorkerCallBack;
 		private Socket m_mainSocket;	
-		private ArrayList SocketArray = new ArrayList();
+		private ArrayList SocketArray = ArrayList.Synchronized(new ArrayList()); // connects, disconnects and sends come on different threads
 		private int cHeaderLength = 20;
 
 		private class SocketPacket
@@ -62,6 +62,7 @@ namespace AdvancedTCPCommunication
 		}
 		protected void OnDisConnect(DisConnectEventArgs e)
 		{
+			lock (SocketArray.SyncRoot)
 			for (int i=0; i<SocketArray.Count; i++)
 			{
 				NetworkClient worknc = SocketArray[i] as NetworkClient;
@@ -202,7 +203,7 @@ namespace AdvancedTCPCommunication
 					return;
 				}
 
-				foreach (NetworkClient nc in SocketArray)
+				foreach (NetworkClient nc in SocketArray.ToArray())
 				{
 					if (nc != null
 						&& nc.ClientSocket == workerSocket)
@@ -458,7 +459,7 @@ namespace AdvancedTCPCommunication
         if (SocketArray == null || SocketArray.Count == 0) return false;
         else
         {
-            foreach (NetworkClient worknc in SocketArray)
+            foreach (NetworkClient worknc in SocketArray.ToArray())
             {
                 if (worknc != null && worknc.ClientSocket != null && worknc.ClientSocket.Connected)
                     return true;
@@ -472,7 +473,7 @@ namespace AdvancedTCPCommunication
         if (SocketArray == null || SocketArray.Count == 0) return false;
         else
         {
-            foreach (NetworkClient worknc in SocketArray)
+            foreach (NetworkClient worknc in SocketArray.ToArray())
             {
                 if (worknc != null && worknc.ClientSocket != null && worknc.ClientSocket.Handle == sockethandle && worknc.ClientSocket.Connected)
                     return true;
@@ -496,7 +497,7 @@ namespace AdvancedTCPCommunication
           if (byteData == null)
             byteData = new byte[0];
 
-          foreach (NetworkClient worknc in SocketArray)
+          foreach (NetworkClient worknc in SocketArray.ToArray())
           {
             if (worknc != null)
             {
@@ -534,7 +535,7 @@ namespace AdvancedTCPCommunication
 			    if (clientSocket == null)
 				    return;
 
-          foreach (NetworkClient worknc in SocketArray)
+          foreach (NetworkClient worknc in SocketArray.ToArray())
             {
                 if (worknc != null)
                 {
@@ -585,7 +586,7 @@ namespace AdvancedTCPCommunication
 		{
 			try
 			{
-        foreach (NetworkClient worknc in SocketArray)
+        foreach (NetworkClient worknc in SocketArray.ToArray())
         {
           if (worknc.ClientSocket.Handle == clientSocketHandle && worknc.ClientSocket.Connected)
           {
@@ -616,7 +617,7 @@ namespace AdvancedTCPCommunication
     {
         try
         {
-            foreach (NetworkClient worknc in SocketArray)
+            foreach (NetworkClient worknc in SocketArray.ToArray())
             {
                 if (worknc.ClientSocket.Handle == clientSocketHandle && worknc.ClientSocket.Connected)
                 {
@@ -661,7 +662,7 @@ namespace AdvancedTCPCommunication
 		{
 			try
 			{
-        foreach( NetworkClient worknc in SocketArray ) {
+        foreach( NetworkClient worknc in SocketArray.ToArray() ) {
           if( worknc.ClientSocket.Connected ) {
             String Temp = daten;
             if (worknc.PrivateKey != null || !UseEncryption) // encrypt only when private key is set
@@ -690,7 +691,7 @@ namespace AdvancedTCPCommunication
     {
         try
         {
-            foreach (NetworkClient worknc in SocketArray)
+            foreach (NetworkClient worknc in SocketArray.ToArray())
             {
                 if (worknc.ClientSocket.Connected)
                 {
@@ -723,7 +724,7 @@ namespace AdvancedTCPCommunication
     {
       try
       {
-        foreach (NetworkClient worknc in SocketArray)
+        foreach (NetworkClient worknc in SocketArray.ToArray())
         {
           if (worknc.ClientSocket.Connected)
           {

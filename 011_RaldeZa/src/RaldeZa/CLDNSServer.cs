@@ -39,6 +39,7 @@ namespace RaldeZa
         private string m_LastFilterTimeCheck;
         private string m_LocalIPAdress;
         private string m_LocalAdress = null;
+        private string m_LanIPAddress = null;
 
         public IPAddress CurrentDNSServerAddress = null;
         private List<IPAddress> m_StandardDNSIPs = null;
@@ -74,6 +75,7 @@ namespace RaldeZa
             m_LocalIPAdress = GetLocalIPAdress();
             m_LocalAdress = Dns.GetHostName();
             this.CurrentDNSServerAddress = userDefinedDNSServer;
+            m_LanIPAddress = lanIPAddress;
 
             if (userDefinedDNSServer != null)
             {
@@ -147,6 +149,10 @@ namespace RaldeZa
                         List<IPAddress> list = new List<IPAddress>();
                         list.Add(this.CurrentDNSServerAddress);
                         m_DNSClient = new DnsClient(list, 5000);
+                    }
+                    else if (m_LanIPAddress != null)
+                    {
+                        m_DNSClient = new DnsClient(GetIPv4DnsAdresses(m_LanIPAddress), 5000);
                     }
                     else
                     {

@@ -1052,6 +1052,10 @@ namespace PrinterPreview
             if (txtPages.Text.Trim() != "")
                 pageCount = CLConvertFunctions.ConvertStringToDecimal(txtPages.Text);
 
+            // Freedruck am Sperrscreen, wie in SetPagePrice
+            if (selectedPrinter.FreePrintingOnLockScreen && CLPrinterPreview.IsClientLocked)
+                pageCount = Math.Max(0, pageCount - selectedPrinter.FreePrintingOnLockScreenPageCount);
+
             if (colour)
             {
                 if (selectedPrinter.BlockPriceList == null || selectedPrinter.BlockPriceList.Count == 0)

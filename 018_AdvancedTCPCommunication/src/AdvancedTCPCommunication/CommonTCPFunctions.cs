@@ -114,6 +114,7 @@ namespace AdvancedTCPCommunication
                     _memStream.Position = 0;
 
                     BinaryFormatter bf = new BinaryFormatter();
+                    bf.Binder = new DataTypesBinder();
                     object obj = bf.Deserialize(_memStream);
 
                     _memStream.Close();
@@ -142,6 +143,7 @@ namespace AdvancedTCPCommunication
                     _memStream.Position = 0;
 
                     BinaryFormatter bf = new BinaryFormatter();
+                    bf.Binder = new DataTypesBinder();
                     object obj = bf.Deserialize(_memStream);
 
                     _memStream.Close();

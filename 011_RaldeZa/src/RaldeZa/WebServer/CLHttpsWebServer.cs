@@ -187,6 +187,7 @@ namespace RaldeZa.WebServer
         
         private static void ContextReceivedCallback(IAsyncResult asyncResult)
         {
+            bool nextReceiveStarted = false;
             try
             {
                 HttpListenerContext context = s_listener.EndGetContext(asyncResult);
@@ -194,6 +195,7 @@ namespace RaldeZa.WebServer
                 EstablishSecurityContext(context);
 
                 s_listener.BeginGetContext(new AsyncCallback(ContextReceivedCallback), null);
+                nextReceiveStarted = true;
 
                 // only allow access to files within specified folder
                 PermissionSet permissions = new PermissionSet(PermissionState.None);
@@ -205,6 +207,9 @@ namespace RaldeZa.WebServer
             catch (Exception ex)
             {
                 Logwriter.CLLogwriter.getInstance().WriteLog(ex.Message, "ContextReceivedCallback https", Logwriter.CLLogwriter.LogFileType.ErrorLog);
+                // a request that failed before the next receive was started must not end the server
+                if (!nextReceiveStarted && s_listener.IsListening)
+                    s_listener.BeginGetContext(new AsyncCallback(ContextReceivedCallback), null);
             }
 
         }

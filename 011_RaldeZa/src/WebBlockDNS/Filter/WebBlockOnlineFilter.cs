@@ -37,6 +37,8 @@ namespace WebBlockDNS.Filter
 
         private IPEndPoint m_PrimaryServerEndPoint;
         private IPEndPoint m_BackupServerEndPoint;
+        private string m_PrimaryServer;
+        private int m_PrimaryServerPort;
         private bool m_UseSecondaryServer = false;
         private bool m_ConnectionError = false;
 
@@ -66,6 +68,8 @@ namespace WebBlockDNS.Filter
 
         public void SetPrimaryConnection(string server, int port)
         {
+            m_PrimaryServer = server;
+            m_PrimaryServerPort = port;
             try
             {
                 IPAddress address = null;
@@ -283,6 +287,9 @@ namespace WebBlockDNS.Filter
                 m_Client.ReceiveTimeout = 2000;
                 if (m_UseSecondaryServer == false)
                 {
+                    // the server's name could not be resolved when it was set: try again
+                    if (this.m_PrimaryServerEndPoint == null && m_PrimaryServer != null)
+                        SetPrimaryConnection(m_PrimaryServer, m_PrimaryServerPort);
                     try
                     {
                         if (this.m_PrimaryServerEndPoint != null)
